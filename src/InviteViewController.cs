@@ -1,0 +1,146 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+public class InviteViewController : MonoBehaviour 
+{
+	public UIGrid uiGrid;
+	public UnityEngine.Object btnPrefab;
+	public UIScrollView uiScrollView;
+
+	private bool pendUpdateElements;
+	private List<int> indice = new List<int>();
+
+	void ev_viewAdded(UIViewType obj)
+	{
+		if(obj == UIViewType.Invite)
+		{
+			// Only sets a flag; the list is built in OnEnable, because coroutines cannot start on
+			// an inactive object.
+			pendUpdateElements = true;
+		}
+	}
+
+	void ev_viewRemoved(UIViewType obj)
+	{
+		if(obj == UIViewType.Invite)
+		{
+			// Stopping by name only affects coroutines started by name; the one in OnEnable is
+			// started through the enumerator.
+			StopCoroutine("setElements");
+		}
+	}
+
+	void Awake()
+	{
+		MenuController.OnViewAdded += ev_viewAdded;
+		MenuController.OnViewRemoved += ev_viewRemoved;
+	}
+
+	void OnDestroy()
+	{
+		MenuController.OnViewAdded -= ev_viewAdded;
+		MenuController.OnViewRemoved -= ev_viewRemoved;
+	}
+
+	IEnumerator setElements()
+	{
+		List<GameObject> children = new List<GameObject>();
+		
+		foreach(Transform childTransform in uiGrid.transform)
+		{
+			children.Add(childTransform.gameObject);
+		}
+		
+		for(int i=0;i<children.Count;i++)
+		{
+			GameObject.DestroyImmediate(children[i]);
+		}
+
+		// From the cached invitable friends, at most 20 are chosen at random without repeats, and
+		// the player's own id is skipped.
+		List<FacebookUserData> datas = FacebookController.Instance.GetInvitableFriendsFromCache();
+
+		indice.Clear();
+
+		for(int i = 0; i < datas.Count; i++)
+			indice.Add(i);
+
+		int drawTimes = 0;
+		while(drawTimes < 20 && indice.Count > 0)
+		{
+			int index = Random.Range(0, indice.Count);
+			int i = indice[index];
+			indice.RemoveAt(index);
+
+			// A skipped entry does not count toward the 20, so the list still fills up from the
+			// rest.
+			if(datas[i].id == FacebookController.Instance.UserID)
+			{
+				continue;
+			}
+
+			GameObject obj = (GameObject)GameObject.Instantiate(btnPrefab);
+			obj.GetComponentInChildren<InviteRequestBtn>().Init(datas[i].id, datas[i].name);
+			
+			obj.GetComponent<UIDragScrollView>().scrollView =  uiScrollView;
+			obj.transform.parent = uiGrid.transform;
+			obj.transform.localPosition = new Vector3(0, 0, 0);
+			obj.transform.localScale = new Vector3(1, 1, 1);
+			obj.transform.localRotation = Quaternion.identity;
+			drawTimes ++;
+		}
+
+		uiGrid.repositionNow = true;
+		// The scroll view is reset after the grid is flagged to reposition, so the list starts at
+		// the top.
+		uiScrollView.ResetPosition();
+
+		yield break;
+	}
+
+	void OnEnable()
+	{
+		if(pendUpdateElements)
+		{
+			StartCoroutine(setElements());
+			pendUpdateElements = false;
+		}
+	}
+
+	/// <summary>
+	/// An editor-only context menu that fills the grid with 20 blank rows to check the layout.
+	/// </summary>
+	[ContextMenu("test add")]
+	void ta()
+	{
+		List<GameObject> children = new List<GameObject>();
+		
+		foreach(Transform childTransform in uiGrid.transform)
+		{
+			children.Add(childTransform.gameObject);
+		}
+		
+		for(int i=0;i<children.Count;i++)
+		{
+			DestroyImmediate(children[i]);
+		}
+		
+		for(int i = 0; i < 20; i++)
+		{
+			GameObject obj = (GameObject)GameObject.Instantiate(btnPrefab);
+
+			obj.GetComponent<UISprite>().leftAnchor.target = uiScrollView.transform;
+			obj.GetComponent<UISprite>().rightAnchor.target = uiScrollView.transform;
+			obj.GetComponent<UIDragScrollView>().scrollView =  uiScrollView;
+			
+			obj.GetComponent<UIDragScrollView>().scrollView =  uiScrollView;
+			obj.transform.parent = uiGrid.transform;
+			obj.transform.localPosition = new Vector3(0, 0, 0);
+			obj.transform.localScale = new Vector3(1, 1, 1);
+			obj.transform.localRotation = Quaternion.identity;
+		}
+
+		uiGrid.repositionNow = true;
+	}
+}

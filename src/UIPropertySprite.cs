@@ -1,0 +1,45 @@
+using UnityEngine;
+
+public class UIPropertySprite : MonoBehaviour {
+    public UIPropertyType property;
+
+    private UISprite _sprite;
+
+
+    // Use this for initialization
+	void Start () {
+        init();
+        addListener();
+	}
+
+    void OnDestroy() {
+        removeListener();
+    }
+
+    void addListener() {
+        MenuController.OnPropertyChanged += onPropertyChanged;
+    }
+
+    void removeListener() {
+        MenuController.OnPropertyChanged -= onPropertyChanged;
+    }
+
+    void init() {
+        //get property
+        object spriteProp = MenuController.GetInstance().GetProperty(property);
+
+        // A non-string property leaves _sprite unset, so a later change event would dereference
+        // null.
+        if (!(spriteProp is string)) return;
+
+        _sprite = GetComponent<UISprite>();
+        // This sets the object name, not the sprite graphic, from the property string.
+        _sprite.name = (spriteProp as string);
+    }
+
+    void onPropertyChanged(UIPropertyType type, object val) {
+        if (type != property) return;
+
+        _sprite.name = (val as string);
+    }
+}
