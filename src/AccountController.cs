@@ -247,6 +247,9 @@ public class AccountController : MonoBehaviour {
 
 
 
+	// No heart change: the same as saveData(0).
+	public IEnumerator saveData() { return saveData(0); }
+
 	/// <summary>
 	/// Applies a heart delta (negative spends), updates the regen timer, then reloads and writes
 	/// RAD/RADP to their local files. Example: 5 hearts, spend 1, leaves 4, and the next heart is

@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class CoinController : MonoBehaviour {
 [System.Serializable]
-public enum CoinValue {Yellow=0, Blue=1, Red=2};
+public enum CoinValue {Yellow=0, Blue=1, Red=2, Normal=Yellow};
 public CoinValue coinValue;
 
 public GameObject shadow;

@@ -64,7 +64,7 @@ public class EnergyRequestViewController : MonoBehaviour {
 			go.GetComponent<UISprite>().leftAnchor.target = uiScrollView.transform;		
 			go.GetComponent<UISprite>().rightAnchor.target = uiScrollView.transform;
 			
-			go.GetComponent<FriendEnergyRequestBtn>().setInfo(kv.Value.id, KakaoGameInviteKit.instance.energyRequests.Find(re => re.id == kv.Key).appUserId, kv.Value.profileImageUrl);
+			go.GetComponent<FriendEnergyRequestBtn>().setInfo(kv.Value.userid, KakaoGameInviteKit.instance.energyRequests.Find(re => re.id == kv.Key).appUserId, kv.Value.profileImageUrl);
 			go.GetComponent<UIDragScrollView>().scrollView = uiScrollView;
 			
 			// Resets the scroll view to its origin as rows are added.

@@ -58,7 +58,14 @@ public enum UIViewType
 	Picture_popup,
 	Connecting,
 	Dummy,
-	None
+	None,
+	Title_splash,
+	MailPopup,
+	Gift_draw,
+	Gem_promote,
+	In_game,
+	Draw_booster_result,
+	Draw_equ_result
 }
 
 public class MenuController : MonoBehaviour

@@ -12,7 +12,7 @@ public class StageModifierInfo {
 
 	public StageModifierInfo() {
 	}
-	public StageModifierInfo(string _ID, string _name, string[] _prms) {
+	public StageModifierInfo(string _ID, string _name, params string[] _prms) {
 		ID = _ID;
 		name = _name;
 		prms = _prms;
