@@ -296,7 +296,7 @@ public class ComponentsController : MonoBehaviour
 		_compInfosList.Add(new ComponentInfo("c_22_07","17"));
 		_compInfosList.Add(new ComponentInfo("c_22_08","19"));
 
-		ESXMLSerializer.Serialize<List<ComponentInfo>>(_config.infoFile,_compInfosList);
+		ESXMLSerializer.Serialize<List<ComponentInfo>>("settings.unity3d/comp_info",_compInfosList);
 	}
 
 	/// <summary>

@@ -356,9 +356,6 @@ public class GameController : MonoBehaviour
 			_playerCharNum = charNum;
 		}
 		_player.reset();
-		// Heads the runner out of the first cell, as resurrect does, so no stale direction kills it.
-		_player.currentDirection = _player.pendingDirection =
-			road.getCurrentCell()._getCellProgressDirection(0.75f, RoadCell.cellDirection.invalid);
 
 		if (_chaser == null)
 		{

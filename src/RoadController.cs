@@ -408,10 +408,10 @@ public class RoadController : MonoBehaviour
 			zScale = 1;
 		}
 
-		// A queue with no previous cell starts facing west. Otherwise the direction follows from
-		// the last cell, and only the first branch passes the useD1 flag.
+		// A queue with no previous cell starts facing north, as the player does after reset. Otherwise
+		// the direction follows from the last cell, and only the first branch passes the useD1 flag.
 		RoadCell.cellDirection cellDir = queue._lastCreatedCell == null
-			? RoadCell.cellDirection.west
+			? RoadCell.cellDirection.north
 			: getDirectionAfter(queue, typeToCreate, type == CellQueueType.T_1);
 
 		// A tile that will carry coins is kept at unit length.

@@ -40,9 +40,11 @@ namespace UnityEngine
 			loadedLevelName = "";
 		}
 
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public static void Quit()
 		{
-			Debug.Log("Application.Quit");
+			System.Reflection.MethodBase caller = new System.Diagnostics.StackFrame(1).GetMethod();
+			Debug.Log("Application.Quit (called from " + caller.DeclaringType.Name + "." + caller.Name + ")");
 			if (EngineLoop.QuitRequested) return;
 			EngineLoop.SendToAll("OnApplicationQuit", Messages.NoArg);
 			PlayerPrefs.Save();

@@ -1,0 +1,36 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts as a player's session does: a fresh process (statics reset as Unity's domain reload does), the
+// host's title scene, and the first frames. AccountController's signature check has asked to quit by then; tests, like
+// the editor, go on behind it.
+public abstract class SceneTest
+{
+	protected SceneTest()
+	{
+		foreach (Type type in typeof(GameController).Assembly.GetTypes())
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (!f.IsLiteral && !f.IsInitOnly && !type.IsGenericTypeDefinition && (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.FieldType == type))
+					f.SetValue(null, null);
+		EngineLoop.Reset();
+		Muneris.Muneris.Reset();
+		KakaoNativeExtension.Reset();
+		TitleScene.Build();
+		EngineLoop.Step(3);
+	}
+
+	protected static T Find<T>() where T : UnityEngine.Object
+	{
+		return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
+	}
+
+	protected static void Click(MenuBtnType type, object parameter = null)
+	{
+		MenuBtn.sendEvent(type, parameter);
+		EngineLoop.Step(2);
+	}
+}
