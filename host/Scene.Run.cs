@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
-// The run's part of the title scene: the road theme and the placeholder prefabs the run instantiates.
+// The run's part of the title scene: the road theme, the stage and item select's buttons, the HUD's camera and coin
+// sprites, the result's and resume's values, and the placeholder prefabs the run instantiates.
 public static partial class TitleScene
 {
 	// The obstacle zones of the road tiles (CellCollider fields), by tile prefab name.
@@ -29,10 +30,105 @@ public static partial class TitleScene
 			RoadTheme theme = road.gameObject.AddComponent<RoadTheme>();
 			theme.themeName = Theme;
 			theme.meshPath = Theme;
+			theme.BGM = ThemeMusic;
 			road.roadThemes = new RoadTheme[] { theme };
 			// Enough straights in the pool for a fork's two branches.
 			road._config.poolInstanceCount_I = 24;
 		}
+		AuthorStageSelect(made);
+		ConsumablesSelectViewController consumables = Made<ConsumablesSelectViewController>(made);
+		if (consumables != null)
+		{
+			consumables.cs_types = (Values.CS_TYPE[])Enum.GetValues(typeof(Values.CS_TYPE));
+			consumables.mbtn_start_stage.type = MenuBtnType.stage_start;
+		}
+		ItemSelectViewController items = Made<ItemSelectViewController>(made);
+		if (items != null)
+		{
+			items.drawBtn.type = MenuBtnType.draw_booster;
+			// The purchase button gives scale feedback while it can be pressed.
+			items.purchaseBtn.gameObject.AddComponent<UIButtonScale>();
+			// The drawn boosters' slots are buttons too.
+			foreach (MenuBtn slot in items.rndBstBtns)
+				slot.gameObject.AddComponent<BoxCollider>();
+		}
+		// A run costs a heart.
+		if (Made<AccountController>(made) != null)
+			Made<AccountController>(made).bUseHeart = true;
+		// The run camera is the main camera; the HUD has its own camera and a few coin sprites that fly to the counter.
+		if (Made<CameraController>(made) != null)
+		{
+			Made<CameraController>(made).gameObject.AddComponent<Camera>();
+			Made<CameraController>(made).gameObject.tag = "MainCamera";
+		}
+		// The result's restart group is a button; its play tween plays the view's own tweens.
+		ResultViewController result = Made<ResultViewController>(made);
+		if (result != null)
+		{
+			result.restartGrp.AddComponent<BoxCollider>();
+			result.restartGrp.AddComponent<UIButton>();
+			result.playTween.tweenTarget = result.gameObject;
+		}
+		// Resuming counts down three seconds.
+		if (Made<ResumeCountdownController>(made) != null)
+			Made<ResumeCountdownController>(made).startSeconds = 3;
+		InGameViewController hud = Made<InGameViewController>(made);
+		if (hud != null)
+		{
+			GameObject uiCamera = new GameObject("ui_GAME_Camera");
+			uiCamera.transform.parent = hud.transform;
+			hud.ui_GAME_Camera = uiCamera.AddComponent<Camera>();
+			for (int i = 0; i < 3; i++)
+			{
+				GameObject coin = new GameObject("flyOffCoin" + i);
+				coin.transform.parent = hud.transform;
+				hud.flyOffCoins.Add(coin.AddComponent<UISprite>());
+				hud.flyOffCoinsTweenColor.Add(coin.AddComponent<TweenColor>());
+				UIPlayTween play = coin.AddComponent<UIPlayTween>();
+				play.tweenTarget = coin;
+				hud.flyOffCoinsButtonTween.Add(play);
+			}
+		}
+	}
+
+	// The stage buttons, as the view's own editor generator lays them out under the grid: a button whose label is its
+	// first child, and a flag sprite.
+	static void AuthorStageSelect(Dictionary<Type, Component> made)
+	{
+		StageSelectViewController view = Made<StageSelectViewController>(made);
+		if (view == null) return;
+		view.BtnParent = view.grid.transform;
+		view.stageBtnPrefab = StageButtonTemplate("ui/StageSelectViewController/stageBtnPrefab");
+		view.subStageBtnPrefab = StageButtonTemplate("ui/StageSelectViewController/subStageBtnPrefab");
+		// The generator names the buttons through Localization, as in the editor where the scene's one is loaded.
+		Localization localization = Made<Localization>(made);
+		if (localization != null) localization.gameObject.SetActive(true);
+		typeof(StageSelectViewController).GetMethod("gen", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, null);
+		// In the editor the buttons wake with the scene and parse their parameter then; made here, they woke before gen()
+		// gave it: parse it now, as their own context menu does.
+		MethodInfo parse = typeof(MenuBtn).GetMethod("getParameterFromInspector", BindingFlags.NonPublic | BindingFlags.Instance);
+		foreach (Transform btn in view.BtnParent) parse.Invoke(btn.GetComponent<MenuBtn>(), null);
+	}
+
+	static GameObject StageButtonTemplate(string path)
+	{
+		GameObject go = Prefab(path);
+		GameObject label = new GameObject("label");
+		label.transform.parent = go.transform;
+		GameObject flag = new GameObject("flag");
+		flag.transform.parent = go.transform;
+		StageBtn stageBtn = go.AddComponent<StageBtn>();
+		stageBtn.stageName = label.AddComponent<UILabel>();
+		stageBtn.flag = flag.AddComponent<UISprite>();
+		stageBtn.btn = go.AddComponent<UISprite>();
+		go.AddComponent<BoxCollider>();
+		go.AddComponent<UIButton>();
+		go.AddComponent<UIButtonScale>();
+		MenuBtn btn = go.AddComponent<MenuBtn>();
+		btn.type = MenuBtnType.to_stage_info;
+		btn.hasParameterFromInspector = true;
+		btn.parameterFromInspectorType = MenuBtnPrmType._string;
+		return go;
 	}
 
 	// Placeholder prefabs for the paths the game instantiates: blank objects carrying the component the code looks up.
@@ -69,7 +165,7 @@ public static partial class TitleScene
 			coin.AddComponent<MeshRenderer>();
 			set.coins[i] = coin.AddComponent<CoinController>();
 		}
-		foreach (string type in new string[] { "Boost", "Magnet" })
+		foreach (string type in new string[] { "Boost", "Invisible", "Magnet" })
 			Prefab("Powerups/" + type);
 	}
 

@@ -504,6 +504,7 @@ public class AccountController : MonoBehaviour {
 	}
 
 	public bool setCharCompLvl(int num, int lvl) {
+		setOwnedId("ps", num, lvl);
 		return true;
 	}
 
@@ -550,6 +551,7 @@ public class AccountController : MonoBehaviour {
 	}
 
 	public bool setCompLvl(int num, int lvl) {
+		setOwnedId("c", num, lvl);
 		return true;
 	}
 	

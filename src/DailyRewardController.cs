@@ -399,7 +399,7 @@ public class DailyRewardController : MonoBehaviour
         _list.Add(new DailyRewardInfo("s_104_09", 0.26F, DailyRewardType.GiftPoint, 130));
         // Load adds entries by ID. If two entries share an ID, Add throws ArgumentException, so
         // every ID in this list must be unique.
-        _list.Add(new DailyRewardInfo("s_104_19", 0.28F, DailyRewardType.GiftPoint, 130));
+        _list.Add(new DailyRewardInfo("s_104_10", 0.28F, DailyRewardType.GiftPoint, 130));
         
         // 소모성 드로우쿠폰
         _list.Add(new DailyRewardInfo("s_105_01", 0.1f, DailyRewardType.DrawCoupon, 3));

@@ -97,9 +97,10 @@ public enum MenuBtnPrmType { _string, _int, _float, _bool }
 
 /// <summary>
 /// Keys of MenuController's property table; only invalid is named in code (the debug console
-/// parses the others by name).
+/// parses the others by name, the property widgets name them in the inspector): a level, an
+/// experience over the experience needed, a character sprite and a login flag.
 /// </summary>
-public enum UIPropertyType { invalid }
+public enum UIPropertyType { invalid, lvl, exp, expNeeded, charSprite, loggedIn }
 
 public enum GameMode { Story, Tutorial, Propellor, Guest }
 

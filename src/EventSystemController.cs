@@ -74,6 +74,11 @@ public class EventSystemController : MonoBehaviour {
 		return _Instance;
 	}
 
+	// The client starts with the scene: register or log in, fetch the events, then load the banner.
+	void Start(){
+		start();
+	}
+
 	public void start(){
 		StartCoroutine (EnumStart ());
 	}
@@ -83,6 +88,7 @@ public class EventSystemController : MonoBehaviour {
 		if (isLoggedIn) {
 			loadEventSaves();
 			yield return StartCoroutine (fetchEvents ());
+			loadEventBanner();
 		}
 	}
 

@@ -401,15 +401,16 @@ public class FacebookController : MonoBehaviour, IMunerisCallback, IFacebookApiC
 						foreach (DictionaryEntry u in dd.Value as Hashtable) {
 							if (u.Key.ToString() == "id") {
 								f.id = u.Value.ToString();
-								if(f.id == UserID)
-								{
-									UserScore = f.score;
-								}
 							} else if (u.Key.ToString() == "name") {
 								f.name = u.Value.ToString();
 							}
 						}
 					}
+				}
+				// After the whole entry, as a table's keys ("score", "user") come in no set order.
+				if(f.id == UserID)
+				{
+					UserScore = f.score;
 				}
 			}
 			friendsInfo.Add(f);

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Row button for asking one Kakao leaderboard friend for energy; it locks once a Gift action
+/// Row button for asking one Kakao leaderboard friend for energy; it locks once an energy request
 /// completes for the same friend id or when the friend blocks messages.
 /// </summary>
 public class FriendRequestBtn : MonoBehaviour {
@@ -31,8 +31,8 @@ public class FriendRequestBtn : MonoBehaviour {
 
     void onFdStateChange(string fdId, RequestMessageType action) {
         // Completions for other friends and other action types arrive on the same event, so both
-        // the id and the Gift type must match.
-        if (_fdId == fdId && action == RequestMessageType.Gift) {
+        // the id and the request type must match.
+        if (_fdId == fdId && action == RequestMessageType.RequestEnergy) {
             uiLabel_btnWording.text = Localization.instance.Get("Requested").ToUpper();
             GetComponent<UIButton>().UpdateColor(false, true);
             GetComponent<Collider>().enabled = false;

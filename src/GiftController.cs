@@ -94,7 +94,7 @@ public class GiftController : MonoBehaviour
 		}
 		else
 		{
-			dayAccum = AccountController.GetInstance().Data.gf_day_accum++;
+			dayAccum = ++AccountController.GetInstance().Data.gf_day_accum;
 		}
 		AccountController.GetInstance().Data.gf_rstTime = TimeController.ConvertToTimestamp(newDateTime);
 		Localization l = Localization.instance;

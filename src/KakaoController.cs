@@ -54,6 +54,9 @@ public class KakaoController : MonoBehaviour {
 				_rData = new RAD();
 				_rData.heartRegenTime = 0d;
 				_rData.rewardedAchievementIds = string.Empty;
+				// It owns the character it starts with (charID), and the first stage is open.
+				_rData.p[Values.CharNum(_rData.charID)] = (byte)Values.CharLvl(_rData.charID);
+				_rData.s[1] = 1;
 			}
 			_rData.init();
 		}

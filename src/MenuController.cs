@@ -224,6 +224,7 @@ public class MenuController : MonoBehaviour
 		};
 		
 		DrawBoosterController.OnFinishedDrawing += delegate(int amount) {
+			AddView(UIViewType.Draw_booster_result, false);
 		};
 		
 		// This handler drains the popup queue one entry per close. When a Popup or Lvl_popup

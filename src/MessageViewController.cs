@@ -102,6 +102,8 @@ public class MessageViewController : MonoBehaviour
 			DestroyImmediate(childList[i]);
 		}
 			
+		// Mail past its limit is dropped before it is listed.
+		MailController.GetInstance().clearExpiredMail();
 		// An empty mail list leaves the grid empty.
 		List<MailData> mailList = AccountController.GetInstance().Data.mailDataList;
 		

@@ -12,7 +12,18 @@ public class MunerisController : MonoBehaviour, IMunerisCallback, IProductMessag
 
 	private static MunerisController _instance;
 
-	public Dictionary<string, ProductPackage> ProductPackageMap = new Dictionary<string, ProductPackage>();
+	private Dictionary<string, ProductPackage> productPackageMap = new Dictionary<string, ProductPackage>();
+
+	/// <summary>
+	/// The store's product packages by id, as the store lists them when asked: they may come after Awake.
+	/// </summary>
+	public Dictionary<string, ProductPackage> ProductPackageMap {
+		get {
+			foreach (ProductPackage productPackage in VirtualStore.GetProductPackages())
+				productPackageMap[productPackage.PackageId] = productPackage;
+			return productPackageMap;
+		}
+	}
 
 	/// <summary>
 	/// Promotion package id -> weight, for IAPPromotionBtn's draw. Empty unless set.
@@ -33,9 +44,6 @@ public class MunerisController : MonoBehaviour, IMunerisCallback, IProductMessag
 		DontDestroyOnLoad(this);
 		Muneris.Muneris.AddCallback(munerisCallback);
 		Muneris.Muneris.AddCallback(this);
-
-		foreach (ProductPackage productPackage in VirtualStore.GetProductPackages())
-			ProductPackageMap[productPackage.PackageId] = productPackage;
 	}
 
 	void OnDestroy() {
@@ -66,7 +74,7 @@ public class MunerisController : MonoBehaviour, IMunerisCallback, IProductMessag
 	#region IProductMessageCallback implementation
 	/// <summary>
 	/// The answer to the purchase being waited for: a paid package adds its first bundle's quantity to the
-	/// gems, and the buyer saves afterwards.
+	/// gems, and the buyer saves afterwards; a failed one is shown with the store's message.
 	/// </summary>
 	public void OnProductPackagePurchase(ProductPackage productPackage, VirtualStoreException exception) {
 		if (!purchasing)
@@ -74,6 +82,8 @@ public class MunerisController : MonoBehaviour, IMunerisCallback, IProductMessag
 		purchasing = false;
 		if (exception == null && productPackage != null)
 			AccountController.GetInstance().Data.gems += productPackage.ProductPackageBundles[0].Quantity.Value;
+		else if (exception != null)
+			MenuController.GetInstance().ShowPopUp(exception.Message);
 	}
 
 	public void OnProductPackageRestore(List<ProductPackage> productPackages, VirtualStoreException exception) {

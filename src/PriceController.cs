@@ -430,11 +430,9 @@ public class PriceController : MonoBehaviour {
 		return Instance._priceInfo[id][0];
 	}
 	
-	/// <summary>
-	/// Returns a new PriceSingle and does not read the table.
-	/// </summary>
 	public static PriceSingle EquUpgrade(int eNum, int toLvl){
-		return new PriceSingle();
+		string id = Values.EquID(eNum, toLvl);
+		return Instance._priceInfo[id][0];
 	}
 	
 	

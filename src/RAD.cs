@@ -132,12 +132,12 @@ public class RAD {
 	}
 
 	/// <summary>
-	/// ga, c and ps start empty until filled, so getOwnedIds skips them; an index past an array's
-	/// length throws.
+	/// ga starts empty until filled, so getOwnedIds skips it; an index past an array's length
+	/// throws. c (components) and ps (companions) hold a level by number, as p does.
 	/// </summary>
 	public byte[] ga = new byte[] { };
-	public byte[] c = new byte[] { };
-	public byte[] ps = new byte[] { };
+	public byte[] c = new byte[32];
+	public byte[] ps = new byte[32];
 	public byte[] p = new byte[32];
 	public byte[] e = new byte[32];
 	public byte[] sk = new byte[32];

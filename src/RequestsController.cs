@@ -51,7 +51,10 @@ public class RequestsController : MonoBehaviour {
         Instance = this;
 	}
 
+    // Friends, leaderboard and messages are synchronized when the scene starts.
     void Start () {
+        StartCoroutine(loadLeaderboard());
+        StartCoroutine(loadMessages());
 	}
 
     public IEnumerator sendEnergyRequest(string fdId)
@@ -410,15 +413,18 @@ public class RequestsController : MonoBehaviour {
         sendingRequest = true;
         pendingMessages.Clear();
 
-        foreach (KeyValuePair<string, KakaoGameMessages.GameMessage> kvp in KakaoGameMessages.Instance.gameMessages)
+        // A copy: answering a request accepts its message, which leaves the list.
+        foreach (KeyValuePair<string, KakaoGameMessages.GameMessage> kvp in new List<KeyValuePair<string, KakaoGameMessages.GameMessage>>(KakaoGameMessages.Instance.gameMessages))
         {
             pendingMessages.Add(kvp.Value);
             // data[0] of 0 marks an energy request; such messages are answered one at a time
             // before all messages are accepted in one call.
             if (kvp.Value.data != null && kvp.Value.data[0] == 0)     //Is energy request.
             {
-                //Respond to the request first.
+                //Respond to the request first; respondEnergy returns at once while the flag is set.
+                sendingRequest = false;
                 yield return StartCoroutine(respondEnergy(kvp.Value.messageId, kvp.Value.senderId));
+                sendingRequest = true;
             }
         }
 

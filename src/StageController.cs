@@ -539,13 +539,13 @@ public class StageController : MonoBehaviour {
 			float refreshChange = 1;
 			float refreshGap = 0;
 			try {
-				refreshReduction = float.Parse(prms[prms.Length-3]);
+				refreshReduction = float.Parse(prms[prms.Length % 3 == 0 ? prms.Length-3 : prms.Length-2]);
 			} catch (Exception) {
 				paramParseError(name, prms.Length-2);
 				return null;
 			}
 			try {
-				refreshChange = float.Parse(prms[prms.Length-2]);
+				refreshChange = float.Parse(prms[prms.Length % 3 == 0 ? prms.Length-2 : prms.Length-1]);
 			} catch (Exception) {
 				paramParseError(name, prms.Length-1);
 				return null;

@@ -44,6 +44,7 @@ public class TutorialController : MonoBehaviour
 		GameController.OnPrepareRun += ev_prepareRun;
 		RoadController.OnCellCreated += ev_cellCreated;
 		RoadController.OnCellAdvanced += ev_cellAdvanced;
+		RoadTutorialController.OnRoadTutorialTriggered += ev_roadTutorialTriggered;
 	}
 
 	void OnDestroy()
@@ -51,6 +52,7 @@ public class TutorialController : MonoBehaviour
 		GameController.OnPrepareRun -= ev_prepareRun;
 		RoadController.OnCellCreated -= ev_cellCreated;
 		RoadController.OnCellAdvanced -= ev_cellAdvanced;
+		RoadTutorialController.OnRoadTutorialTriggered -= ev_roadTutorialTriggered;
 	}
 
 	static RoadCell.cellType obstacleOf(Phase phase, int index)
@@ -75,6 +77,8 @@ public class TutorialController : MonoBehaviour
 		phaseProgress = 0;
 		if (!_active)
 			return;
+		// Each run of the tutorial shows its road tutorials once.
+		RoadTutorialController.LatestTutorialTriggered = 0;
 
 		RoadController road = RoadController.GetInstance();
 		_lastNum = road.getCurrentCell().num;
@@ -111,6 +115,14 @@ public class TutorialController : MonoBehaviour
 		_pending.RemoveAt(0);
 	}
 
+	void ev_roadTutorialTriggered(int index, RoadCell.cellDirection direction)
+	{
+		_currentPhase = (Phase)index;
+		phaseProgress = 0;
+		if (OnStartPhase != null)
+			OnStartPhase(_currentPhase);
+	}
+
 	void ev_cellAdvanced(RoadCell cell)
 	{
 		if (!_active)
@@ -124,10 +136,8 @@ public class TutorialController : MonoBehaviour
 			return;
 		if (_firstOfPhase[next])
 		{
-			_currentPhase = _obstacles[next];
-			phaseProgress = 0;
-			if (OnStartPhase != null)
-				OnStartPhase(_currentPhase);
+			// A phase is a road tutorial (numbered by the phase), triggered once.
+			RoadTutorialController.TriggerTutorialIfNotShownYet((int)_obstacles[next], cell.direction);
 		}
 		else if (OnShowInstruction != null)
 		{

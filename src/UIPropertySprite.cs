@@ -33,13 +33,12 @@ public class UIPropertySprite : MonoBehaviour {
         if (!(spriteProp is string)) return;
 
         _sprite = GetComponent<UISprite>();
-        // This sets the object name, not the sprite graphic, from the property string.
-        _sprite.name = (spriteProp as string);
+        _sprite.spriteName = (spriteProp as string);
     }
 
     void onPropertyChanged(UIPropertyType type, object val) {
         if (type != property) return;
 
-        _sprite.name = (val as string);
+        _sprite.spriteName = (val as string);
     }
 }

@@ -234,24 +234,27 @@ public static class Values
 
 	#region draws
 	/// <summary>
-	/// Percent chance of each equipment (index = number - 1), summing to 100. Guess: grades C, B, A,
-	/// S share 40/30/20/10 in the normal draw and 10/20/30/40 in the premium one, split evenly.
+	/// Percent chance of each equipment (index = number - 1), summing to 100. Only 1-8 are drawn: 9-11
+	/// have no price rows (PriceController), no skill (201-208) and no one-digit public number (RADP).
+	/// Guess: grades C, B, A, S share 40/30/20/10 in the normal draw and 10/20/30/40 in the premium
+	/// one, split evenly.
 	/// </summary>
 	public static float[] DrawEquipmentChances(DrawEquipmentType type) {
 		float[] share = type == DrawEquipmentType.Normal ? new float[] { 40, 30, 20, 10 } : new float[] { 10, 20, 30, 40 };
 		int[] count = new int[4];
-		for (int n = 1; n <= EquTotalNum(); n++) count[GradeIndex(EquGradeFromNum(n))]++;
-		float[] chances = new float[EquTotalNum()];
-		for (int n = 1; n <= EquTotalNum(); n++) {
+		for (int n = 1; n <= EquDrawnNum; n++) count[GradeIndex(EquGradeFromNum(n))]++;
+		float[] chances = new float[EquDrawnNum];
+		for (int n = 1; n <= EquDrawnNum; n++) {
 			int g = GradeIndex(EquGradeFromNum(n));
 			chances[n - 1] = share[g] / count[g];
 		}
 		return chances;
 	}
 	/// <summary>
-	/// A roll past the last chance (sum under 100) gives the last equipment.
+	/// A roll past the last chance (sum under 100) gives the last equipment drawn.
 	/// </summary>
-	public static int DrawEquipmentIndexToNum(int index) { return Mathf.Clamp(index + 1, 1, EquTotalNum()); }
+	public static int DrawEquipmentIndexToNum(int index) { return Mathf.Clamp(index + 1, 1, EquDrawnNum); }
+	const int EquDrawnNum = 8;
 	/// <summary>
 	/// Coins for drawing a maxed equipment. Guess: half the coin price of the draw (15000, 50000).
 	/// </summary>

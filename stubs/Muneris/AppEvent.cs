@@ -1,4 +1,5 @@
-// A plain stand-in for the Muneris SDK's app events (analytics): reports are logged and handed to the callbacks.
+// A plain stand-in for the Muneris SDK's app events (analytics): reports are logged and handed to the callbacks;
+// an event that has a takeover (Takeovers.Available) shows it.
 using System.Collections;
 using System.Text;
 
@@ -25,6 +26,8 @@ namespace Muneris.AppEvent
 			UnityEngine.Debug.Log(line.ToString());
 			foreach (IAppEventCallback cb in global::Muneris.Muneris.Callbacks<IAppEventCallback>())
 				cb.OnEvent(eventName, args);
+			if (global::Muneris.Takeover.Takeovers.HasTakeover(eventName))
+				global::Muneris.Takeover.Takeovers.Show(eventName);
 		}
 	}
 }

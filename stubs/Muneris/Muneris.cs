@@ -66,6 +66,13 @@ namespace Muneris
 			callbacks.Remove(callback);
 		}
 
+		/// <summary>For the host and tests: the service sends the game a text message.</summary>
+		public static void SendTextMessage(string text)
+		{
+			foreach (ITextMessageCallback cb in Callbacks<ITextMessageCallback>())
+				cb.OnTextMessageReceive(new TextMessage(text));
+		}
+
 		/// <summary>Settings sent by the service: none here, so always an empty table.</summary>
 		public static Hashtable GetCargo()
 		{
@@ -78,6 +85,7 @@ namespace Muneris
 			callbacks.Clear();
 			global::Muneris.Facebook.Facebook.Reset();
 			global::Muneris.VirtualStore.VirtualStore.Reset();
+			global::Muneris.Takeover.Takeovers.Available.Clear();
 		}
 
 		/// <summary>The registered callbacks of type T, skipping destroyed engine objects.</summary>

@@ -1,14 +1,17 @@
 // A plain stand-in for the Propeller tournament SDK: no tournament service here. Launch logs; a count sync sets the
-// scene's PropellerExample (if any) to "0" challenges.
+// scene's PropellerExample (if any) to PropellerSDK.ChallengeCount challenges (0 unless a test or the host sets it).
 using UnityEngine;
 
 public static class PropellerSDK
 {
+	/// <summary>Challenges waiting for the player on the service: none unless a test or the host sets some.</summary>
+	public static int ChallengeCount;
+
 	public static void SyncChallengeCounts()
 	{
 		PropellerExample example = PropellerExample.GetInstance();
 		if (example != null)
-			example.challengeCount = "0";
+			example.challengeCount = ChallengeCount.ToString();
 	}
 }
 

@@ -41,7 +41,10 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random rng = new System.Random();
+		static int s_seed;
 
+		// Setting the seed restarts the sequence, as in Unity.
+		public static int seed { get { return s_seed; } set { s_seed = value; rng = new System.Random(value); } }
 		public static float value { get { return (float)rng.NextDouble(); } }
 		// int: max exclusive; float: both ends inclusive.
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }

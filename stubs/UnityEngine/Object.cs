@@ -89,7 +89,10 @@ namespace UnityEngine
 				if (type.IsInstanceOfType(go)) found.Add(go);
 				foreach (Component c in go.m_Components) if (type.IsInstanceOfType(c)) found.Add(c);
 			}
-			return found.ToArray();
+			// as Unity, an array of the asked type, so callers may cast it to T[]
+			Object[] r = typeof(Object).IsAssignableFrom(type) ? (Object[])Array.CreateInstance(type, found.Count) : new Object[found.Count];
+			found.CopyTo(r);
+			return r;
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static T[] FindObjectsOfType<T>() where T : Object

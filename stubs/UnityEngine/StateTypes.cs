@@ -149,6 +149,7 @@ namespace UnityEngine
 	}
 	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer { }
+	public class ParticleSystemRenderer : Renderer { }
 
 	public sealed class AudioClip : Object
 	{
@@ -209,6 +210,8 @@ namespace UnityEngine
 		public Vector3 ViewportToWorldPoint(Vector3 v) { return ScreenToWorldPoint(new Vector3(v.x * Screen.width, v.y * Screen.height, v.z)); }
 	}
 
+	// as Unity, a particle system comes with the renderer that draws it
+	[RequireComponent(typeof(ParticleSystemRenderer))]
 	public sealed class ParticleSystem : Component
 	{
 		public bool enableEmission = true;

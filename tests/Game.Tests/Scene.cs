@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -12,6 +14,20 @@ public abstract class SceneTest
 {
 	protected SceneTest()
 	{
+		Launch(new Dictionary<string, byte[]>());
+	}
+
+	// Quits and starts the game again, keeping its save files.
+	protected static void Reopen()
+	{
+		Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
+		foreach (string file in Directory.GetFiles(Application.persistentDataPath))
+			files[Path.GetFileName(file)] = File.ReadAllBytes(file);
+		Launch(files);
+	}
+
+	static void Launch(Dictionary<string, byte[]> files)
+	{
 		foreach (Type type in typeof(GameController).Assembly.GetTypes())
 			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (!f.IsLiteral && !f.IsInitOnly && !type.IsGenericTypeDefinition && (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.FieldType == type))
@@ -19,6 +35,8 @@ public abstract class SceneTest
 		EngineLoop.Reset();
 		Muneris.Muneris.Reset();
 		KakaoNativeExtension.Reset();
+		foreach (KeyValuePair<string, byte[]> file in files)
+			File.WriteAllBytes(Path.Combine(Application.persistentDataPath, file.Key), file.Value);
 		TitleScene.Build();
 		EngineLoop.Step(3);
 	}

@@ -1,0 +1,217 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The run itself: the road, the runner's moves, the chaser, coins, power-ups, boosters and the stage's modifiers.
+public class RunRoadTests : RunScene
+{
+	[Fact]
+	public void TheRoadIsLaidAheadAndReleasedBehindTheSpeedingRunnerUpToTheEndTunnel()
+	{
+		// A stage of 200 m: its end tunnel is queued there.
+		Stage._config.maxDistBase = 200;
+		SetStages(1);
+		// Released cells are visited ones behind the runner, or the branch of a fork it did not take.
+		List<string> released = new List<string>();
+		RoadController.OnBeginCellRelease += cell => released.Add(cell.visited && cell.num < Cell.num ? "behind" : cell.queueType.ToString());
+		StartStage("39. Btn_1");
+		Play(3);
+		float start = Runner.distanceTravelledThisFrame;
+		RoadCell ahead = Cell;
+		for (int i = 0; i < 5; i++) ahead = ahead.getNext(ahead._getCellProgressDirection(0.75f, RoadCell.cellDirection.invalid));
+		Assert.True(ahead.mesh.activeSelf);
+
+		// A fork queued as the game's own courses queue their tiles (once no other fork is ahead): the runner takes its
+		// left branch.
+		for (int i = 0; i < 600 && RoadController.GetInstance().IsInTTileMode; i++) Play(1);
+		RoadController.GetInstance().addToCurrentCreationQueue(new RoadCreationQueueItem(RoadCell.cellType.T_Tile, 1, false));
+		for (int i = 0; i < 600 && Cell.type != RoadCell.cellType.T_Tile; i++) Play(1);
+		Assert.Equal(RoadCell.cellType.T_Tile, Cell.type);
+		Play(30);
+		Assert.True(Runner.distanceTravelledThisFrame > 1.5f * start);
+		CellQueueType other = Cell.queueType == CellQueueType.T_1 ? CellQueueType.T_2 : CellQueueType.T_1;
+		Assert.Contains("behind", released);
+		Assert.Contains(other.ToString(), released);
+		Assert.DoesNotContain(Cell.queueType.ToString(), released);
+
+		for (int i = 0; i < 600 && GameController.GetCurrentGameState() == GameController.gameState.playing; i += 30) Play(30);
+		Assert.Equal(200f, Stage.QueryAndUpdateStat(StageStatType.Dist));
+		Assert.Equal(RoadCell.cellType.I_Tile_TunnelInterior_before, Cell.type);
+		EngineLoop.Step(2);
+		Assert.Equal(UIViewType.Result, Menu.GetTopView());
+		Assert.Equal("200 m", Find<InGameViewController>().distLabel.text);
+	}
+
+	// Runs on until the runner is under control on a plain straight with another after it, where a move meets
+	// nothing.
+	void PlayToAStraight(float before = 0.3f)
+	{
+		for (int i = 0; i < 600; i++)
+		{
+			RoadCell next = Cell.getNext(Cell._getCellProgressDirection(0.75f, RoadCell.cellDirection.invalid));
+			if (Cell.type == RoadCell.cellType.I_Tile && next != null && next.type == RoadCell.cellType.I_Tile
+				&& Runner.cellProgress < before && Runner.currentAction == PlayerController.playerAction.running && Runner.isControllable())
+				return;
+			Play(1);
+		}
+	}
+
+	// Swipes sideways on straights, each as soon as the last stumble is over, until the chaser has the runner.
+	int StumbleUntilCaught()
+	{
+		int stumbles = 0;
+		PlayerController.PlayerEvent += (type, player) => { if (type == PlayerController.playerEventType.playerStumbled) stumbles++; };
+		for (int i = 0; i < 6 && Runner.currentAction != PlayerController.playerAction.dying; i++)
+		{
+			PlayToAStraight(1f);
+			Swipe(-100f, 0f);
+			Assert.Equal(i + 1, stumbles);
+		}
+		return stumbles;
+	}
+
+	// A modifier built and started as the stage builds those of an activated item.
+	static void Modifier(string name, params string[] prms)
+	{
+		StageModifier modifier = StageController.StageModifierFactory(name, prms);
+		modifier.ID = "test";
+		modifier.Contruct();
+	}
+
+	[Fact]
+	public void SwipesJumpAndSlideTiltLeansAndTheChaserCatchesAStumblingRunner()
+	{
+		Account.Data.hearts = 9;
+		SetStages(1);
+		StartStage("39. Btn_1");
+		PlayToAStraight();
+		Swipe(0f, 100f);
+		Assert.Equal(PlayerController.playerAction.jumping, Runner.currentAction);
+		Assert.True(Runner.transform.position.y > 0.8f);
+		PlayToAStraight();
+		Swipe(0f, -100f);
+		Assert.Equal(PlayerController.playerAction.sliding, Runner.currentAction);
+		PlayToAStraight();
+		Input.acceleration = new Vector3(0.2f, 0f, 0f);
+		EngineLoop.Step(12);
+		Assert.True(Runner.tilt > 0.3f, "tilt " + Runner.tilt);
+
+		// A swipe sideways where the road does not turn is a stumble; the chaser closes in at each and catches a
+		// runner who stumbles again before it falls back.
+		int stumbles = StumbleUntilCaught();
+		Assert.InRange(stumbles, 2, 5);
+		Assert.Equal(PlayerController.playerCollisionResult.caughtByMonster, Runner.deathReason);
+
+		// In a story run a death offers a resurrection for its price in hearts.
+		EngineLoop.Step(65);
+		Assert.Equal(UIViewType.Resurrect, Menu.GetTopView());
+		Click(MenuBtnType.confirm_positive_condition);
+		EngineLoop.Step(3);
+		Assert.Equal(GameController.gameState.playing, GameController.GetCurrentGameState());
+		Assert.Equal(PlayerController.playerAction.running, Runner.currentAction);
+		Assert.True(Runner.isInvincible);
+		Assert.Equal(9 - 1 - PriceController.Res().heart, Account.Data.hearts);
+
+		// Unanswered for ten seconds, the offer closes and the run ends.
+		Play(100);
+		StumbleUntilCaught();
+		EngineLoop.Step(65);
+		Assert.Equal(UIViewType.Resurrect, Menu.GetTopView());
+		EngineLoop.Step(300);
+		Assert.Equal(UIViewType.Result, Menu.GetTopView());
+	}
+
+	[Fact]
+	public void WingsTakenByADoubleTapSaveTheCaughtRunner()
+	{
+		Account.Data.hearts = 9;
+		SetStages(1);
+		Click(MenuBtnType.purchase_item, "wing");
+		Assert.Equal(1, Game.util_wing);
+		StartStage("39. Btn_1");
+		Assert.Equal(1, Game.util_wing_ingame);
+		Assert.True(Stage.WingUsable);
+		PlayToAStraight();
+		Tap();
+		Tap();
+		Assert.True(Stage.WingActive);
+		Assert.False(Stage.WingUsable);
+
+		StumbleUntilCaught();
+		Assert.Equal(PlayerController.playerAction.dying, Runner.currentAction);
+		EngineLoop.Step(20);
+		Assert.Equal(PlayerController.playerAction.running, Runner.currentAction);
+		Assert.True(Runner.isInvincible);
+		Assert.False(Stage.WingActive);
+	}
+
+	[Fact]
+	public void CoinsCountUpOnTheHudAndStageEventsBringPowerUpsWingsAndBoosts()
+	{
+		SetStages(1);
+		StartStage("39. Btn_1");
+		// At once a two-second boost; after a second, wings; every 20 m, three magnets on the newest cell.
+		Modifier("sem", "use_boost_2", "begin", "1");
+		Modifier("sem", "get_res", "time", "1", "1");
+		Modifier("sem", "spawn_mgt", "dist", "20", "1");
+		Play(2);
+		Assert.True(Runner.isBoosting);
+		Play(30);
+		Assert.True(Stage.WingActive);
+		for (int i = 0; i < 600 && StageInfoController.GetInstance().CurrentMagnetPicked == 0; i++) Play(1);
+		Assert.True(Runner.magnetActive);
+
+		// Every coin picked adds its score, gold and exp, and the HUD counts them.
+		Click(MenuBtnType.game_pause);
+		int coins = StageInfoController.GetInstance().CurrentCoinsPicked;
+		Assert.True(coins > 0);
+		Assert.Equal(5f * coins, Stage.QueryAndUpdateStat(StageStatType.CScore));
+		Assert.Equal((float)coins, Stage.QueryAndUpdateStat(StageStatType.Gold));
+		InGameViewController hud = Find<InGameViewController>();
+		Assert.Equal(coins.ToString("N0"), hud.coinLabel.text);
+		Assert.Equal(Game.getOriginalScore().ToString("N0"), hud.scoreLabel.text);
+	}
+
+	[Fact]
+	public void StageModifiersChangeStatsFromTimeToTimeOrByChanceUntilTheRunEnds()
+	{
+		SetStages(1);
+		StartStage("39. Btn_1");
+		float magnet = Stage.QueryAndUpdateStat(StageStatType.Chance_Mgt), boost = Stage.QueryAndUpdateStat(StageStatType.Chance_Bst);
+		// Every two seconds, surely: +0.5 to the magnet chance till the next roll; every second, surely: +0.25 to the
+		// boost chance for half a second.
+		Modifier("ossm", "Chance_Mgt", "0", "0.5", "2", "1");
+		Modifier("ossm", "Chance_Bst", "0", "0.25", "1", "1", "0.5");
+		// On every query, surely: +50 % magnet time; never: +10 m invisibility.
+		Modifier("vssm", "Dur_Mgt", "1", "50", "1");
+		Modifier("pssm", "Dur_Inv", "0", "10", "0");
+		Assert.Equal(magnet, Stage.QueryAndUpdateStat(StageStatType.Chance_Mgt));
+		Assert.Equal(150f, Stage.QueryAndUpdateStat(StageStatType.Dur_Mgt));
+		Assert.Equal(100f, Stage.QueryAndUpdateStat(StageStatType.Dur_Inv));
+		EngineLoop.Step(31);
+		Assert.Equal(boost + 0.25f, Stage.QueryAndUpdateStat(StageStatType.Chance_Bst));
+		Assert.Equal(magnet, Stage.QueryAndUpdateStat(StageStatType.Chance_Mgt));
+		EngineLoop.Step(16);
+		Assert.Equal(boost, Stage.QueryAndUpdateStat(StageStatType.Chance_Bst));
+		EngineLoop.Step(15);
+		Assert.Equal(magnet + 0.5f, Stage.QueryAndUpdateStat(StageStatType.Chance_Mgt));
+
+		// They last the run.
+		Click(MenuBtnType.game_pause);
+		Click(MenuBtnType.game_quit);
+		Assert.Equal(100f, Stage.QueryAndUpdateStat(StageStatType.Dur_Mgt));
+	}
+
+	[Fact]
+	public void AnObstacleKillsARunnerWhoDoesNotMoveAndTheTutorialEnds()
+	{
+		Click(MenuBtnType.tutorial);
+		for (int i = 0; i < 600 && Runner.currentAction != PlayerController.playerAction.dying; i++) EngineLoop.Step(1);
+		Assert.Equal(RoadCell.cellType.I_Tile_Jump, Cell.type);
+		Assert.Equal(PlayerController.playerCollisionResult.noJumpObstacle, Runner.deathReason);
+		// Outside a story run no resurrection is offered.
+		EngineLoop.Step(65);
+		Assert.Equal(UIViewType.Result, Menu.GetTopView());
+		Assert.False(Find<ResultViewController>().missionClearGrp.activeSelf);
+	}
+}
