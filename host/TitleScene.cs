@@ -23,7 +23,6 @@ public static partial class TitleScene
 		typeof(PropellerExample), typeof(TitleController),
 	};
 
-	static readonly Type[] StageButton = { typeof(UISprite), typeof(BoxCollider), typeof(UIButton), typeof(UIButtonScale), typeof(MenuBtn), typeof(StageBtn), typeof(UILabel) };
 	// The row templates that views instantiate, with the components their code looks up on a row.
 	static readonly Dictionary<string, Type[]> Rows = new Dictionary<string, Type[]> {
 		{ "ComponentsViewController.item", new Type[] { typeof(ComponentItemViewController) } },
@@ -36,8 +35,6 @@ public static partial class TitleScene
 		{ "InviteViewController.btnPrefab", new Type[] { typeof(UISprite), typeof(UIDragScrollView), typeof(InviteRequestBtn) } },
 		{ "TellRequestViewController.btnPrefab", new Type[] { typeof(UISprite), typeof(UIDragScrollView), typeof(TellRequestBtn) } },
 		{ "MainViewController.rankingItem", new Type[] { typeof(UISprite), typeof(UIDragScrollView), typeof(RankingRequestBtn) } },
-		{ "StageSelectViewController.stageBtnPrefab", StageButton },
-		{ "StageSelectViewController.subStageBtnPrefab", StageButton },
 	};
 
 	public static void Build()

@@ -107,6 +107,14 @@ public class GameController : MonoBehaviour
 		RoadController.OnCellAdvanced += ev_cellAdvanced;
 	}
 
+	/// <summary>
+	/// Once every object of the title scene is awake, the player browses the menus, as after a run.
+	/// </summary>
+	void Start()
+	{
+		setGameState(gameState.menu);
+	}
+
 	void OnDestroy()
 	{
 		MenuController.OnStageStart -= ev_stageStart;

@@ -142,7 +142,7 @@ public class RunTests : RunScene
 		Assert.Equal(UIViewType.Dialog, Menu.GetTopView());
 		Click(MenuBtnType.confirm_dialog);
 		Assert.Equal(UIViewType.Energy, Menu.GetTopView());
-		Assert.Equal(GameController.gameState.title, GameController.GetCurrentGameState());
+		Assert.Equal(GameController.gameState.menu, GameController.GetCurrentGameState());
 		Click(MenuBtnType.pop_view);
 		Account.Data.hearts = hearts;
 		Press(Find<ConsumablesSelectViewController>().mbtn_start_stage.gameObject);

@@ -8,7 +8,7 @@ public class StartTests : SceneTest
 	{
 		Assert.True(EngineLoop.QuitRequested);
 		Assert.NotNull(AccountController.GetInstance());
-		Assert.Equal(GameController.gameState.title, GameController.GetCurrentGameState());
+		Assert.Equal(GameController.gameState.menu, GameController.GetCurrentGameState());
 		Assert.Equal(UIViewType.Title, MenuController.GetInstance().currentView);
 	}
 }
