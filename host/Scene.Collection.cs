@@ -8,7 +8,6 @@ public static partial class TitleScene
 {
 	static void AuthorCollection(Dictionary<Type, Component> made)
 	{
-		// Each panel shows only while one of its views is up, as its UIViewComponent does in the scene file.
 		Panel<CharacterViewController>(made, UIViewType.Character);
 		Panel<RenderCharacterController>(made, UIViewType.Character);
 		Panel<EquipmentsViewController>(made, UIViewType.Equipments);
@@ -126,13 +125,6 @@ public static partial class TitleScene
 		btn.hasParameterFromInspector = true;
 		btn.parameterFromInspectorType = MenuBtnPrmType._string;
 		btn.parameterFromInspector = draw;
-	}
-
-	static void Panel<T>(Dictionary<Type, Component> made, params UIViewType[] views) where T : Component
-	{
-		T view = Made<T>(made);
-		if (view == null || view.GetComponent<UIViewComponent>() != null) return;
-		view.gameObject.AddComponent<UIViewComponent>().belongsView = new List<UIViewType>(views);
 	}
 
 	static void Generate(Component owner, string contextMenu)

@@ -11,10 +11,7 @@ public static partial class TitleScene
 		if (message == null) return;
 		// The message panel is open only while the Mail view is; it shows the mail tab first, and the daily missions
 		// are the other tab's panel.
-		UIViewComponent panel = message.gameObject.AddComponent<UIViewComponent>();
-		panel.belongsView = new List<UIViewType> { UIViewType.Mail };
-		panel.onTweens = panel.offTweens = new TweenPlayer[0];
-		panel.onObjects = panel.offObjects = new GameObject[0];
+		Panel(message.gameObject, UIViewType.Mail);
 		message.dailyMission.SetActive(false);
 		DailyMissionViewController missions = Made<DailyMissionViewController>(made);
 		if (missions != null)

@@ -41,8 +41,8 @@ public static partial class TitleScene
 			options.logoutBtn.AddComponent<MenuBtn>().type = MenuBtnType.facebook_logout;
 		}
 		// The popups' panels: their closing moves MenuController's popup queue on.
-		Panel(Made<PopupViewController>(made), UIViewType.Popup);
-		Panel(Made<LvlPopupViewController>(made), UIViewType.Lvl_popup);
+		ChildPanel(Made<PopupViewController>(made), UIViewType.Popup);
+		ChildPanel(Made<LvlPopupViewController>(made), UIViewType.Lvl_popup);
 	}
 
 	// Two pages, each accepted with its toggle and a confirm button; the page tween's end moves to the next page.
@@ -64,11 +64,11 @@ public static partial class TitleScene
 			Made<TitleController>(made).useOfTerm = terms;
 	}
 
-	static void Panel(Component view, UIViewType type)
+	static void ChildPanel(Component view, UIViewType type)
 	{
 		if (view == null) return;
 		GameObject panel = new GameObject("panel");
 		panel.transform.parent = view.transform;
-		panel.AddComponent<UIViewComponent>().belongsView.Add(type);
+		Panel(panel, type);
 	}
 }

@@ -23,10 +23,7 @@ public static partial class TitleScene
 		// The promotion panel is open only while its view is.
 		GameObject promotion = new GameObject("Gem_promote");
 		promotion.transform.parent = gems.transform;
-		UIViewComponent panel = promotion.AddComponent<UIViewComponent>();
-		panel.belongsView = new List<UIViewType> { UIViewType.Gem_promote };
-		panel.onTweens = panel.offTweens = new TweenPlayer[0];
-		panel.onObjects = panel.offObjects = new GameObject[0];
+		Panel(promotion, UIViewType.Gem_promote);
 		ShopButton<IAPPromotionBtn>(promotion.transform, "IAPPromotionBtn");
 	}
 

@@ -8,9 +8,9 @@ public static partial class TitleScene
 	static void AuthorSocial(Dictionary<Type, Component> made)
 	{
 		// The friend lists are open only while their view is, and build their rows when it opens.
-		SocialPanel(Made<EnergyRequestViewController>(made), UIViewType.Energy_request);
-		SocialPanel(Made<TellRequestViewController>(made), UIViewType.Tell);
-		SocialPanel(Made<InviteViewController>(made), UIViewType.Invite);
+		Panel<EnergyRequestViewController>(made, UIViewType.Energy_request);
+		Panel<TellRequestViewController>(made, UIViewType.Tell);
+		Panel<InviteViewController>(made, UIViewType.Invite);
 
 		// A friend row is itself the button: its collider and button colours sit beside the row's button component.
 		if (Made<MainViewController>(made) != null) SocialButton(Made<MainViewController>(made).rankingItem);
@@ -33,14 +33,5 @@ public static partial class TitleScene
 		if (go == null || go.GetComponent<UIButton>() != null) return;
 		go.AddComponent<BoxCollider>();
 		go.AddComponent<UIButton>();
-	}
-
-	static void SocialPanel(Component view, UIViewType type)
-	{
-		if (view == null || view.GetComponent<UIViewComponent>() != null) return;
-		UIViewComponent panel = view.gameObject.AddComponent<UIViewComponent>();
-		panel.belongsView = new List<UIViewType> { type };
-		panel.onTweens = panel.offTweens = new TweenPlayer[0];
-		panel.onObjects = panel.offObjects = new GameObject[0];
 	}
 }

@@ -72,6 +72,19 @@ public static partial class TitleScene
 		foreach (GameObject go in scene) go.SetActive(true);
 	}
 
+	// Shows the view's object only while one of its views is up, as its UIViewComponent in the scene file does.
+	static void Panel<T>(Dictionary<Type, Component> made, params UIViewType[] views) where T : Component
+	{
+		T view = Made<T>(made);
+		if (view != null) Panel(view.gameObject, views);
+	}
+
+	static void Panel(GameObject go, params UIViewType[] views)
+	{
+		if (go.GetComponent<UIViewComponent>() == null)
+			go.AddComponent<UIViewComponent>().belongsView = new List<UIViewType>(views);
+	}
+
 	internal static T Made<T>(Dictionary<Type, Component> made) where T : Component
 	{
 		Component c;
