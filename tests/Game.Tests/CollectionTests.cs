@@ -16,10 +16,10 @@ public class CollectionTests : SceneTest
 		Settle();
 	}
 
-	static void Press(Component button)
+	static void PressAndSettle(Component button)
 	{
 		Settle();
-		button.gameObject.SendMessage("OnClick");
+		Press(button);
 		Settle();
 	}
 
@@ -45,7 +45,7 @@ public class CollectionTests : SceneTest
 		RenderCharacterController render = Find<RenderCharacterController>();
 		Assert.Equal(render.entries[1].camPt.position, render.renderCamera.transform.position);
 
-		Press(view.price1Btn);
+		PressAndSettle(view.price1Btn);
 		Assert.Equal("p_02_01", Data.charID);
 		Assert.Equal(65000, Data.gold);
 		Assert.Equal(2, AccountController.GetInstance().PublicData.getCharNum());
@@ -59,7 +59,7 @@ public class CollectionTests : SceneTest
 		Assert.Equal(new[] { "p_02_02", "ps_02_02" }, Items.FindAll(id => id.StartsWith("p")));
 
 		Click(MenuBtnType.select_prev_char);
-		Press(view.selectBtn);
+		PressAndSettle(view.selectBtn);
 		Assert.Equal("p_01_01", Data.charID);
 		Assert.Equal("SELECTED", view.selectBtnLabel.text);
 		Assert.Equal(new[] { "p_01_01" }, Items.FindAll(id => id.StartsWith("p")));
@@ -77,19 +77,19 @@ public class CollectionTests : SceneTest
 		Click(MenuBtnType.to_equ_info, 1);
 		EquipmentInfoViewController info = Find<EquipmentInfoViewController>();
 		Assert.Equal("400", info.priceLabel.text);
-		Press(info.lvBtn);
+		PressAndSettle(info.lvBtn);
 		Assert.Equal("2", info.lvLabel.text);
 		Assert.Equal(9600, Data.gold);
 
 		Click(MenuBtnType.pop_view);
-		Press(row.selectBtn);
+		PressAndSettle(row.selectBtn);
 		Assert.Equal("e_01_02", Data.equID);
 		Assert.Equal(1, AccountController.GetInstance().PublicData.getEquNum());
 		// Equipment 1 pairs with a grade C character, as the starting one is.
 		Assert.Equal(new[] { "e_01_02", Values.EquPairID(1) }, Items.FindAll(id => id.StartsWith("e_")));
 		Assert.True(row.selectSpr.enabled);
 
-		Press(row.selectBtn);
+		PressAndSettle(row.selectBtn);
 		Assert.Equal(string.Empty, Data.equID);
 		Assert.Equal(0, AccountController.GetInstance().PublicData.getEquNum());
 		Assert.DoesNotContain(Items, id => id.StartsWith("e_"));
@@ -114,7 +114,7 @@ public class CollectionTests : SceneTest
 		SkillInfoViewController info = Find<SkillInfoViewController>();
 		int price = PriceController.SkillUpgrade(201, 2).gold;
 		Assert.Equal(price.ToString(), info.priceLabel.text);
-		Press(info.lvBtn);
+		PressAndSettle(info.lvBtn);
 		Assert.Equal("2", info.lvLabel.text);
 		Assert.Equal(10000 - 2000 - price, Data.gold);
 		Assert.Equal(new[] { "s_201_02" }, Items.FindAll(id => id.StartsWith("s_")));
@@ -131,7 +131,7 @@ public class CollectionTests : SceneTest
 		ComponentInfoViewController info = Find<ComponentInfoViewController>();
 		Assert.Equal(new[] { "7", "2100" }, new[] { info.lvLabel.text, info.priceLabel.text });
 
-		Press(info.lvBtn);
+		PressAndSettle(info.lvBtn);
 		Assert.Equal(new[] { "c_01_08", "c_12_01" }, AccountController.GetInstance().getAllOwnedComps());
 		Assert.Equal(7900, Data.gold);
 		Assert.Equal(UIViewType.Popup, Top);
@@ -143,7 +143,7 @@ public class CollectionTests : SceneTest
 
 		MenuController.GetInstance().PopAllViews();
 		Click(MenuBtnType.to_collection);
-		Press(Find<CollectionsViewController>().grid.transform.GetChild(4));
+		PressAndSettle(Find<CollectionsViewController>().grid.transform.GetChild(4));
 		Assert.Equal(UIViewType.Collection_info, Top);
 		CollectionInfoController collection = Find<CollectionInfoController>();
 		Assert.Equal(new[] { "Increases Coins Score", "ui_rarity_Icon_B" }, new[] { collection.descLabel.text, collection.rankSpr.spriteName });
@@ -167,14 +167,14 @@ public class CollectionTests : SceneTest
 
 		MenuController.GetInstance().PopAllViews();
 		Click(MenuBtnType.to_draw_comp);
-		Press(Find<DrawComponentsViewController>().nrmBtn);
+		PressAndSettle(Find<DrawComponentsViewController>().nrmBtn);
 		Assert.Equal(9, Data.gems);
 		Assert.True(AccountController.GetInstance().getAllOwnedComps().Count == 1 || Data.gold == 18800 + 500);
 
 		Data.gold = 15000;
 		MenuController.GetInstance().PopAllViews();
 		Click(MenuBtnType.to_draw_equ);
-		Press(Find<DrawEquipmentsViewController>().nrmBtn);
+		PressAndSettle(Find<DrawEquipmentsViewController>().nrmBtn);
 		Assert.Equal(0, Data.gold);
 		string drawn = AccountController.GetInstance().getAllOwnedEqus()[0];
 		Assert.Equal(UIViewType.Draw_equ_result, Top);
@@ -202,7 +202,7 @@ public class CollectionTests : SceneTest
 
 		// Buying now with gems passes the gate.
 		for (int i = 0; i < 5; i++) Click(MenuBtnType.select_prev_char);
-		Press(view.price2Btn);
+		PressAndSettle(view.price2Btn);
 		Assert.Equal("p_02_01", Data.charID);
 		Assert.Equal(0, Data.gems);
 		Assert.Equal(1000000, Data.gold);

@@ -27,12 +27,6 @@ public abstract class RunScene : SceneTest
 		new GameObject("StageInfoController").AddComponent<StageInfoController>();
 	}
 
-	protected static void Press(GameObject button)
-	{
-		button.SendMessage("OnClick");
-		EngineLoop.Step(2);
-	}
-
 	protected static Transform StageButton(string name)
 	{
 		return Find<StageSelectViewController>().BtnParent.FindChild(name);

@@ -46,6 +46,18 @@ public abstract class SceneTest
 		return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
 	}
 
+	// A player's tap on a button: NGUI's OnClick message, then the frames that follow.
+	protected static void Press(GameObject button, int frames = 2)
+	{
+		button.SendMessage("OnClick");
+		EngineLoop.Step(frames);
+	}
+
+	protected static void Press(Component button, int frames = 2)
+	{
+		Press(button.gameObject, frames);
+	}
+
 	protected static void Click(MenuBtnType type, object parameter = null)
 	{
 		MenuBtn.sendEvent(type, parameter);

@@ -24,12 +24,6 @@ public class ShopTests : SceneTest
 		finally { EngineLoop.FixedDeltaTime = frame; }
 	}
 
-	static void Press(Component button)
-	{
-		button.gameObject.SendMessage("OnClick");
-		EngineLoop.Step(3);
-	}
-
 	static T Button<T>(Predicate<T> which) where T : UnityEngine.Object
 	{
 		return Array.Find(UnityEngine.Object.FindObjectsOfType<T>(), which);
@@ -74,10 +68,10 @@ public class ShopTests : SceneTest
 		Data.gems = 7;
 		AddEnergyBtn button = Find<AddEnergyBtn>();
 		Assert.Equal("5", button.priceLabel.text);
-		Press(button);
+		Press(button, 3);
 		Assert.Equal(10, Data.hearts);
 		Assert.Equal(2, Data.gems);
-		Press(button);
+		Press(button, 3);
 		Assert.Equal(10, Data.hearts);
 		Assert.Equal(2, Data.gems);
 		Assert.Equal("Not Enough Gems", Menu.dialogText);
@@ -92,8 +86,8 @@ public class ShopTests : SceneTest
 		ExchangeCoinsBtn exchange = Button<ExchangeCoinsBtn>(b => b.index == 1);
 		Assert.Equal("50", exchange.priceLabel.text);
 		Assert.Equal("137500", exchange.goldLabel.text);
-		Press(exchange);
-		Press(Find<AddCoinsBtn>());
+		Press(exchange, 3);
+		Press(Find<AddCoinsBtn>(), 3);
 		Assert.Equal(10, Data.gems);
 		Assert.Equal(138500, Data.gold);
 		Assert.Equal(1000, added);
@@ -108,11 +102,11 @@ public class ShopTests : SceneTest
 		IAPBtn pack = Button<IAPBtn>(b => b.index == 1);
 		Assert.Equal("$4.99", pack.priceLabel.text);
 		Assert.Equal("55", pack.gemLabel.text);
-		Press(pack);
+		Press(pack, 3);
 		Assert.Equal(0, Data.gems);
 		Assert.Contains("not paid", Menu.popupText);
 		VirtualStore.TestPayNextPurchase();
-		Press(pack);
+		Press(pack, 3);
 		Assert.Equal(55, Data.gems);
 		Assert.Equal(55, Saved().gems);
 	}
@@ -130,7 +124,7 @@ public class ShopTests : SceneTest
 		IAPPromotionBtn button = Find<IAPPromotionBtn>();
 		Assert.Equal("$2.99", button.priceLabel.text);
 		VirtualStore.TestPayNextPurchase();
-		Press(button);
+		Press(button, 3);
 		Assert.Equal(70, Data.gems);
 	}
 

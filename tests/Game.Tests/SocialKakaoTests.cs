@@ -41,12 +41,6 @@ public class SocialKakaoTests : SceneTest
 		return btn;
 	}
 
-	static void OnClick(Component c)
-	{
-		c.gameObject.SendMessage("OnClick");
-		EngineLoop.Step(2);
-	}
-
 	static List<KakaoNativeExtension.SentMessage> Sent { get { return KakaoNativeExtension.Instance.sentMessages; } }
 	static RAD Data { get { return AccountController.GetInstance().Data; } }
 	// The popup the action shows once its save has gone through.
@@ -69,7 +63,7 @@ public class SocialKakaoTests : SceneTest
 		KakaoGameInviteKit.instance.energyRequests.Add(new KakaoGameInviteKit.EnergyRequest { id = "2", appUserId = "app2" });
 
 		Click(MenuBtnType.energy_request);
-		OnClick(Find<EnergyRequestViewController>().uiGrid.GetComponentInChildren<FriendEnergyRequestBtn>());
+		Press(Find<EnergyRequestViewController>().uiGrid.GetComponentInChildren<FriendEnergyRequestBtn>());
 		Confirm();
 
 		Assert.Equal("app2", Sent[0].receiverId);
@@ -83,12 +77,12 @@ public class SocialKakaoTests : SceneTest
 	{
 		Friend("2", 300, 1);
 		FriendRequestBtn row = Row<FriendRequestBtn>(null, "2");
-		OnClick(row);
+		Press(row);
 		Confirm(false);
 		Assert.Empty(Sent);
 		Assert.True(row.GetComponent<Collider>().enabled);
 
-		OnClick(row);
+		Press(row);
 		Confirm();
 		Assert.Equal("2", Sent[0].receiverId);
 		Assert.False(row.GetComponent<Collider>().enabled);
@@ -126,12 +120,12 @@ public class SocialKakaoTests : SceneTest
 		Message("m2", "3", RequestMessageType.RequestEnergy);
 
 		ReceiveEnergyBtn receive = Row<ReceiveEnergyBtn>("m1", "2");
-		OnClick(receive);
+		Press(receive);
 		Assert.False(KakaoGameMessages.Instance.gameMessages.ContainsKey("m1"));
 		Assert.False(receive.GetComponent<Collider>().enabled);
 
 		RespondEnergyBtn respond = Row<RespondEnergyBtn>("m2", "3");
-		OnClick(respond);
+		Press(respond);
 		Confirm();
 		Assert.Empty(KakaoGameMessages.Instance.gameMessages);
 		Assert.Equal("3", Sent[0].receiverId);
@@ -187,7 +181,7 @@ public class SocialKakaoTests : SceneTest
 		Click(MenuBtnType.to_tell);
 		TellRequestBtn row = Find<TellRequestViewController>().uiGrid.GetComponentInChildren<TellRequestBtn>();
 		Assert.Equal("n2", row.uiLabel_name.text);
-		OnClick(row);
+		Press(row);
 		Confirm();
 
 		Assert.Equal("talk", Sent[0].kind);
