@@ -41,6 +41,9 @@ public static partial class TitleScene
 		{
 			consumables.cs_types = (Values.CS_TYPE[])Enum.GetValues(typeof(Values.CS_TYPE));
 			consumables.mbtn_start_stage.type = MenuBtnType.stage_start;
+			// Each consumable's box is the button that selects it.
+			for (int i = 0; i < consumables.cs_types.Length; i++)
+				SelectButton(consumables.uis_cs_bgs[i].gameObject, MenuBtnType.select_item, Values.CS_ID(consumables.cs_types[i]));
 		}
 		ItemSelectViewController items = Made<ItemSelectViewController>(made);
 		if (items != null)
@@ -48,9 +51,16 @@ public static partial class TitleScene
 			items.drawBtn.type = MenuBtnType.draw_booster;
 			// The purchase button gives scale feedback while it can be pressed.
 			items.purchaseBtn.gameObject.AddComponent<UIButtonScale>();
-			// The drawn boosters' slots are buttons too.
-			foreach (MenuBtn slot in items.rndBstBtns)
-				slot.gameObject.AddComponent<BoxCollider>();
+			// The abilities' and boosters' buttons select them; the drawn boosters' slots are buttons too.
+			string[] ids = { items.ga1_name, items.ga2_name, items.ga3_name, "wing", "cbst", "exp2" };
+			for (int i = 0; i < ids.Length; i++)
+				SelectButton(items.btns[i].gameObject, i < 3 ? MenuBtnType.select_GA : MenuBtnType.select_item, ids[i]);
+			for (int i = 0; i < items.rndBstBtns.Length; i++)
+			{
+				items.rndBstBtns[i].gameObject.AddComponent<BoxCollider>();
+				items.rndBstBtns[i].type = MenuBtnType.select_item;
+				items.rndBstBtns[i].parameter = "rnd" + (i + 1);
+			}
 		}
 		// A run costs a heart.
 		if (Made<AccountController>(made) != null)
@@ -89,6 +99,14 @@ public static partial class TitleScene
 				hud.flyOffCoinsButtonTween.Add(play);
 			}
 		}
+	}
+
+	static void SelectButton(GameObject go, MenuBtnType type, string id)
+	{
+		if (go.GetComponent<Collider>() == null) go.AddComponent<BoxCollider>();
+		MenuBtn button = go.AddComponent<MenuBtn>();
+		button.type = type;
+		button.parameter = id;
 	}
 
 	// The stage buttons, as the view's own editor generator lays them out under the grid: a button whose label is its

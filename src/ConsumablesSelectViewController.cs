@@ -52,10 +52,12 @@ public class ConsumablesSelectViewController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Both item and GA selections arrive here as ids and toggle the matching type.
+	/// Both item and GA selections arrive here as ids; a consumable's id toggles its type. The ids of
+	/// the abilities and boosters belong to ItemSelectViewController on the same view, and are left to it.
 	/// </summary>
 	void ev_selectedItem(string item)
 	{
+		if (!Array.Exists(cs_types, type => Values.CS_ID(type) == item)) return;
 		Values.CS_TYPE csType = Values.CS_ID_TO_TYPE (item);
 		toggleCS (csType);
 		selectedDesc = csType;

@@ -86,27 +86,34 @@ public class RunTests : RunScene
 		Assert.Equal("2000", consumables.uis_cs_prices[(int)Values.CS_TYPE.Wing].text);
 
 		// The all-in-one is taken alone: it drops the others, and another drops it.
-		Click(MenuBtnType.select_item, "cs_bst");
-		Click(MenuBtnType.select_item, "cs_gold");
+		Press(consumables.uis_cs_bgs[(int)Values.CS_TYPE.Boost]);
+		Press(consumables.uis_cs_bgs[(int)Values.CS_TYPE.Gold]);
 		Assert.Equal(new[] { Values.CS_TYPE.Boost, Values.CS_TYPE.Gold }, (List<Values.CS_TYPE>)consumables.mbtn_start_stage.parameter);
-		Click(MenuBtnType.select_item, "cs_all");
+		Press(consumables.uis_cs_bgs[(int)Values.CS_TYPE.All_in_one]);
 		Assert.Equal(new[] { Values.CS_TYPE.All_in_one }, (List<Values.CS_TYPE>)consumables.mbtn_start_stage.parameter);
-		Click(MenuBtnType.select_item, "cs_bst");
+		Press(consumables.uis_cs_bgs[(int)Values.CS_TYPE.Boost]);
 		Assert.Equal(new[] { Values.CS_TYPE.Boost }, (List<Values.CS_TYPE>)consumables.mbtn_start_stage.parameter);
 
-		// Boosters are bought at their price (the purchase button's type and parameter): the coin boost in gold, wings
-		// in hearts.
+		// A selected booster is bought with the purchase button at its price, once: the coin boost in gold, wings in
+		// hearts. Selecting them leaves the consumables as they are.
 		ItemSelectViewController items = Find<ItemSelectViewController>();
-		Click(MenuBtnType.purchase_item, "cbst");
+		Press(items.btns[(int)ItemSelectViewController.btnIndex.SPRINT]);
+		Press(items.purchaseBtn);
 		Assert.Equal(2000, Account.Data.gold);
 		Assert.Equal(1, Game.util_bst);
-		Click(MenuBtnType.purchase_item, "wing");
+		Assert.False(items.purchaseBtn.GetComponent<Collider>().enabled);
+		Press(items.btns[(int)ItemSelectViewController.btnIndex.WING]);
+		Press(items.purchaseBtn);
 		Assert.Equal(1, Game.util_wing);
 		Assert.Equal(2, Account.Data.hearts);
-		// The ability upgrade has no price row and stays at its level.
-		Press(items.purchaseBtn.gameObject);
+		Assert.Equal(new[] { Values.CS_TYPE.Boost }, (List<Values.CS_TYPE>)consumables.mbtn_start_stage.parameter);
+		// The abilities are deprecated in the code: the upgrade has no price row and the level stays 0.
+		Press(items.btns[(int)ItemSelectViewController.btnIndex.GA2]);
 		Assert.Equal(MenuBtnType.purchase_upgrade, items.purchaseBtn.type);
+		Assert.Equal("mgt", items.purchaseBtn.parameter);
+		Press(items.purchaseBtn);
 		Assert.Equal(2000, Account.Data.gold);
+		Assert.Equal("Lv0", items.ga2LvLabel.text);
 
 		// Below five hearts the next one counts down.
 		EngineLoop.Step(30);
@@ -125,6 +132,8 @@ public class RunTests : RunScene
 		Assert.Equal(2, DrawBoosterController.GetIntance().getCurrentBoosters().Count);
 		Click(MenuBtnType.pop_view);
 		Assert.True(items.rndBstBtns[1].GetComponent<Collider>().enabled);
+		Press(items.rndBstBtns[1]);
+		Assert.False(items.purchaseBtn.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -135,7 +144,7 @@ public class RunTests : RunScene
 		int hearts = Account.Data.hearts, gold = Account.Data.gold;
 		Click(MenuBtnType.to_stage_select);
 		Press(StageButton("39. Btn_1").gameObject);
-		Click(MenuBtnType.select_item, "cs_bst");
+		Press(Find<ConsumablesSelectViewController>().uis_cs_bgs[(int)Values.CS_TYPE.Boost]);
 		// Without a heart there is no run: the player is told, then sent to the hearts.
 		Account.Data.hearts = 0;
 		Press(Find<ConsumablesSelectViewController>().mbtn_start_stage.gameObject);
@@ -217,7 +226,7 @@ public class RunTests : RunScene
 		StageInfoController.OnPostStageClear += id => cleared = id;
 		Click(MenuBtnType.to_stage_select);
 		Press(StageButton("36. Btn_4").gameObject);
-		Click(MenuBtnType.select_item, "cs_bst");
+		Press(Find<ConsumablesSelectViewController>().uis_cs_bgs[(int)Values.CS_TYPE.Boost]);
 		Press(Find<ConsumablesSelectViewController>().mbtn_start_stage.gameObject);
 
 		// The coin boost carries the runner over the road, picking the coins.
