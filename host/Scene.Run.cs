@@ -32,8 +32,11 @@ public static partial class TitleScene
 			theme.meshPath = Theme;
 			theme.BGM = ThemeMusic;
 			road.roadThemes = new RoadTheme[] { theme };
-			// Enough straights in the pool for a fork's two branches.
+			// Enough straights in the pool for a fork's two branches, and tunnel tiles for a tunnel's whole interior.
 			road._config.poolInstanceCount_I = 24;
+			road._config.poolInstanceCount_Interior = road._config.numITilesInteriorAfter;
+			// The floor under the road is a mesh, drawn in the theme's floor material.
+			road.floor.AddComponent<MeshRenderer>();
 		}
 		AuthorStageSelect(made);
 		ConsumablesSelectViewController consumables = Made<ConsumablesSelectViewController>(made);

@@ -71,6 +71,7 @@ public class GameController : MonoBehaviour
 	private ChaserController _chaser;
 
 	private bool _running;
+	private bool _switchingTheme;
 	private bool _exp2ThisRun;
 	private bool _resDialogOpen;
 	private int _userLevelThisRun;
@@ -105,6 +106,8 @@ public class GameController : MonoBehaviour
 		MenuController.OnUseConsumable += ev_useConsumable;
 		PlayerController.PlayerEvent += ev_playerEvent;
 		RoadController.OnCellAdvanced += ev_cellAdvanced;
+		RoadController.OnBeginThemeLoad += ev_beginThemeLoad;
+		RoadController.OnExitedTunnel += ev_exitedTunnel;
 	}
 
 	/// <summary>
@@ -131,6 +134,8 @@ public class GameController : MonoBehaviour
 		MenuController.OnUseConsumable -= ev_useConsumable;
 		PlayerController.PlayerEvent -= ev_playerEvent;
 		RoadController.OnCellAdvanced -= ev_cellAdvanced;
+		RoadController.OnBeginThemeLoad -= ev_beginThemeLoad;
+		RoadController.OnExitedTunnel -= ev_exitedTunnel;
 	}
 
 	void setGameState(gameState state)
@@ -372,6 +377,7 @@ public class GameController : MonoBehaviour
 		}
 
 		_running = true;
+		_switchingTheme = false;
 		if (OnPrepareRun != null)
 			OnPrepareRun();
 		setGameState(gameState.playing);
@@ -692,12 +698,23 @@ public class GameController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The road ends in a tunnel (RoadController.endSequence): reaching its interior ends the run.
+	/// The road ends in a tunnel (RoadController.endSequence): reaching its interior ends the run. The
+	/// tunnel of a theme switch, from its entrance to its exit, does not.
 	/// </summary>
 	void ev_cellAdvanced(RoadCell cell)
 	{
-		if (_running && cell.type == RoadCell.cellType.I_Tile_TunnelInterior_before)
+		if (_running && !_switchingTheme && cell.type == RoadCell.cellType.I_Tile_TunnelInterior_before)
 			finishRun();
+	}
+
+	void ev_beginThemeLoad(string theme)
+	{
+		_switchingTheme = true;
+	}
+
+	void ev_exitedTunnel(string theme)
+	{
+		_switchingTheme = false;
 	}
 	#endregion
 }

@@ -6,7 +6,7 @@ using Xunit;
 public class RunRoadTests : RunScene
 {
 	[Fact]
-	public void TheRoadIsLaidAheadAndReleasedBehindTheSpeedingRunnerUpToTheEndTunnel()
+	public void TheRoadIsLaidAheadAndReleasedBehindTheSpeedingRunnerThroughAThemeSwitchToTheEndTunnel()
 	{
 		// A stage of 200 m: its end tunnel is queued there.
 		Stage._config.maxDistBase = 200;
@@ -33,6 +33,16 @@ public class RunRoadTests : RunScene
 		Assert.Contains("behind", released);
 		Assert.Contains(other.ToString(), released);
 		Assert.DoesNotContain(Cell.queueType.ToString(), released);
+
+		// The theme switch (the editor's menu is its only caller) runs through a tunnel, and the run goes on after it.
+		List<string> entered = new List<string>();
+		RoadController.OnEnteredNewTheme += entered.Add;
+		RoadController.GetInstance().d_themeName = TitleScene.Theme;
+		ToolsTests.Menu(RoadController.GetInstance(), "Switch Theme");
+		for (int i = 0; i < 600 && Cell.type != RoadCell.cellType.I_Tile_Tunnel_Exit; i++) Play(1);
+		Assert.Equal(RoadCell.cellType.I_Tile_Tunnel_Exit, Cell.type);
+		Assert.Equal(new[] { TitleScene.Theme }, entered);
+		Assert.Equal(GameController.gameState.playing, GameController.GetCurrentGameState());
 
 		for (int i = 0; i < 600 && GameController.GetCurrentGameState() == GameController.gameState.playing; i += 30) Play(30);
 		Assert.Equal(200f, Stage.QueryAndUpdateStat(StageStatType.Dist));
