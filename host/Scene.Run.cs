@@ -59,11 +59,7 @@ public static partial class TitleScene
 			for (int i = 0; i < ids.Length; i++)
 				SelectButton(items.btns[i].gameObject, i < 3 ? MenuBtnType.select_GA : MenuBtnType.select_item, ids[i]);
 			for (int i = 0; i < items.rndBstBtns.Length; i++)
-			{
-				items.rndBstBtns[i].gameObject.AddComponent<BoxCollider>();
-				items.rndBstBtns[i].type = MenuBtnType.select_item;
-				items.rndBstBtns[i].parameter = "rnd" + (i + 1);
-			}
+				SelectButton(items.rndBstBtns[i].gameObject, MenuBtnType.select_item, "rnd" + (i + 1));
 		}
 		// A run costs a heart.
 		if (Made<AccountController>(made) != null)
@@ -104,10 +100,12 @@ public static partial class TitleScene
 		}
 	}
 
+	// The object's button (its own, or one added) with a collider, sending the selection of the id.
 	static void SelectButton(GameObject go, MenuBtnType type, string id)
 	{
 		if (go.GetComponent<Collider>() == null) go.AddComponent<BoxCollider>();
-		MenuBtn button = go.AddComponent<MenuBtn>();
+		MenuBtn button = go.GetComponent<MenuBtn>();
+		if (button == null) button = go.AddComponent<MenuBtn>();
 		button.type = type;
 		button.parameter = id;
 	}
