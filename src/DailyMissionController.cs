@@ -5,7 +5,7 @@ using System;
 
 /// <summary>
 /// Owns the three daily missions: loads mission profiles from a bundled XML resource, rerolls the
-/// missions each new day and mails the reward once a mission's total reaches its target.
+/// missions each new day and mails the reward once a mission's count of the day reaches its target.
 /// </summary>
 public class DailyMissionController : MonoBehaviour {	
 	
@@ -181,31 +181,31 @@ public class DailyMissionController : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Maps a mission type to the matching total session counter; unknown types count as 0 and
-	/// never complete.
+	/// Maps a mission type to the matching session counter of the day; unknown types count as 0
+	/// and never complete.
 	/// </summary>
 	public int getCurrentMissionValue (DailyMissionDataType type) {
 		RAD data = AccountController.GetInstance().Data;
 		
 		switch (type) {
 		case DailyMissionDataType.Distance :
-			return data.getTotalGameSessionData(GameSessionDataType.Distance); 			
+			return data.getDailyTotalGameSessionData(GameSessionDataType.Distance); 			
 		case DailyMissionDataType.GoldPicked :
-			return data.getTotalGameSessionData(GameSessionDataType.GoldPicked);
+			return data.getDailyTotalGameSessionData(GameSessionDataType.GoldPicked);
 		case DailyMissionDataType.MagnetPicked :
-			return data.getTotalGameSessionData(GameSessionDataType.MagnetPicked);
+			return data.getDailyTotalGameSessionData(GameSessionDataType.MagnetPicked);
 		case DailyMissionDataType.FlyingBoosterPicked :
-			return data.getTotalGameSessionData(GameSessionDataType.FlyingBoosterPicked);
+			return data.getDailyTotalGameSessionData(GameSessionDataType.FlyingBoosterPicked);
 		case DailyMissionDataType.ConsumableUsed :
-			return data.getTotalGameSessionData(GameSessionDataType.ConsumableUsed);
+			return data.getDailyTotalGameSessionData(GameSessionDataType.ConsumableUsed);
 		case DailyMissionDataType.StartDash :
-			return data.getTotalGameSessionData(GameSessionDataType.StartDash);
+			return data.getDailyTotalGameSessionData(GameSessionDataType.StartDash);
 		case DailyMissionDataType.ActivateWing :
-			return data.getTotalGameSessionData(GameSessionDataType.ActivateWing);
+			return data.getDailyTotalGameSessionData(GameSessionDataType.ActivateWing);
 		case DailyMissionDataType.Draw :
-			return data.getTotalGameSessionData(GameSessionDataType.Draw);
+			return data.getDailyTotalGameSessionData(GameSessionDataType.Draw);
 		case DailyMissionDataType.HeartSent :
-			return data.getTotalGameSessionData(GameSessionDataType.HeartSent);
+			return data.getDailyTotalGameSessionData(GameSessionDataType.HeartSent);
 		default:
 			return 0;
 		}		

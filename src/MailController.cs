@@ -113,7 +113,13 @@ public class MailData {
     public int value;
     public double receiveDate;
     public MailType mailType;
+    [System.Xml.Serialization.XmlIgnore]
     public List<KeyValuePair<string, string>> extraData = new List<KeyValuePair<string, string>>();
+    // XmlSerializer writes a KeyValuePair empty: the extra data, unique keys in their order, are saved through this.
+    public SerializableDictionary<string, string> _extraData {
+        get { SerializableDictionary<string, string> d = new SerializableDictionary<string, string>(); foreach (KeyValuePair<string, string> p in extraData) d.Add(p.Key, p.Value); return d; }
+        set { extraData = new List<KeyValuePair<string, string>>(value); }
+    }
     
 
     public MailData() { }

@@ -6,7 +6,13 @@ using UnityEngine;
 public class RAD {
 	
 	public DateTime dailyMissionDate;
+	[System.Xml.Serialization.XmlIgnore]
 	public List< KeyValuePair<string, bool> > dailyMissionProgress = new List<KeyValuePair<string, bool>>();
+	// XmlSerializer writes a KeyValuePair empty: the missions, unique ids in their order, are saved through this.
+	public SerializableDictionary<string, bool> _dailyMissionProgress {
+		get { SerializableDictionary<string, bool> d = new SerializableDictionary<string, bool>(); foreach (KeyValuePair<string, bool> p in dailyMissionProgress) d.Add(p.Key, p.Value); return d; }
+		set { dailyMissionProgress = new List<KeyValuePair<string, bool>>(value); }
+	}
 	public double nextDayTime; // serialization problem
 	public byte fr_bt; // free boost
 	public byte fr_e2; // free exp2
