@@ -95,6 +95,7 @@ public class EquipmentInfoViewController : MonoBehaviour
 		else if(!isMax)
 		{
 			unavailLabel.enabled = false;
+			priceObj.SetActive(true);
 			// The price is the gold cost of going from the current level to the next one, so level
 			// 3 shows the cost for level 4.
 			priceLabel.text = PriceController.EquUpgrade(num, lvl+1).gold.ToString();

@@ -281,12 +281,20 @@ public class GameController : MonoBehaviour
 	/// </summary>
 	bool canPayForRun(List<Values.CS_TYPE> consumables)
 	{
-		if (AccountController.GetInstance().Data.hearts < 1)
+		return buyable(consumablesPrice(consumables).Heart(1));
+	}
+
+	/// <summary>
+	/// Buyable checks no hearts: a heart price is checked here first, with its popup.
+	/// </summary>
+	bool buyable(PriceSingle price)
+	{
+		if (AccountController.GetInstance().Data.hearts < price.heart)
 		{
 			MenuController.GetInstance().ShowNotEnoughHeartsPopup();
 			return false;
 		}
-		return PriceController.Instance.Buyable(consumablesPrice(consumables), true);
+		return PriceController.Instance.Buyable(price, true);
 	}
 
 	PriceSingle consumablesPrice(List<Values.CS_TYPE> consumables)
@@ -495,7 +503,7 @@ public class GameController : MonoBehaviour
 			_resDialogOpen = true;
 			StartCoroutine(closeResDialogAfter(_config.deathTimeoutWithRes));
 			yield return StartCoroutine(MenuController.GetInstance().ShowResurrectDialog(Localization.instance.Get("resurrect_confirm"),
-				() => PriceController.Instance.Buyable(price, true)));
+				() => buyable(price)));
 			_resDialogOpen = false;
 			if (MenuController.GetInstance().confirmResponse)
 			{
@@ -520,7 +528,7 @@ public class GameController : MonoBehaviour
 	IEnumerator buyWingInGame()
 	{
 		PriceSingle price = PriceController.Wing();
-		yield return StartCoroutine(MenuController.GetInstance().ShowWingDialog(() => PriceController.Instance.Buyable(price, true)));
+		yield return StartCoroutine(MenuController.GetInstance().ShowWingDialog(() => buyable(price)));
 		if (!MenuController.GetInstance().confirmResponse)
 			yield break;
 		yield return StartCoroutine(PriceController.Instance.Buy(price, true));
@@ -563,7 +571,7 @@ public class GameController : MonoBehaviour
 	IEnumerator purchaseItem(string id)
 	{
 		PriceSingle price = getItemPrice(id);
-		if (!PriceController.Instance.Buyable(price, true))
+		if (!buyable(price))
 			yield break;
 		yield return StartCoroutine(PriceController.Instance.Buy(price, true));
 		if (id == "wing")

@@ -54,9 +54,10 @@ public class KakaoController : MonoBehaviour {
 				_rData = new RAD();
 				_rData.heartRegenTime = 0d;
 				_rData.rewardedAchievementIds = string.Empty;
-				// It owns the character it starts with (charID), and the first stage is open.
+				// It owns the character it starts with (charID), the first stage is open, and it starts at level 1.
 				_rData.p[Values.CharNum(_rData.charID)] = (byte)Values.CharLvl(_rData.charID);
 				_rData.s[1] = 1;
+				_rData.lvl = 1;
 			}
 			_rData.init();
 		}

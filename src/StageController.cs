@@ -229,8 +229,8 @@ public class StageController : MonoBehaviour {
 
 	public float QueryAndUpdateStat (StageStatType type) {
 		switch (type) {
-		// Running totals are returned directly, truncated to int except for experience. Every
-		// other type is recalculated from its base with the mods rebuilt.
+		// Running totals are returned directly, truncated to int except for experience, whose
+		// mods endRun adds. Every other type is recalculated from its base with the mods rebuilt.
 		case StageStatType.Dist:		return (int)_curDistBase;
 		case StageStatType.Exp:			return _curExpBase;
 		case StageStatType.CScore:		return (int)_curCSBase;
@@ -308,6 +308,8 @@ public class StageController : MonoBehaviour {
 	}
 
 	private void endRun () {
+		// The run's exp takes its mods while the modifiers last: they go with the stage reset.
+		_curExpBase = queryStat(StageStatType.Exp, _curExpBase, true);
 		if (OnResetStage != null) {
 			OnResetStage();
 		}

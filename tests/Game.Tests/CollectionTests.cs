@@ -74,8 +74,13 @@ public class CollectionTests : SceneTest
 		EquipmentItemViewController row = Find<EquipmentsViewController>().grid.transform.GetChild(0).GetComponent<EquipmentItemViewController>();
 		Assert.Equal(new[] { "EXP Gear", "Lv 1", "5% more EXP" }, new[] { row.nameLabel.text, row.lvDescLabel.text, row.descLabel.text });
 
-		Click(MenuBtnType.to_equ_info, 1);
+		// A locked equipment's info hides the price, which an upgradable one shows again.
+		Click(MenuBtnType.to_equ_info, 2);
 		EquipmentInfoViewController info = Find<EquipmentInfoViewController>();
+		Assert.False(info.priceObj.activeSelf);
+		Click(MenuBtnType.pop_view);
+		Click(MenuBtnType.to_equ_info, 1);
+		Assert.True(info.priceObj.activeSelf);
 		Assert.Equal("400", info.priceLabel.text);
 		PressAndSettle(info.lvBtn);
 		Assert.Equal("2", info.lvLabel.text);

@@ -112,6 +112,8 @@ public class MenusSettingsTests : SceneTest
 	public void TopBarAndMainViewFollowTheAccountData()
 	{
 		AccountController account = AccountController.GetInstance();
+		// A new account starts at level 1.
+		Assert.Equal("1", Find<TopBarViewController>().lvLabel.text);
 		account.Data.lvl = 3;
 		account.Data.exp = 200;
 		account.Data.gold = 12345;

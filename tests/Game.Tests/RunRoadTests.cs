@@ -122,11 +122,15 @@ public class RunRoadTests : RunScene
 		Assert.True(Runner.isInvincible);
 		Assert.Equal(9 - 1 - PriceController.Res().heart, Account.Data.hearts);
 
-		// Unanswered for ten seconds, the offer closes and the run ends.
+		// With fewer hearts than the price it is refused, and unanswered for ten seconds the offer closes and the run ends.
 		Play(100);
 		StumbleUntilCaught();
 		EngineLoop.Step(65);
 		Assert.Equal(UIViewType.Resurrect, Menu.GetTopView());
+		Click(MenuBtnType.confirm_positive_condition);
+		Assert.Equal(UIViewType.Dialog, Menu.GetTopView());
+		Assert.Equal("Not Enough Hearts", Find<DialogViewController>().textLabel.text);
+		Assert.Equal(3, Account.Data.hearts);
 		EngineLoop.Step(300);
 		Assert.Equal(UIViewType.Result, Menu.GetTopView());
 	}

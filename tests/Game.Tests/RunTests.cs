@@ -220,6 +220,7 @@ public class RunTests : RunScene
 		// Stages 1-3 cleared: their multipliers add to the score. Stage 4 asks for a total score of 3000.
 		SetStages(2, 2, 2, 1);
 		Account.addCS(Values.CS_TYPE.Boost, 1);
+		Account.addCS(Values.CS_TYPE.Exp, 1);
 		Account.Data.exp = 100 * (Account.Data.lvl + 1) - 1;
 		int gems = Account.Data.gems, gold = Account.Data.gold, lvl = Account.Data.lvl;
 		string cleared = null;
@@ -227,6 +228,7 @@ public class RunTests : RunScene
 		Click(MenuBtnType.to_stage_select);
 		Press(StageButton("36. Btn_4").gameObject);
 		Press(Find<ConsumablesSelectViewController>().uis_cs_bgs[(int)Values.CS_TYPE.Boost]);
+		Press(Find<ConsumablesSelectViewController>().uis_cs_bgs[(int)Values.CS_TYPE.Exp]);
 		Press(Find<ConsumablesSelectViewController>().mbtn_start_stage.gameObject);
 
 		// The coin boost carries the runner over the road, picking the coins.
@@ -234,6 +236,8 @@ public class RunTests : RunScene
 		Assert.True(Runner.isBoosting);
 		for (int i = 0; i < 900 && Game.getTotalScore() < 3000; i += 30) Play(30);
 		int total = Game.getTotalScore(), original = Game.getOriginalScore(), runGold = Game.getTotalGold();
+		// The Exp consumable adds half to the run's exp.
+		int runExp = (int)(Stage.CurrentExpBase * 1.5f);
 		Assert.Equal(4 * original, total);
 		Click(MenuBtnType.game_pause);
 		Click(MenuBtnType.game_quit);
@@ -246,6 +250,7 @@ public class RunTests : RunScene
 		Assert.Equal(new byte[] { 1, 1 }, new[] { Account.Data.s_1[4], Account.Data.s_2[4] });
 		Assert.Equal(total, Account.Data.bestScore);
 		Assert.Equal(gold + runGold, Account.Data.gold);
+		Assert.Equal(100 * (lvl + 1) - 1 + runExp, Account.Data.exp);
 
 		Click(MenuBtnType.to_result);
 		ResultViewController result = Find<ResultViewController>();
@@ -254,6 +259,7 @@ public class RunTests : RunScene
 		Assert.Equal(original.ToString("N0"), result.orgScoreLabel.text);
 		Assert.Equal(original.ToString("N0"), result.playerScoreLabel.text);
 		Assert.Equal("0", result.equScoreLabel.text);
+		Assert.StartsWith(runExp.ToString("N0") + " (+0%)", result.expGoldWithBonusLabel.text);
 		Assert.True(result.missionClearGrp.activeSelf);
 		Assert.True(Game.canLvlUp());
 		Assert.False(result.restartGrp.GetComponent<Collider>().enabled);
