@@ -29,9 +29,15 @@ public static partial class TitleScene
 				audio.list_musicList.Add(new SFXSet { ID = id, audioClip = new AudioClip { name = id, length = 60f } });
 			audioController.titleMusic = TitleMusic;
 		}
-		// The title starts with the main menu under the splash; the splash's animation ends it (splashEnded).
+		// The title starts with the main menu under the splash; a timed tween ends the splash (splashEnded), as its animation does.
 		if (Made<MenuController>(made) != null)
 			Made<MenuController>(made).ownedViews = new List<UIViewType> { UIViewType.Title_Main, UIViewType.Title_splash };
+		if (Made<TitleSplashController>(made) != null)
+		{
+			TweenAlpha splash = Made<TitleSplashController>(made).gameObject.AddComponent<TweenAlpha>();
+			splash.duration = 2f;
+			splash.onFinished.Add(new EventDelegate(Made<TitleSplashController>(made).splashEnded));
+		}
 		AuthorUseOfTerm(made);
 		OptionsViewController options = Made<OptionsViewController>(made);
 		if (options != null)

@@ -413,8 +413,7 @@ public class RequestsController : MonoBehaviour {
         sendingRequest = true;
         pendingMessages.Clear();
 
-        // A copy: answering a request accepts its message, which leaves the list.
-        foreach (KeyValuePair<string, KakaoGameMessages.GameMessage> kvp in new List<KeyValuePair<string, KakaoGameMessages.GameMessage>>(KakaoGameMessages.Instance.gameMessages))
+        foreach (KeyValuePair<string, KakaoGameMessages.GameMessage> kvp in KakaoGameMessages.Instance.gameMessages)
         {
             pendingMessages.Add(kvp.Value);
             // data[0] of 0 marks an energy request; such messages are answered one at a time

@@ -70,8 +70,9 @@ namespace Muneris.Facebook
 				cb.OnFacebookLogout(null);
 		}
 
-		/// <summary>A Graph call: GET answers the graph's entry; DELETE removes the object (and list items with its id);
-		/// POST is accepted. The answer goes to every IFacebookApiCallback with the cargo.</summary>
+		/// <summary>A Graph call: GET answers a copy of the graph's entry; DELETE removes the object (and list items with its
+		/// id); POST is accepted, a score becoming the local user's score in the score lists. The answer goes to every
+		/// IFacebookApiCallback with the cargo.</summary>
 		public static void ExecuteApi(string path, Hashtable param, List<string> permissions, HttpMethod method, Hashtable cargo)
 		{
 			string key = path.TrimStart('/');
@@ -85,6 +86,8 @@ namespace Muneris.Facebook
 			{
 				if (method == HttpMethod.DELETE)
 					Delete(key);
+				else if (key == "me/scores")
+					PostScore(param["score"]);
 				graphObject = new Hashtable();
 				graphObject["success"] = true;
 			}
@@ -109,7 +112,12 @@ namespace Muneris.Facebook
 		{
 			Hashtable answer;
 			if (Graph.TryGetValue(key, out answer))
+			{
+				answer = (Hashtable)answer.Clone();
+				if (answer["data"] is ArrayList)
+					answer["data"] = ((ArrayList)answer["data"]).Clone();
 				return answer;
+			}
 			answer = new Hashtable();
 			if (key == "me")
 			{
@@ -134,6 +142,23 @@ namespace Muneris.Facebook
 					Hashtable item = data[i] as Hashtable;
 					if (item != null && key.Equals(item["id"]))
 						data.RemoveAt(i);
+				}
+			}
+		}
+
+		private static void PostScore(object score)
+		{
+			foreach (Hashtable node in Graph.Values)
+			{
+				ArrayList data = node["data"] as ArrayList;
+				if (data == null)
+					continue;
+				foreach (object o in data)
+				{
+					Hashtable item = o as Hashtable;
+					Hashtable user = item == null ? null : item["user"] as Hashtable;
+					if (user != null && item.ContainsKey("score") && LocalUserId.Equals(user["id"]))
+						item["score"] = score;
 				}
 			}
 		}

@@ -44,6 +44,7 @@ namespace Muneris
 	{
 		private const string InstallIdFile = "muneris_install_id";
 		private static readonly List<object> callbacks = new List<object>();
+		private static readonly Hashtable cargo = new Hashtable();
 
 		/// <summary>The install id is made once (a Guid) and kept in a file in the persistent folder.</summary>
 		public static DeviceId GetDeviceId()
@@ -73,16 +74,23 @@ namespace Muneris
 				cb.OnTextMessageReceive(new TextMessage(text));
 		}
 
-		/// <summary>Settings sent by the service: none here, so always an empty table.</summary>
+		/// <summary>Settings sent by the service: none here, so an empty table unless a test set some.</summary>
 		public static Hashtable GetCargo()
 		{
-			return new Hashtable();
+			return (Hashtable)cargo.Clone();
 		}
 
-		/// <summary>For the host and tests: forget every callback and put Facebook and the store back to their start.</summary>
+		/// <summary>For tests only: the service sends this setting in the cargo.</summary>
+		public static void TestSetCargo(string key, object value)
+		{
+			cargo[key] = value;
+		}
+
+		/// <summary>For the host and tests: forget every callback and the cargo, and put Facebook and the store back to their start.</summary>
 		public static void Reset()
 		{
 			callbacks.Clear();
+			cargo.Clear();
 			global::Muneris.Facebook.Facebook.Reset();
 			global::Muneris.VirtualStore.VirtualStore.Reset();
 			global::Muneris.Takeover.Takeovers.Available.Clear();

@@ -57,8 +57,8 @@ public class DailyGiftTests : SceneTest
 		Assert.Equal("Logged in 1 days in a row", LastDesc());
 	}
 
-	// FacebookController raises these after a Facebook send or score post; a login's score load runs check 3 of
-	// GAPS §6 first, so the test raises them as FacebookController does.
+	// FacebookController raises these after a Facebook send or score post; a login's score load first runs the
+	// display-name check, whose new password breaks RAD's hashes, so the test raises them as FacebookController does.
 	[Fact]
 	public void InvitesAndRankUpsMailTheirPoints()
 	{

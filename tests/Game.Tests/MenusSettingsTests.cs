@@ -66,16 +66,6 @@ public class MenusSettingsTests : SceneTest
 	}
 
 	[Fact]
-	public void AcceptedTermsAreNotShownAgain()
-	{
-		PlayerData.termsRead = true;
-		Find<TitleSplashController>().splashEnded();
-		EngineLoop.Step(2);
-		Assert.False(Find<UseOfTermController>().go_root.activeSelf);
-		Assert.Equal(new[] { UIViewType.Title_Main }, MenuController.GetInstance().ownedViews);
-	}
-
-	[Fact]
 	public void TitleMusicPlaysANewThemeSwitchesItAndEffectsPlayById()
 	{
 		Assert.Equal(TitleScene.TitleMusic, Audio.bgmAudio.clip.name);

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 // Facebook: log in and out, friend scores and the main view's ranking, posting a score, hearts, app requests and invites.
-// Every friend-score load runs into the display-name check (GAPS 6.3): the encryption password becomes the current time.
+// Every friend-score load runs into the display-name check: the encryption password becomes the current time.
 public class SocialFacebookTests : SceneTest
 {
 	static Hashtable Table(params object[] pairs)
@@ -93,6 +93,10 @@ public class SocialFacebookTests : SceneTest
 		Assert.Equal(FacebookController.PostScoreState.Complete, FacebookController.Instance.postScoreState);
 		Assert.Equal(400, FacebookController.Instance.UserScore);
 		Assert.Equal(1, ranksGained);
+		// The next score poll reads the posted score back.
+		EngineLoop.Step(30 * 10);
+		Assert.Equal(400, FacebookController.Instance.UserScore);
+		Assert.Equal("400", Ranking.Find(r => r.uiLabel_name.text == "Me").uiLabel_mark.text);
 	}
 
 	[Fact]
@@ -112,17 +116,18 @@ public class SocialFacebookTests : SceneTest
 		Ranking[0].gameObject.SendMessage("OnClick");
 		EngineLoop.Step(2);
 
-		// Recorded; the heart-sent listeners then read RAD and crash on its stale hashes (GAPS 6.3, 6.4).
+		// Recorded; the heart-sent listeners then read RAD and crash on its hashes, which the login's display-name check left stale.
 		Assert.NotNull(AccountController.GetInstance().getSendEntry("2001"));
 		EngineLoop.Step(30 * 31);
 		Assert.Null(AccountController.GetInstance().getSendEntry("2001"));
 	}
 
 	[Fact]
-	public void AHeartRequestFromThisAppBecomesHeartMail()
+	public void HeartRequestsFromThisAppBecomeHeartMailInOnePoll()
 	{
 		Facebook.Graph["me/apprequests"] = Table("data", new ArrayList {
 			Table("id", "r1", "application", Table("id", Values.FacebookAppID()), "object", Table("id", Values.FacebookHeartObjID()), "from", Table("id", "2001", "name", "Ann")),
+			Table("id", "r4", "application", Table("id", Values.FacebookAppID()), "object", Table("id", Values.FacebookHeartObjID()), "from", Table("id", "2002", "name", "Bob")),
 			Table("id", "r2", "application", Table("id", "other"), "object", Table("id", Values.FacebookHeartObjID()), "from", Table("id", "2002", "name", "Bob")),
 			Table("id", "r3", "from", Table("id", "2002", "name", "Bob")) });
 		int mail = AccountController.GetInstance().getMailDataList().Count;
@@ -131,7 +136,7 @@ public class SocialFacebookTests : SceneTest
 		EngineLoop.Step(45);
 
 		List<MailData> mails = AccountController.GetInstance().getMailDataList();
-		Assert.Equal(mail + 1, mails.Count);
+		Assert.Equal(mail + 2, mails.Count);
 		Assert.Equal(MailType.Heart, mails[mails.Count - 1].mailType);
 		Assert.Equal(2, ((ArrayList)Facebook.Graph["me/apprequests"]["data"]).Count);
 	}

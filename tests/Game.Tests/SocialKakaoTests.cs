@@ -63,9 +63,11 @@ public class SocialKakaoTests : SceneTest
 		KakaoGameInviteKit.instance.energyRequests.Add(new KakaoGameInviteKit.EnergyRequest { id = "2", appUserId = "app2" });
 
 		Click(MenuBtnType.energy_request);
-		Press(Find<EnergyRequestViewController>().uiGrid.GetComponentInChildren<FriendEnergyRequestBtn>());
+		FriendEnergyRequestBtn row = Find<EnergyRequestViewController>().uiGrid.GetComponentInChildren<FriendEnergyRequestBtn>();
+		Press(row);
 		Confirm();
 
+		Assert.False(row.GetComponent<Collider>().enabled);
 		Assert.Equal("app2", Sent[0].receiverId);
 		Assert.Equal(0, Sent[0].data[0]);
 		Assert.Equal("fdid=1", Sent[0].executeUrl);

@@ -108,11 +108,15 @@ public class SocialServicesTests : SceneTest, IDisposable
 	}
 
 	[Fact]
-	public void NoUpdatePromptAppearsWhileTheCargoAsksForNone()
+	public void TheUpdatePromptOfTheCargoOpensTheStore()
 	{
-		EngineLoop.Step(30);
-		Assert.False(Find<MunerisAppVersionController>().requireNewVersion);
-		Assert.False(MenuController.GetInstance().ContainsView(UIViewType.Dialog));
+		Muneris.Muneris.TestSetCargo("needCriticalUpdate", true);
+		LoadTitle();
+		EngineLoop.Step(2);
+		Assert.True(Find<MunerisAppVersionController>().requireNewVersion);
+		Assert.Equal(UIViewType.Dialog, MenuController.GetInstance().GetTopView());
+		Assert.Equal("A new version is out. Please update.", MenuController.GetInstance().dialogText);
+		Assert.Contains("Application.OpenURL " + Values.StoreURL(), Log(() => Click(MenuBtnType.confirm_dialog)));
 	}
 
 	[Fact]
