@@ -132,7 +132,7 @@ public class FacebookController : MonoBehaviour, IMunerisCallback, IFacebookApiC
 	/// </summary>
 	IEnumerator postLoginRoutine()
 	{
-		yield return StartCoroutine(retryRoutineUntilCancel( GetUserIDRoutine() ));
+		yield return StartCoroutine(retryRoutineUntilCancel( GetUserIDRoutine ));
 		if(retryRoutineCancelled)
 		{
 			yield break;
@@ -140,7 +140,7 @@ public class FacebookController : MonoBehaviour, IMunerisCallback, IFacebookApiC
 		if(!askedForPermissions)
 		{
 			askedForPermissions = true;
-			yield return StartCoroutine(retryRoutineUntilCancel( AskForPermissionsRoutine() ));
+			yield return StartCoroutine(retryRoutineUntilCancel( AskForPermissionsRoutine ));
 			if(retryRoutineCancelled)
 			{
 				yield break;
@@ -151,7 +151,7 @@ public class FacebookController : MonoBehaviour, IMunerisCallback, IFacebookApiC
 		friendsInfo.Clear();
 		friendsPics.Clear();
 		invitableFriendsInfo.Clear();
-		yield return StartCoroutine(retryRoutineUntilCancel( GetScoreRoutine() ));
+		yield return StartCoroutine(retryRoutineUntilCancel( GetScoreRoutine ));
 		if(retryRoutineCancelled)
 		{
 			yield break;
@@ -167,12 +167,12 @@ public class FacebookController : MonoBehaviour, IMunerisCallback, IFacebookApiC
 	/// retry dialog logs out and sets retryRoutineCancelled, so every caller must check that flag
 	/// after each step.
 	/// </summary>
-	IEnumerator retryRoutineUntilCancel(IEnumerator coroutine)
+	IEnumerator retryRoutineUntilCancel(Func<IEnumerator> routine)
 	{
 		retryRoutineCancelled = false;
 		bool success = false;
 		do{
-			yield return StartCoroutine(coroutine);
+			yield return StartCoroutine(routine());
 			success = (currentApiException == null);
 			if(!success)
 			{

@@ -50,6 +50,7 @@ namespace Muneris.Facebook
 		public static readonly Dictionary<string, Hashtable> Graph = new Dictionary<string, Hashtable>();
 
 		private static bool loggedIn;
+		private static string failNextPath;
 
 		public static bool IsLoggedIn()
 		{
@@ -80,6 +81,11 @@ namespace Muneris.Facebook
 			FacebookApiException exception = null;
 			if (!loggedIn)
 				exception = new FacebookApiException("Facebook session is not open.");
+			else if (key == failNextPath)
+			{
+				failNextPath = null;
+				exception = new FacebookApiException("The call to " + key + " failed.");
+			}
 			else if (method == HttpMethod.GET)
 				graphObject = Get(key);
 			else
@@ -163,9 +169,16 @@ namespace Muneris.Facebook
 			}
 		}
 
+		/// <summary>For tests only: the next Graph call on this path (without leading '/') answers an error.</summary>
+		public static void TestFailNextCall(string path)
+		{
+			failNextPath = path;
+		}
+
 		internal static void Reset()
 		{
 			loggedIn = false;
+			failNextPath = null;
 			Graph.Clear();
 			LocalUserId = "1000";
 			LocalUserName = "Local Player";

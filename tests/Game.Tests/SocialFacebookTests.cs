@@ -65,6 +65,15 @@ public class SocialFacebookTests : SceneTest
 		Assert.True(Find<MainViewController>().loginBtnObj.activeSelf);
 		Assert.False(Find<MainViewController>().rankingListObj.activeSelf);
 		Assert.Equal(string.Empty, FacebookController.Instance.UserID);
+
+		// Logging in again while the score load fails once: the retry dialog's Retry loads the scores anew.
+		Facebook.TestFailNextCall(Values.FacebookAppID() + "/scores");
+		ClickAndWait(MenuBtnType.facebook_login);
+		Assert.Equal(UIViewType.Confirm, MenuController.GetInstance().GetTopView());
+		ClickAndWait(MenuBtnType.confirm_positive);
+		Assert.NotEqual(UIViewType.Confirm, MenuController.GetInstance().GetTopView());
+		Assert.True(Find<MainViewController>().rankingListObj.activeSelf);
+		Assert.Equal(300, FacebookController.Instance.UserScore);
 	}
 
 	[Fact]
