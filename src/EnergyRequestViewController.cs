@@ -38,7 +38,7 @@ public class EnergyRequestViewController : MonoBehaviour {
 	
 	void OnEnable () {
 		if (pendUpdateElements) {
-			StartCoroutine(setElements());
+			StartCoroutine("setElements");
 			pendUpdateElements = false;
 		}
 	}

@@ -40,7 +40,7 @@ public class TellRequestViewController : MonoBehaviour {
 
 	void OnEnable() {
 		if (pendUpdateElements) {
-			StartCoroutine(setElements());
+			StartCoroutine("setElements");
 			pendUpdateElements = false;
 		}
 	}
