@@ -68,6 +68,7 @@ public class ReceiveEnergyBtn : MonoBehaviour {
 
     public void updateFdInfo(string name, int mark) {
         uiLabel_name.text = name;
+        uiLabel_mark.text = mark.ToString("N0");
     }
 
     [ContextMenu("test info")]

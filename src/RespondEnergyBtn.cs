@@ -75,6 +75,7 @@ public class RespondEnergyBtn : MonoBehaviour {
     public void updateFdInfo(string name, int mark, bool blocked)
     {
         uiLabel_name.text = name;
+        uiLabel_mark.text = mark.ToString("N0");
         if (blocked)
         {
             GetComponent<UIButton>().UpdateColor(false, true);
