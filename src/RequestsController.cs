@@ -659,8 +659,8 @@ public class RequestsController : MonoBehaviour {
 
         if (www_img.error == null)
         {
-            uit_fd.mainTexture = www_img.texture;
             urlTextureMap[url] = www_img.texture;
+            uit_fd.mainTexture = urlTextureMap[url];
         }
     }
 
@@ -750,7 +750,7 @@ public class RequestsController : MonoBehaviour {
             }
         }
 
-        // cachedLastScore keeps the best of the stored score and the score from the last call, so
+        // cachedLastScore keeps the best of the stored score and the scores of earlier calls, so
         // a friend already passed is not listed again.
         if (last > cachedLastScore)
             cachedLastScore = last;
@@ -773,7 +773,8 @@ public class RequestsController : MonoBehaviour {
                 }
             }
         }
-        cachedLastScore = score;
+        if (score > cachedLastScore)
+            cachedLastScore = score;
     }
     public void ToldFd(string id)
     {
