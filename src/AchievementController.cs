@@ -70,9 +70,10 @@ public class AchievementController
 		CharactersController.OnCharLvlUp -= onCharLvlUp;
 		EquipmentsController.OnEquLvlUp -= onEquipLvlUp;
 
-		// After this the instance can no longer be used, and GetInstance still returns it.
+		// After this the instance can no longer be used, so GetInstance makes a new one.
 		_achievementProfiles = null;
 		_rewardedAchievementIds = null;
+		_Instance = null;
 	}
 
 	public void storeRewardedAchievementIds()

@@ -48,9 +48,7 @@ public class KakaoController : MonoBehaviour {
 			if (ES2.Exists(LocalSaveConfig.GetSavePath(config.radFileName), LocalSaveConfig.ES2Config))
 				_rData = ESXMLSerializer.Deserialize<RAD>(config.radFileName);
 			if (_rData == null) {
-				// A new account: values a loaded RAD gets through its setters, which init does not hash
-				// again (heartRegenTime) or cannot hash while null (rewardedAchievementIds, which
-				// AchievementController splits): no heart due, no achievement rewarded.
+				// A new account: no heart due, no achievement rewarded.
 				_rData = new RAD();
 				_rData.heartRegenTime = 0d;
 				_rData.rewardedAchievementIds = string.Empty;

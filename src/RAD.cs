@@ -201,7 +201,7 @@ public class RAD {
 	}
 
 	private string _rewardedAchievementIdsh;
-	private string _rewardedAchievementIds;
+	private string _rewardedAchievementIds = string.Empty;
 	public string rewardedAchievementIds {
 		get {
 			return verifyAndGet( _rewardedAchievementIds, _rewardedAchievementIdsh );
@@ -241,6 +241,7 @@ public class RAD {
 		_goldSpentSh = getH( _goldSpent.ToString() );
 		_rewardedAchievementIdsh = getH( _rewardedAchievementIds );
 		_heartsh = getH( _hearts.ToString() );
+		_heartRegenTimeh = getH( _heartRegenTime.ToString() );
 
 		{
 			GameSessionDataType[] gamesessionTypes = (GameSessionDataType[])Enum.GetValues( typeof( GameSessionDataType ) );

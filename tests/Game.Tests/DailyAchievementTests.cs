@@ -37,6 +37,13 @@ public class DailyAchievementTests : SceneTest
 		Assert.Equal(6, Data.lvl);
 		Assert.Single(rewarded);
 		Assert.Equal("level_5", Data.rewardedAchievementIds);
+
+		// Account data made afresh has rewarded nothing; a destroyed controller gives way to a new one.
+		RAD fresh = new RAD();
+		fresh.init();
+		Assert.Equal(string.Empty, fresh.rewardedAchievementIds);
+		AchievementController.GetInstance().destroy();
+		Assert.Equal(0, AchievementController.GetInstance().getAchievementProfileCount());
 	}
 
 	[Fact]

@@ -60,6 +60,11 @@ public class ShopTests : SceneTest
 		// Due at -1300, -700 and -100 s: three hearts; the next one 500 s from now.
 		Assert.Equal(4, Data.hearts);
 		Assert.Equal(due + 1800d, Data.heartRegenTime);
+
+		// Account data made afresh has no heart due.
+		RAD fresh = new RAD();
+		fresh.init();
+		Assert.Equal(0d, fresh.heartRegenTime);
 	}
 
 	[Fact]
