@@ -23,7 +23,8 @@ public class AccountController : MonoBehaviour {
 
 	/// <summary>
 	/// Starts true so the first reloadData is not mistaken for one already running. reloadData sets
-	/// it false while it works and true again only after a successful reload.
+	/// it false while it works and true again after a successful reload or the player's answer to
+	/// its failure dialog.
 	/// </summary>
 	private bool dataLoaded = true;
 	/// <summary>
@@ -139,6 +140,7 @@ public class AccountController : MonoBehaviour {
 
 			if(LocalData == null) {
 				// perhaps account file is modified.
+				initLocalData();
 			}
 			
 			if(_Native_GetStoreID() != _Native_GetDefaultLanguage() + _config.fileSize + FacebookController.displayName)
@@ -213,6 +215,7 @@ public class AccountController : MonoBehaviour {
 		// shows only the timeout dialog.
 		if(timedOut) {
 			yield return StartCoroutine(MenuController.GetInstance().ShowTimeoutRetryDialog ());			
+			DataLoaded = true;
 			if(MenuController.GetInstance().confirmResponse) {
 				yield return StartCoroutine (reloadData());
 				yield break;
@@ -225,6 +228,7 @@ public class AccountController : MonoBehaviour {
 		}
 		if(failed) {
 			yield return StartCoroutine(MenuController.GetInstance().ShowFailedRetryDialog (failStatus, failMessage));
+			DataLoaded = true;
 			
 			if(MenuController.GetInstance().confirmResponse) {
 				yield return StartCoroutine (reloadData());
@@ -327,9 +331,9 @@ public class AccountController : MonoBehaviour {
 		// skills
 		if(!activatedOnly) { for(int i = 0; i < Data.ps.Length; i++) { if(Data.ps[i] > 0) ownedIds.Add("ps_" + i.ToString("00") + "_" + Data.ps[i].ToString("00")); }}
 		else {
-			string cskillid = getOwnedCharFromCharNum(Values.CharNum (Data.charID));
-			if(cskillid != null)
-				ownedIds.Add(cskillid);
+			int cnum = Values.CharNum (Data.charID);
+			if(Data.ps[cnum] > 0)
+				ownedIds.Add("ps_" + cnum.ToString("00") + "_" + Data.ps[cnum].ToString("00"));
 		}
 		
 		// gloval ability
@@ -375,14 +379,13 @@ public class AccountController : MonoBehaviour {
 	
 	/// <summary>
 	/// Returns the array index held in the id. "ga"/"ps" digits sit at 3-4, "p_"/"c_" at 2-3, e.g.
-	/// "c_03_07" gives 3. Index 00 trims to empty and int.Parse throws, so these prefixes only
-	/// parse nonzero indices.
+	/// "c_03_07" gives 3, "c_00_07" gives 0.
 	/// </summary>
 	public int getOwnedIdNum(string id) {
-		if(id.StartsWith("ga")) { string n = id.Substring(3, 2).TrimStart('0'); return int.Parse(n); }
-		if(id.StartsWith("p_")) { string n = id.Substring(2, 2).TrimStart('0'); return int.Parse(n); }
-		if(id.StartsWith("ps")) { string n = id.Substring(3, 2).TrimStart('0'); return int.Parse(n); }
-		if(id.StartsWith("c_")) { string n = id.Substring(2, 2).TrimStart('0'); return int.Parse(n); }
+		if(id.StartsWith("ga")) { string n = id.Substring(3, 2); return int.Parse(n); }
+		if(id.StartsWith("p_")) { string n = id.Substring(2, 2); return int.Parse(n); }
+		if(id.StartsWith("ps")) { string n = id.Substring(3, 2); return int.Parse(n); }
+		if(id.StartsWith("c_")) { string n = id.Substring(2, 2); return int.Parse(n); }
 		if(id.StartsWith("s")) { return Values.SkillNum(id); }
 		if(id.StartsWith("e")) { return Values.EquNum(id); }
 		return 0;

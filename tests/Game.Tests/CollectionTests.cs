@@ -57,6 +57,7 @@ public class CollectionTests : SceneTest
 		Assert.Equal("2", view.lvLabel.text);
 		Assert.Equal(65000 - 17000 - 500, Data.gold);
 		Assert.Equal(new[] { "p_02_02", "ps_02_02" }, Items.FindAll(id => id.StartsWith("p")));
+		Assert.Equal(new[] { "p_02_02", "ps_02_02" }, AccountController.GetInstance().getOwnedIds(true).FindAll(id => id.StartsWith("p")));
 
 		Click(MenuBtnType.select_prev_char);
 		PressAndSettle(view.selectBtn);
