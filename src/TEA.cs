@@ -16,7 +16,7 @@ public sealed class TEA : iTEA
                 uint[] K = FormatKey(MD5.Encrypt(Key));
 
                 // Add padding if needed
-                byte[] StringBytes = System.Text.Encoding.ASCII.GetBytes(Data);
+                byte[] StringBytes = System.Text.Encoding.UTF8.GetBytes(Data);
                 if (StringBytes.Length % 8 != 0)
                 {
                     int paddedLength = StringBytes.Length;
@@ -82,7 +82,7 @@ public sealed class TEA : iTEA
                     Output += ConvertUIntToString(v[1]);
                 }
 
-                return Output.Replace("\0", "");
+                return Encoding.UTF8.GetString(Encoding.GetEncoding(28591).GetBytes(Output)).Replace("\0", "");
             }
             catch (Exception)
             {

@@ -404,6 +404,7 @@ public class ToolsTests
 		Assert.Matches("^[0-9a-f]{32}$", secret);
 		Assert.Equal("gold=1500;gems=3", tea.Decrypt(secret, key));
 		Assert.Equal("odd", tea.Decrypt(tea.Encrypt("odd", key), key));
+		Assert.Equal("café 한글", tea.Decrypt(tea.Encrypt("café 한글", key), key));
 		Assert.NotEqual("gold=1500;gems=3", tea.Decrypt(secret, new clsMd5().Encrypt("other-id")));
 		// ArrayHelper pads TEA's blocks; its other helpers compare and shorten arrays.
 		Assert.True(ArrayHelper.AreEqual(new object[] { 1, "a" }, new object[] { "1", "a" }));
