@@ -181,17 +181,17 @@ return 27000+(lvl-1)*2000+((lvl>2)?1000:0);
 return 0;
 }//End of getLvlCharCompPrice()
 /// <summary>
-/// Only shows a congratulation pop-up for a level threshold whose character is not yet owned; it
-/// grants nothing.
+/// Only shows a congratulation pop-up for a level threshold just passed whose character is not yet
+/// owned; it grants nothing.
 /// </summary>
 void checkUnlockCharByLvl(int lvl,int newLvl,int gold,int gems){
-if(newLvl>=15 && AccountController.GetInstance().getOwnedCharFromCharNum(2)==null){
+if(lvl<15 && newLvl>=15 && AccountController.GetInstance().getOwnedCharFromCharNum(2)==null){
 MenuController.GetInstance().ShowPopUp(string.Format(Localization.instance.Get("You have unlocked \n{0}."),Strings.CharName(2)),Localization.instance.Get("Congratulations!"));
 }//End if
-if(newLvl>=30 && AccountController.GetInstance().getOwnedCharFromCharNum(4)==null){
+if(lvl<30 && newLvl>=30 && AccountController.GetInstance().getOwnedCharFromCharNum(4)==null){
 MenuController.GetInstance().ShowPopUp(string.Format(Localization.instance.Get("You have unlocked \n{0}."),Strings.CharName(4)),Localization.instance.Get("Congratulations!"));
 }//End if
-if(newLvl>=50 && AccountController.GetInstance().getOwnedCharFromCharNum(6)==null){
+if(lvl<50 && newLvl>=50 && AccountController.GetInstance().getOwnedCharFromCharNum(6)==null){
 MenuController.GetInstance().ShowPopUp(string.Format(Localization.instance.Get("You have unlocked \n{0}."),Strings.CharName(6)),Localization.instance.Get("Congratulations!"));
 }//End if
 }//End of checkUnlockCharByLvl()

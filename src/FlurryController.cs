@@ -108,11 +108,9 @@ public class FlurryController : MonoBehaviour, IMunerisCallback, IProductMessage
                 Muneris.AppEvent.AppEvents.Report("Tutorial");
                 break;
             case MenuBtnType.start_draw_equ:
-                // The type is written into eventData, but the report on the next lines is sent
-                // without it.
                 System.Collections.Hashtable eventData = new System.Collections.Hashtable();
                 eventData["type"] = prm.ToString();
-                Muneris.AppEvent.AppEvents.Report("Draw Equipment");
+                Muneris.AppEvent.AppEvents.Report("Draw Equipment", eventData);
                 break;
             case MenuBtnType.to_mail:
             case MenuBtnType.to_gift:
