@@ -370,7 +370,7 @@ public class PlayerController : MonoBehaviour
 				StageController.GetInstance().activateWings();
 				resurrectWithWing();
 			}
-			if(_deathTimeOut <= 0){
+			else if(_deathTimeOut <= 0){
 				currentAction = playerAction.dead;
 				raiseEvent(playerEventType.playerDied, this);
 			}

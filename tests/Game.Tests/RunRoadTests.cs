@@ -157,6 +157,21 @@ public class RunRoadTests : RunScene
 		Assert.Equal(PlayerController.playerAction.running, Runner.currentAction);
 		Assert.True(Runner.isInvincible);
 		Assert.False(Stage.WingActive);
+
+		// Wings from a stage event save the runner too when one slow frame takes the whole wait, with no death told.
+		bool died = false;
+		PlayerController.PlayerEvent += (type, player) => died |= type == PlayerController.playerEventType.playerDied;
+		Play(100);
+		Modifier("sem", "get_res", "begin", "1");
+		Play(2);
+		Assert.True(Stage.WingActive);
+		StumbleUntilCaught();
+		float frame = EngineLoop.FixedDeltaTime;
+		EngineLoop.FixedDeltaTime = 0.5f;
+		try { EngineLoop.Step(1); }
+		finally { EngineLoop.FixedDeltaTime = frame; }
+		Assert.Equal(PlayerController.playerAction.running, Runner.currentAction);
+		Assert.False(died);
 	}
 
 	[Fact]
