@@ -793,6 +793,9 @@ public class PlayerController : MonoBehaviour
         { 
             _isBoosting = true;
 
+            // A bird kept through the invincibility after the last boost goes before the new one.
+            if (_bird)
+                Destroy(_bird);
             _bird = GameObject.Instantiate(boostingBird) as GameObject;
             _bird.transform.position = transform.position;
             _bird.transform.rotation = transform.rotation;

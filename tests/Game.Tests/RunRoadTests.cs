@@ -187,6 +187,15 @@ public class RunRoadTests : RunScene
 		Assert.True(Runner.isBoosting);
 		Play(30);
 		Assert.True(Stage.WingActive);
+		// A boost taken in the invincibility after the last one: the runner carries one bird.
+		for (int i = 0; i < 120 && Runner.isBoosting; i++) Play(1);
+		Assert.True(Runner.isInvincible);
+		Modifier("sem", "use_boost_1", "begin", "1");
+		Play(2);
+		Assert.True(Runner.isBoosting);
+		int birds = 0;
+		foreach (Transform child in Runner.transform) if (child.name == "boostingBird(Clone)") birds++;
+		Assert.Equal(1, birds);
 		for (int i = 0; i < 600 && StageInfoController.GetInstance().CurrentMagnetPicked == 0; i++) Play(1);
 		Assert.True(Runner.magnetActive);
 
