@@ -447,7 +447,7 @@ public class RoadController : MonoBehaviour
 			for (int i = 0; i < queue._creationQueue.Count; i++)
 			{
 				_TQueue_1._creationQueue.Add(queue._creationQueue[i]);
-				_TQueue_2._creationQueue.Add(queue._creationQueue[i]);
+				_TQueue_2._creationQueue.Add(new RoadCreationQueueItem(queue._creationQueue[i].type, queue._creationQueue[i].quantity, queue._creationQueue[i].enableZScale));
 			}
 
 			// The branches start with opposite last-turn sides, so their first corners are steered

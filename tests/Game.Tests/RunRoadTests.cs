@@ -22,11 +22,16 @@ public class RunRoadTests : RunScene
 		Assert.True(ahead.mesh.activeSelf);
 
 		// A fork queued as the game's own courses queue their tiles (once no other fork is ahead): the runner takes its
-		// left branch.
+		// left branch. Each branch gets the two switch tiles queued after the fork.
+		List<string> branches = new List<string>();
+		RoadController.OnCellCreated += (cell, num, queue, type) => { if (type != CellQueueType.Main) branches.Add(type + " " + cell.type); };
 		for (int i = 0; i < 600 && RoadController.GetInstance().IsInTTileMode; i++) Play(1);
+		branches.Clear();
 		RoadController.GetInstance().addToCurrentCreationQueue(new RoadCreationQueueItem(RoadCell.cellType.T_Tile, 1, false));
+		RoadController.GetInstance().addToCurrentCreationQueue(new RoadCreationQueueItem(RoadCell.cellType.I_Tile_Switch, 2, false));
 		for (int i = 0; i < 600 && Cell.type != RoadCell.cellType.T_Tile; i++) Play(1);
 		Assert.Equal(RoadCell.cellType.T_Tile, Cell.type);
+		Assert.Equal(new[] { "T_1 I_Tile_Switch", "T_2 I_Tile_Switch", "T_1 I_Tile_Switch", "T_2 I_Tile_Switch" }, branches.GetRange(0, 4));
 		Play(30);
 		Assert.True(Runner.distanceTravelledThisFrame > 1.5f * start);
 		CellQueueType other = Cell.queueType == CellQueueType.T_1 ? CellQueueType.T_2 : CellQueueType.T_1;
