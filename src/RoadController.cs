@@ -366,12 +366,15 @@ public class RoadController : MonoBehaviour
 		float zScale = 1;
 
 		RoadCell.cellType typeToCreate = RoadCell.cellType.I_Tile;
+		bool halfCopy = false;
 
 		// Queued items take priority over random picks. Each pick uses up one unit of the front
 		// item, and random length is only allowed on straights flagged enableZScale.
 		if (queue._creationQueue.Count > 0)
 		{
 			typeToCreate = queue._creationQueue[0].type;
+			// Only the copy that doubles a half tile is queued as a half tile with enableZScale.
+			halfCopy = RoadCell.IsHalfType(typeToCreate) && queue._creationQueue[0].enableZScale;
 			queue._creationQueue[0].quantity--;
 
 			if (typeToCreate == RoadCell.cellType.I_Tile && queue._creationQueue[0].enableZScale)
@@ -475,10 +478,10 @@ public class RoadController : MonoBehaviour
 		{
 			queue._createdCellsSinceLastCorner = 0;
 		}
-		if (_config.doubleHalfTileLength && RoadCell.IsHalfType(typeToCreate))
+		if (_config.doubleHalfTileLength && RoadCell.IsHalfType(typeToCreate) && !halfCopy)
 		{
 			// The item is inserted at the front, so it is built on the next step, ahead of any
-			// other queued item.
+			// other queued item. The copy itself is not doubled again.
 			queue._creationQueue.Insert(0, new RoadCreationQueueItem(typeToCreate, 1, true));
 		}
 		else if (_config.alwaysITilesBetweenObstacles && RoadCell.IsObstacle(typeToCreate))
