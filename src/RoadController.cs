@@ -70,6 +70,9 @@ public class RoadController : MonoBehaviour
 
 	private RoadCell _currentCell = null;
 
+	// The release of the branch not taken at the last fork, stopped by cleanup.
+	private Coroutine _releaseBranch;
+
 	#region Queue Properties
 
 	public CellQueue MainQueue
@@ -967,11 +970,11 @@ public class RoadController : MonoBehaviour
 
 			if (currentCellQueueType == CellQueueType.T_1)
 			{
-				StartCoroutine(releaseAllCellsInQueueAsync(_TQueue_2));
+				_releaseBranch = StartCoroutine(releaseAllCellsInQueueAsync(_TQueue_2));
 			}
 			else
 			{
-				StartCoroutine(releaseAllCellsInQueueAsync(_TQueue_1));
+				_releaseBranch = StartCoroutine(releaseAllCellsInQueueAsync(_TQueue_1));
 			}
 		}
 
@@ -1159,6 +1162,7 @@ public class RoadController : MonoBehaviour
 
 		releaseAllCells();
 		deletePools();
+		deletePool_interior_before();
 
 		_mainQueue._creationQueue.Clear();
 		_TQueue_1._creationQueue.Clear();
@@ -1898,7 +1902,8 @@ public class RoadController : MonoBehaviour
 	/// </summary>
 	private void releaseAllCells()
 	{
-		StopCoroutine("releaseAllCellsInQueueAsync");
+		if (_releaseBranch != null)
+			StopCoroutine(_releaseBranch);
 
 		releaseAllCellsInQueue(_mainQueue);
 		releaseAllCellsInQueue(_TQueue_1);

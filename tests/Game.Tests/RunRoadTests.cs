@@ -55,6 +55,36 @@ public class RunRoadTests : RunScene
 		EngineLoop.Step(2);
 		Assert.Equal(UIViewType.Result, Menu.GetTopView());
 		Assert.Equal("200 m", Find<InGameViewController>().distLabel.text);
+
+		// Back at the title the road's tiles go with their pools, the end tunnel's interior too.
+		GameObject interior = Cell.mesh;
+		Click(MenuBtnType.to_title_from_game_try);
+		Assert.True(interior == null);
+
+		// With half tiles doubled each is built twice, then the road goes on.
+		Stage._config.maxDistBase = 2000;
+		RoadController.GetInstance()._config.doubleHalfTileLength = true;
+		List<RoadCell.cellType> built = new List<RoadCell.cellType>();
+		RoadController.OnCellCreated += (cell, num, queue, type) => built.Add(cell.type);
+		StartStage("39. Btn_1");
+		int half = -1;
+		for (int i = 0; i < 900 && (half < 0 || built.Count < half + 3); i++, half = built.FindIndex(RoadCell.IsHalfType)) Play(1);
+		Assert.Equal(built[half], built[half + 1]);
+		Assert.NotEqual(built[half], built[half + 2]);
+
+		// A run left just after a fork: the branch not taken is released no further once the road is cleaned up.
+		for (int i = 0; i < 600 && RoadController.GetInstance().IsInTTileMode; i++) Play(1);
+		RoadController.GetInstance().addToCurrentCreationQueue(new RoadCreationQueueItem(RoadCell.cellType.T_Tile, 1, false));
+		for (int i = 0; i < 600 && Cell.type != RoadCell.cellType.T_Tile; i++) Play(1);
+		for (int i = 0; i < 60 && Cell.type == RoadCell.cellType.T_Tile; i++) Play(1);
+		int late = 0;
+		RoadController.OnBeginCellRelease += cell => late += RoadController.GetInstance().inited ? 0 : 1;
+		Click(MenuBtnType.game_pause);
+		Click(MenuBtnType.game_quit);
+		EngineLoop.Step(2);
+		Click(MenuBtnType.to_title_from_game_try);
+		EngineLoop.Step(15);
+		Assert.Equal(0, late);
 	}
 
 	// Runs on until the runner is under control on a plain straight with another after it, where a move meets
