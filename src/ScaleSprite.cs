@@ -13,7 +13,7 @@ public class ScaleSprite : MonoBehaviour {
 		float scaleY = transform.localScale.y;
 		
 		foreach(UISprite j in GetComponentsInChildren<UISprite>()) {
-			j.transform.position = new Vector3(j.transform.position.x * scaleX, j.transform.position.y*scaleY, j.transform.position.z);
+			j.transform.localPosition = new Vector3(j.transform.localPosition.x * scaleX, j.transform.localPosition.y*scaleY, j.transform.localPosition.z);
 			// The cast truncates, so repeated use can shrink sizes by rounding.
 			j.width = (int)(j.width * scaleX);
 			j.height = (int)(j.height * scaleY);

@@ -282,6 +282,14 @@ public class ToolsTests
 		Near(new Vector3(20f, 5f, 0f), s.transform.localPosition);
 		Assert.Equal(new int[] { 200, 50, 40 }, new int[] { s.width, s.height, label.fontSize });
 		Near(Vector3.one, scaled.transform.localScale);
+		// Away from the origin the children keep their place in the object.
+		GameObject moved = Obj("Moved");
+		moved.transform.position = new Vector3(100f, 50f, 0f);
+		moved.transform.localScale = new Vector3(2f, 0.5f, 1f);
+		s = Add<UISprite>("Sprite", moved.transform);
+		s.transform.localPosition = new Vector3(10f, 10f, 0f);
+		Menu(moved.AddComponent<ScaleSprite>(), "Scale");
+		Near(new Vector3(120f, 55f, 0f), s.transform.position);
 
 		UIAtlas a = Add<UIAtlas>("A"), b = Add<UIAtlas>("B"), x = Add<UIAtlas>("X");
 		SpriteTweaker tweaker = Add<SpriteTweaker>("Tweaker");
