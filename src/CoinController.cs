@@ -72,12 +72,13 @@ transform.localPosition = new Vector3(transform.localPosition.x, Mathf.Lerp(tran
 
 //Initialize CoinController with assosiated RoadCell
 public void init(RoadCell cell){
-// The original position is captured only on the first init, so a reused coin keeps its authored
-// spot rather than a moved one.
+// The original x and y are captured only on the first init, so a reused coin keeps its authored
+// spot rather than a moved one; z is taken on each init, as the coin set stretches it to the cell.
 if(!this.inited){
 this._originalPos = transform.localPosition;
 this.inited = true;
 }
+this._originalPos.z = transform.localPosition.z;
 //Assign road cell
 _belongedTo=cell;
 //Reset the magnet attraction
