@@ -205,10 +205,10 @@ public class CellCollider : MonoBehaviour {
 			
 			if(player.currentAction != PlayerController.playerAction.jumping && player.cellProgress >= startProgress && player.cellProgress <= endProgress && player.tilt-_playerRadiusX >= leftEdge && player.tilt+_playerRadiusX <= rightEdge) {
 				if(player.tilt+_playerRadiusX <= leftEdge + lean2EdgeWidth || player.tilt-_playerRadiusX >= rightEdge - lean2EdgeWidth) {
-					// Lean 2 shares the lean 1 stumble flag, so a stumble in either zone blocks a
-					// further stumble from both.
-					if(!_hasStumbled1) {
-						_hasStumbled1 = true;
+					// Lean 2 has its own stumble flag, so a stumble in one zone does not block a
+					// stumble in the other.
+					if(!_hasStumbled2) {
+						_hasStumbled2 = true;
 						returnValue = PlayerController.playerCollisionResult.noLeanStumble;
 					}
 				} else {//Bump

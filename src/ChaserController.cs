@@ -94,8 +94,8 @@ animation.CrossFade(getRandomAnimation(clipsRun));
 
 //Receive event from PlayerController
 public void playerEvent(PlayerController.playerEventType eventType,PlayerController player){
-//Skip if no deaths
-if(GlobalSettings.GetInstance().noChaserDeaths)return;
+//Skip if no deaths; the running animation below is still refreshed
+if(GlobalSettings.GetInstance().noChaserDeaths && eventType!=PlayerController.playerEventType.stateChange)return;
 
 //...............................
 if(eventType==PlayerController.playerEventType.playerStumbled){

@@ -71,5 +71,8 @@ public class ParticlesOnEnable : MonoBehaviour
                 Destroy(ps[i].gameObject, 2.0f);
             }
         }
+        // The holder made in Start goes with them.
+        if (psParent != null)
+            Destroy(psParent, 2.0f);
     }
 }

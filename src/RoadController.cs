@@ -543,7 +543,7 @@ public class RoadController : MonoBehaviour
 			retries--;
 		} while (!canCreateCell((RoadCell.cellType) type, queue, 1) && retries > 0);
 
-		if (retries == 0) type = 0;
+		if (retries == 0 && !canCreateCell((RoadCell.cellType) type, queue, 1)) type = 0;
 
 		if (type == (int) RoadCell.cellType.L_Tile || type == (int) RoadCell.cellType.T_Tile) //L / T Tile
 		{
@@ -654,10 +654,11 @@ public class RoadController : MonoBehaviour
 			emptyCell = queue._roadCells.Find(obj => obj.inUse == false);
 		}
 
-		// With no free cell, nothing is built, and the fetched pool item is not returned to its
-		// pool here.
+		// With no free cell, nothing is built, and the fetched pool item goes back to its pool.
 		if (emptyCell == null)
 		{
+			if (poolItem != null)
+				getPool(cellType, queue._currentSubset, zScale).release(poolItem);
 			return;
 		}
 
@@ -2018,10 +2019,10 @@ public class RoadController : MonoBehaviour
 
 
 	/// <summary>
-	/// Averages randZRolls uniform draws over [0, randZf.Length), then shifts the result by half
-	/// the table length and wraps anything past the end back to the start. With the one-entry
-	/// table, each average lies in [0, 1), the shift gives [0.5, 1.5), values above 1 wrap to [0,
-	/// 0.5), and the index is therefore always 0, which gives a scale of 1.
+	/// Averages randZRolls uniform draws over [0, randZf.Length], then shifts the result by half
+	/// the table length and wraps anything at or past the end back to the start. With the one-entry
+	/// table, each average lies in [0, 1], the shift gives [0.5, 1.5], values from 1 wrap to [0,
+	/// 0.5], and the index is therefore always 0, which gives a scale of 1.
 	/// </summary>
 	private float getRandZScale()
 	{
@@ -2039,7 +2040,7 @@ public class RoadController : MonoBehaviour
 
 		totalRand += randZf.Length/2f;
 
-		if (totalRand > randZf.Length)
+		if (totalRand >= randZf.Length)
 		{
 			totalRand -= randZf.Length;
 		}
