@@ -370,7 +370,7 @@ public class PlayerController : MonoBehaviour
 				StageController.GetInstance().activateWings();
 				resurrectWithWing();
 			}
-			if(_deathTimeOut <= 0){
+			else if(_deathTimeOut <= 0){
 				currentAction = playerAction.dead;
 				raiseEvent(playerEventType.playerDied, this);
 			}
@@ -793,6 +793,9 @@ public class PlayerController : MonoBehaviour
         { 
             _isBoosting = true;
 
+            // A bird kept through the invincibility after the last boost goes before the new one.
+            if (_bird)
+                Destroy(_bird);
             _bird = GameObject.Instantiate(boostingBird) as GameObject;
             _bird.transform.position = transform.position;
             _bird.transform.rotation = transform.rotation;

@@ -70,6 +70,9 @@ public class RoadController : MonoBehaviour
 
 	private RoadCell _currentCell = null;
 
+	// The release of the branch not taken at the last fork, stopped by cleanup.
+	private Coroutine _releaseBranch;
+
 	#region Queue Properties
 
 	public CellQueue MainQueue
@@ -366,12 +369,15 @@ public class RoadController : MonoBehaviour
 		float zScale = 1;
 
 		RoadCell.cellType typeToCreate = RoadCell.cellType.I_Tile;
+		bool halfCopy = false;
 
 		// Queued items take priority over random picks. Each pick uses up one unit of the front
 		// item, and random length is only allowed on straights flagged enableZScale.
 		if (queue._creationQueue.Count > 0)
 		{
 			typeToCreate = queue._creationQueue[0].type;
+			// Only the copy that doubles a half tile is queued as a half tile with enableZScale.
+			halfCopy = RoadCell.IsHalfType(typeToCreate) && queue._creationQueue[0].enableZScale;
 			queue._creationQueue[0].quantity--;
 
 			if (typeToCreate == RoadCell.cellType.I_Tile && queue._creationQueue[0].enableZScale)
@@ -447,7 +453,7 @@ public class RoadController : MonoBehaviour
 			for (int i = 0; i < queue._creationQueue.Count; i++)
 			{
 				_TQueue_1._creationQueue.Add(queue._creationQueue[i]);
-				_TQueue_2._creationQueue.Add(queue._creationQueue[i]);
+				_TQueue_2._creationQueue.Add(new RoadCreationQueueItem(queue._creationQueue[i].type, queue._creationQueue[i].quantity, queue._creationQueue[i].enableZScale));
 			}
 
 			// The branches start with opposite last-turn sides, so their first corners are steered
@@ -475,10 +481,10 @@ public class RoadController : MonoBehaviour
 		{
 			queue._createdCellsSinceLastCorner = 0;
 		}
-		if (_config.doubleHalfTileLength && RoadCell.IsHalfType(typeToCreate))
+		if (_config.doubleHalfTileLength && RoadCell.IsHalfType(typeToCreate) && !halfCopy)
 		{
 			// The item is inserted at the front, so it is built on the next step, ahead of any
-			// other queued item.
+			// other queued item. The copy itself is not doubled again.
 			queue._creationQueue.Insert(0, new RoadCreationQueueItem(typeToCreate, 1, true));
 		}
 		else if (_config.alwaysITilesBetweenObstacles && RoadCell.IsObstacle(typeToCreate))
@@ -537,7 +543,7 @@ public class RoadController : MonoBehaviour
 			retries--;
 		} while (!canCreateCell((RoadCell.cellType) type, queue, 1) && retries > 0);
 
-		if (retries == 0) type = 0;
+		if (retries == 0 && !canCreateCell((RoadCell.cellType) type, queue, 1)) type = 0;
 
 		if (type == (int) RoadCell.cellType.L_Tile || type == (int) RoadCell.cellType.T_Tile) //L / T Tile
 		{
@@ -648,10 +654,11 @@ public class RoadController : MonoBehaviour
 			emptyCell = queue._roadCells.Find(obj => obj.inUse == false);
 		}
 
-		// With no free cell, nothing is built, and the fetched pool item is not returned to its
-		// pool here.
+		// With no free cell, nothing is built, and the fetched pool item goes back to its pool.
 		if (emptyCell == null)
 		{
+			if (poolItem != null)
+				getPool(cellType, queue._currentSubset, zScale).release(poolItem);
 			return;
 		}
 
@@ -964,11 +971,11 @@ public class RoadController : MonoBehaviour
 
 			if (currentCellQueueType == CellQueueType.T_1)
 			{
-				StartCoroutine(releaseAllCellsInQueueAsync(_TQueue_2));
+				_releaseBranch = StartCoroutine(releaseAllCellsInQueueAsync(_TQueue_2));
 			}
 			else
 			{
-				StartCoroutine(releaseAllCellsInQueueAsync(_TQueue_1));
+				_releaseBranch = StartCoroutine(releaseAllCellsInQueueAsync(_TQueue_1));
 			}
 		}
 
@@ -1156,6 +1163,7 @@ public class RoadController : MonoBehaviour
 
 		releaseAllCells();
 		deletePools();
+		deletePool_interior_before();
 
 		_mainQueue._creationQueue.Clear();
 		_TQueue_1._creationQueue.Clear();
@@ -1895,7 +1903,8 @@ public class RoadController : MonoBehaviour
 	/// </summary>
 	private void releaseAllCells()
 	{
-		StopCoroutine("releaseAllCellsInQueueAsync");
+		if (_releaseBranch != null)
+			StopCoroutine(_releaseBranch);
 
 		releaseAllCellsInQueue(_mainQueue);
 		releaseAllCellsInQueue(_TQueue_1);
@@ -2010,10 +2019,10 @@ public class RoadController : MonoBehaviour
 
 
 	/// <summary>
-	/// Averages randZRolls uniform draws over [0, randZf.Length), then shifts the result by half
-	/// the table length and wraps anything past the end back to the start. With the one-entry
-	/// table, each average lies in [0, 1), the shift gives [0.5, 1.5), values above 1 wrap to [0,
-	/// 0.5), and the index is therefore always 0, which gives a scale of 1.
+	/// Averages randZRolls uniform draws over [0, randZf.Length], then shifts the result by half
+	/// the table length and wraps anything at or past the end back to the start. With the one-entry
+	/// table, each average lies in [0, 1], the shift gives [0.5, 1.5], values from 1 wrap to [0,
+	/// 0.5], and the index is therefore always 0, which gives a scale of 1.
 	/// </summary>
 	private float getRandZScale()
 	{
@@ -2031,7 +2040,7 @@ public class RoadController : MonoBehaviour
 
 		totalRand += randZf.Length/2f;
 
-		if (totalRand > randZf.Length)
+		if (totalRand >= randZf.Length)
 		{
 			totalRand -= randZf.Length;
 		}

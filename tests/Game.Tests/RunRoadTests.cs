@@ -22,11 +22,16 @@ public class RunRoadTests : RunScene
 		Assert.True(ahead.mesh.activeSelf);
 
 		// A fork queued as the game's own courses queue their tiles (once no other fork is ahead): the runner takes its
-		// left branch.
+		// left branch. Each branch gets the two switch tiles queued after the fork.
+		List<string> branches = new List<string>();
+		RoadController.OnCellCreated += (cell, num, queue, type) => { if (type != CellQueueType.Main) branches.Add(type + " " + cell.type); };
 		for (int i = 0; i < 600 && RoadController.GetInstance().IsInTTileMode; i++) Play(1);
+		branches.Clear();
 		RoadController.GetInstance().addToCurrentCreationQueue(new RoadCreationQueueItem(RoadCell.cellType.T_Tile, 1, false));
+		RoadController.GetInstance().addToCurrentCreationQueue(new RoadCreationQueueItem(RoadCell.cellType.I_Tile_Switch, 2, false));
 		for (int i = 0; i < 600 && Cell.type != RoadCell.cellType.T_Tile; i++) Play(1);
 		Assert.Equal(RoadCell.cellType.T_Tile, Cell.type);
+		Assert.Equal(new[] { "T_1 I_Tile_Switch", "T_2 I_Tile_Switch", "T_1 I_Tile_Switch", "T_2 I_Tile_Switch" }, branches.GetRange(0, 4));
 		Play(30);
 		Assert.True(Runner.distanceTravelledThisFrame > 1.5f * start);
 		CellQueueType other = Cell.queueType == CellQueueType.T_1 ? CellQueueType.T_2 : CellQueueType.T_1;
@@ -50,6 +55,36 @@ public class RunRoadTests : RunScene
 		EngineLoop.Step(2);
 		Assert.Equal(UIViewType.Result, Menu.GetTopView());
 		Assert.Equal("200 m", Find<InGameViewController>().distLabel.text);
+
+		// Back at the title the road's tiles go with their pools, the end tunnel's interior too.
+		GameObject interior = Cell.mesh;
+		Click(MenuBtnType.to_title_from_game_try);
+		Assert.True(interior == null);
+
+		// With half tiles doubled each is built twice, then the road goes on.
+		Stage._config.maxDistBase = 2000;
+		RoadController.GetInstance()._config.doubleHalfTileLength = true;
+		List<RoadCell.cellType> built = new List<RoadCell.cellType>();
+		RoadController.OnCellCreated += (cell, num, queue, type) => built.Add(cell.type);
+		StartStage("39. Btn_1");
+		int half = -1;
+		for (int i = 0; i < 900 && (half < 0 || built.Count < half + 3); i++, half = built.FindIndex(RoadCell.IsHalfType)) Play(1);
+		Assert.Equal(built[half], built[half + 1]);
+		Assert.NotEqual(built[half], built[half + 2]);
+
+		// A run left just after a fork: the branch not taken is released no further once the road is cleaned up.
+		for (int i = 0; i < 600 && RoadController.GetInstance().IsInTTileMode; i++) Play(1);
+		RoadController.GetInstance().addToCurrentCreationQueue(new RoadCreationQueueItem(RoadCell.cellType.T_Tile, 1, false));
+		for (int i = 0; i < 600 && Cell.type != RoadCell.cellType.T_Tile; i++) Play(1);
+		for (int i = 0; i < 60 && Cell.type == RoadCell.cellType.T_Tile; i++) Play(1);
+		int late = 0;
+		RoadController.OnBeginCellRelease += cell => late += RoadController.GetInstance().inited ? 0 : 1;
+		Click(MenuBtnType.game_pause);
+		Click(MenuBtnType.game_quit);
+		EngineLoop.Step(2);
+		Click(MenuBtnType.to_title_from_game_try);
+		EngineLoop.Step(15);
+		Assert.Equal(0, late);
 	}
 
 	// Runs on until the runner is under control on a plain straight with another after it, where a move meets
@@ -157,6 +192,21 @@ public class RunRoadTests : RunScene
 		Assert.Equal(PlayerController.playerAction.running, Runner.currentAction);
 		Assert.True(Runner.isInvincible);
 		Assert.False(Stage.WingActive);
+
+		// Wings from a stage event save the runner too when one slow frame takes the whole wait, with no death told.
+		bool died = false;
+		PlayerController.PlayerEvent += (type, player) => died |= type == PlayerController.playerEventType.playerDied;
+		Play(100);
+		Modifier("sem", "get_res", "begin", "1");
+		Play(2);
+		Assert.True(Stage.WingActive);
+		StumbleUntilCaught();
+		float frame = EngineLoop.FixedDeltaTime;
+		EngineLoop.FixedDeltaTime = 0.5f;
+		try { EngineLoop.Step(1); }
+		finally { EngineLoop.FixedDeltaTime = frame; }
+		Assert.Equal(PlayerController.playerAction.running, Runner.currentAction);
+		Assert.False(died);
 	}
 
 	[Fact]
@@ -172,6 +222,15 @@ public class RunRoadTests : RunScene
 		Assert.True(Runner.isBoosting);
 		Play(30);
 		Assert.True(Stage.WingActive);
+		// A boost taken in the invincibility after the last one: the runner carries one bird.
+		for (int i = 0; i < 120 && Runner.isBoosting; i++) Play(1);
+		Assert.True(Runner.isInvincible);
+		Modifier("sem", "use_boost_1", "begin", "1");
+		Play(2);
+		Assert.True(Runner.isBoosting);
+		int birds = 0;
+		foreach (Transform child in Runner.transform) if (child.name == "boostingBird(Clone)") birds++;
+		Assert.Equal(1, birds);
 		for (int i = 0; i < 600 && StageInfoController.GetInstance().CurrentMagnetPicked == 0; i++) Play(1);
 		Assert.True(Runner.magnetActive);
 
