@@ -70,9 +70,6 @@ public class RoadController : MonoBehaviour
 
 	private RoadCell _currentCell = null;
 
-	// The release of the branch not taken at the last fork, stopped by cleanup.
-	private Coroutine _releaseBranch;
-
 	#region Queue Properties
 
 	public CellQueue MainQueue
@@ -971,11 +968,11 @@ public class RoadController : MonoBehaviour
 
 			if (currentCellQueueType == CellQueueType.T_1)
 			{
-				_releaseBranch = StartCoroutine(releaseAllCellsInQueueAsync(_TQueue_2));
+				StartCoroutine("releaseAllCellsInQueueAsync", _TQueue_2);
 			}
 			else
 			{
-				_releaseBranch = StartCoroutine(releaseAllCellsInQueueAsync(_TQueue_1));
+				StartCoroutine("releaseAllCellsInQueueAsync", _TQueue_1);
 			}
 		}
 
@@ -1903,8 +1900,7 @@ public class RoadController : MonoBehaviour
 	/// </summary>
 	private void releaseAllCells()
 	{
-		if (_releaseBranch != null)
-			StopCoroutine(_releaseBranch);
+		StopCoroutine("releaseAllCellsInQueueAsync");
 
 		releaseAllCellsInQueue(_mainQueue);
 		releaseAllCellsInQueue(_TQueue_1);

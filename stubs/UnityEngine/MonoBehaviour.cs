@@ -24,7 +24,6 @@ namespace UnityEngine
 			foreach (Coroutine c in EngineLoop.s_Coroutines.ToArray())
 				if (c.m_Owner == this && c.m_Method == methodName) c.Stop();
 		}
-		public void StopCoroutine(Coroutine routine) { if (routine.m_Owner == this) routine.Stop(); }
 		public void StopAllCoroutines() { Coroutine.StopAll(this); }
 
 		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1f); }
