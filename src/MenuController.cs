@@ -129,6 +129,7 @@ public class MenuController : MonoBehaviour
 	public List<UIPropertyWatch> list_watch_properties = new List<UIPropertyWatch>();
 	
 	public List<UIViewType> ownedViews = new List<UIViewType>();
+	List<UIViewType> addingViews = new List<UIViewType>();
 	List<string> pendingPopupText = new List<string>();
 	List<string> pendingPopupTitle = new List<string>();
 	
@@ -345,10 +346,10 @@ public class MenuController : MonoBehaviour
 		}
 	}
 	
-	// return false when the view type already owned
+	// return false when the view type already owned or still being added
 	public bool AddView(UIViewType type, bool closeLastView = true, bool force = false)
 	{
-		if(ownedViews.Contains(type))
+		if(ownedViews.Contains(type) || addingViews.Contains(type))
 			return false;
 		
 		StartCoroutine(addView(type, closeLastView, force));
@@ -365,10 +366,12 @@ public class MenuController : MonoBehaviour
 		if(BlockUIs && !force)
 			yield break;
 		
+		addingViews.Add(type);
 		while(!AccountController.GetInstance().DataLoaded && !force)
 		{
 			yield return null;
 		}
+		addingViews.Remove(type);
 		
 		// The old top view is sent OnViewClosed before the new one is pushed, so listeners can
 		// hide it. Overlays such as popups and pause pass false to keep the view underneath
@@ -508,12 +511,12 @@ public class MenuController : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Only one popup is on the stack at a time. While a Popup or Lvl_popup is on top, further
-	/// texts are queued and shown in order as each one closes.
+	/// Only one popup is on the stack at a time. While a Popup or Lvl_popup is on top, or a Popup
+	/// is still being added, further texts are queued and shown in order as each one closes.
 	/// </summary>
 	public void ShowPopUp(string text, string title = "")
 	{
-		if(GetTopView() != UIViewType.Popup && GetTopView() != UIViewType.Lvl_popup)
+		if(GetTopView() != UIViewType.Popup && GetTopView() != UIViewType.Lvl_popup && !addingViews.Contains(UIViewType.Popup))
 		{
 			// A running game is paused first so the popup does not appear over live play.
 			if(GameController.GetInstance() != null && GameController.GetCurrentGameState() == GameController.gameState.playing)

@@ -105,6 +105,22 @@ public class MenusTests : SceneTest
 		PicturePopupViewController picture = Find<PicturePopupViewController>();
 		Assert.Equal(new[] { "unlocked", "NEW", "icon_gem" }, new[] { picture.textLabel.text, picture.titleLabel.text, picture.pictureSpr.spriteName });
 		Assert.Equal(UIViewType.Picture_popup, Menu.GetTopView());
+
+		// Two popups asked for while the account reloads are shown once each, in turn.
+		Click(MenuBtnType.pop_view);
+		AccountController account = AccountController.GetInstance();
+		account.StartCoroutine(account.reloadData());
+		Assert.False(account.DataLoaded);
+		Menu.ShowPopUp("third", "THREE");
+		Menu.ShowPopUp("fourth", "FOUR");
+		for (int i = 0; i < 30 && !account.DataLoaded; i++) EngineLoop.Step(1);
+		EngineLoop.Step(2);
+		Assert.Single(Menu.ownedViews, v => v == UIViewType.Popup);
+		Assert.Equal("third", popup.textLabel.text);
+		Click(MenuBtnType.pop_view);
+		Assert.Equal("fourth", popup.textLabel.text);
+		Click(MenuBtnType.pop_view);
+		Assert.False(Menu.ContainsView(UIViewType.Popup));
 	}
 
 	[Fact]
