@@ -33,14 +33,14 @@ public class UIPropertySilder : MonoBehaviour {
         object valObj = MenuController.GetInstance().GetProperty(valueProperty);
         object divisorObj = MenuController.GetInstance().GetProperty(divisorProperty);
 
-        // Both values must already be floats; otherwise init stops before _slider is fetched, so
-        // later property changes would hit a null slider.
+        // Both values must already be floats to be shown now; the slider is fetched first, so later
+        // property changes update it either way.
+        _slider = GetComponent<UISlider>();
         if (!(valObj is float && divisorObj is float)) return;
 
         _val = (float)valObj;
         _divisorVal = (float)divisorObj;
 
-        _slider = GetComponent<UISlider>();
         // The slider shows value over divisor, e.g. 30 of 120 gives 0.25; a zero divisor gives
         // infinity or NaN rather than an exception.
         _slider.value = _val / _divisorVal;

@@ -28,11 +28,11 @@ public class UIPropertySprite : MonoBehaviour {
         //get property
         object spriteProp = MenuController.GetInstance().GetProperty(property);
 
-        // A non-string property leaves _sprite unset, so a later change event would dereference
-        // null.
+        // The sprite is fetched first, so a property that is not yet a string is shown on its
+        // first change event.
+        _sprite = GetComponent<UISprite>();
         if (!(spriteProp is string)) return;
 
-        _sprite = GetComponent<UISprite>();
         _sprite.spriteName = (spriteProp as string);
     }
 

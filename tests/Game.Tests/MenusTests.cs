@@ -189,6 +189,14 @@ public class MenusTests : SceneTest
 	[Fact]
 	public void ConsoleIgnoresUnknownNamesAndWidgetsFollowTheirKindOfProperty()
 	{
+		// Widgets that start before their properties are set follow them once set.
+		GameObject early = new GameObject("early");
+		early.AddComponent<UISprite>();
+		early.AddComponent<UIPropertySprite>().property = UIPropertyType.charSprite;
+		UIPropertySilder earlySlider = early.AddComponent<UIPropertySilder>();
+		earlySlider.valueProperty = UIPropertyType.exp;
+		earlySlider.divisorProperty = UIPropertyType.expNeeded;
+		EngineLoop.Step(1);
 		Menu.c_prop("level");
 		Menu.c_val(3);
 		Assert.Null(Menu.GetProperty(UIPropertyType.lvl));
@@ -231,5 +239,7 @@ public class MenusTests : SceneTest
 		Assert.False(enable.gameObject.activeSelf);
 		Assert.Equal(0.5f, widgets.GetComponent<UISlider>().value);
 		Assert.Equal("char_02", widgets.GetComponent<UISprite>().spriteName);
+		Assert.Equal(0.5f, early.GetComponent<UISlider>().value);
+		Assert.Equal("char_02", early.GetComponent<UISprite>().spriteName);
 	}
 }
