@@ -56,7 +56,7 @@ public class MenuBtn : MonoBehaviour {
 				parameter = bool.Parse(parameterFromInspector);
 				break;
 			case MenuBtnPrmType._float:
-				parameter = float.Parse(parameterFromInspector);
+				parameter = float.Parse(parameterFromInspector, System.Globalization.CultureInfo.InvariantCulture);
 				break;
 			case MenuBtnPrmType._int:
 				parameter = int.Parse(parameterFromInspector);

@@ -136,7 +136,8 @@ public class UIViewComponent : MonoBehaviour {
             dragCameras.Add(cam);
         }
 
-        // Saved momentum is restored when all open tweens finish, because closing sets it to zero.
+        // Saved momentum is restored when all open tweens finish, or on open when there are none,
+        // because closing sets it to zero.
         momentumValues = new List<float>();
         for (int i = 0; i < dragCameras.Count; i++) {
             momentumValues.Add(dragCameras[i].momentumAmount);
@@ -253,6 +254,13 @@ public class UIViewComponent : MonoBehaviour {
 
         //when there's no on tweens, broadcast this event that this view is openned
         if (onPlayTween == null && onTweens.Length == 0) {
+            // Nothing will finish to restore the drag cameras that the last close stopped, so
+            // they are restored here.
+            for (int i = 0; i < dragCameras.Count; i++) {
+                dragCameras[i].momentumAmount = momentumValues[i];
+                dragCameras[i].enabled = true;
+            }
+
             foreach (UIViewType viewType in this.belongsView)
                 if (OnTransitionFinished_on != null)
                     OnTransitionFinished_on(viewType);

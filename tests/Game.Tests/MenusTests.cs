@@ -74,6 +74,38 @@ public class MenusTests : SceneTest
 		toGems.SendMessage("OnClick");
 		EngineLoop.Step(2);
 		Assert.Equal(UIViewType.Gem, Menu.GetTopView());
+
+		// A panel with no open tweens gives its drag camera back when it opens.
+		GameObject list = new GameObject("ListPanel");
+		list.SetActive(false);
+		UIViewComponent listPanel = list.AddComponent<UIViewComponent>();
+		listPanel.belongsView = new System.Collections.Generic.List<UIViewType> { UIViewType.Mail };
+		listPanel.onTweens = listPanel.offTweens = new TweenPlayer[0];
+		listPanel.onObjects = listPanel.offObjects = new GameObject[0];
+		UIDraggableCamera drag = new GameObject("drag").AddComponent<UIDraggableCamera>();
+		drag.transform.parent = list.transform;
+		list.SetActive(true);
+		Assert.False(drag.enabled);
+		Click(MenuBtnType.to_mail);
+		Assert.True(list.activeSelf);
+		Assert.True(drag.enabled);
+		Assert.Equal(35f, drag.momentumAmount);
+
+		// A float parameter set in the inspector reads the same on a device whose decimal mark is a comma.
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			GameObject floatBtn = new GameObject("floatBtn");
+			floatBtn.SetActive(false);
+			MenuBtn speed = floatBtn.AddComponent<MenuBtn>();
+			speed.hasParameterFromInspector = true;
+			speed.parameterFromInspectorType = MenuBtnPrmType._float;
+			speed.parameterFromInspector = "1.5";
+			floatBtn.SetActive(true);
+			Assert.Equal(1.5f, speed.parameter);
+		}
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]
