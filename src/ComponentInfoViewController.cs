@@ -17,6 +17,7 @@ public class ComponentInfoViewController : MonoBehaviour
 	public UISprite iconSpr;
 
 	private int _currentNum;
+	private Action<int, int> _onCompLvlUp;
 
 	public static ComponentInfoViewController GetInstance ()
 	{
@@ -26,15 +27,20 @@ public class ComponentInfoViewController : MonoBehaviour
 	void Awake ()
 	{
 		_instance = this;
-		// This lambda cannot be removed later, so it stays subscribed after destruction. The
-		// active check stops it from redrawing hidden views.
-		ComponentsController.OnCompLvlUp += (a, b) =>
+		// The lambda is kept so OnDestroy can remove it. The active check stops it from redrawing
+		// hidden views.
+		ComponentsController.OnCompLvlUp += _onCompLvlUp = (a, b) =>
 		{
 			if (gameObject.activeInHierarchy)
 			{
 				setElements(_currentNum);
 			}
 		};
+	}
+
+	void OnDestroy ()
+	{
+		ComponentsController.OnCompLvlUp -= _onCompLvlUp;
 	}
 
 	public void setElements (int num)

@@ -6,22 +6,29 @@ public class ComponentsViewController : MonoBehaviour
 	public UIGrid grid;
 	public UnityEngine.Object item;
 	public UILabel countLabel;
+	Action<UIViewType> _onViewAdded, _onViewOpened;
 
 	void Awake ()
 	{
-		// These lambdas cannot be removed later, so they stay subscribed for the whole lifetime.
-		MenuController.OnViewAdded += (type) => {
+		// These lambdas are kept so OnDestroy can remove them.
+		MenuController.OnViewAdded += _onViewAdded = (type) => {
 			if (type == UIViewType.Component)
 			{
 				setElements();
 			}
 		};
-		MenuController.OnViewOpened += (type) => {
+		MenuController.OnViewOpened += _onViewOpened = (type) => {
 			if (type == UIViewType.Component)
 			{
 				setElements();
 			}
 		};
+	}
+
+	void OnDestroy ()
+	{
+		MenuController.OnViewAdded -= _onViewAdded;
+		MenuController.OnViewOpened -= _onViewOpened;
 	}
 
 	private void setElements ()

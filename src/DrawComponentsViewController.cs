@@ -3,14 +3,23 @@ using UnityEngine;
 public class DrawComponentsViewController : MonoBehaviour
 {
 	public MenuBtn  nrmBtn, advBtn, preBtn;
+	System.Action<UIViewType> _onViewAdded, _onViewOpened;
+	System.Action<int> _onDrawnComp;
 
 	void Awake ()
 	{
 		// The buttons are re-evaluated on every view event, because draw availability can change
-		// after any draw.
-		MenuController.OnViewAdded += (a) => { setElements(); };
-		MenuController.OnViewOpened += (a) => { setElements(); };
-		DrawComponentsController.OnDrawnComp += (a) => { setElements(); };
+		// after any draw. The lambdas are kept so OnDestroy can remove them.
+		MenuController.OnViewAdded += _onViewAdded = (a) => { setElements(); };
+		MenuController.OnViewOpened += _onViewOpened = (a) => { setElements(); };
+		DrawComponentsController.OnDrawnComp += _onDrawnComp = (a) => { setElements(); };
+	}
+
+	void OnDestroy ()
+	{
+		MenuController.OnViewAdded -= _onViewAdded;
+		MenuController.OnViewOpened -= _onViewOpened;
+		DrawComponentsController.OnDrawnComp -= _onDrawnComp;
 	}
 
 	void setElements ()

@@ -3,22 +3,28 @@ public class EnergyViewController : MonoBehaviour {
 
 	public UISprite[] energySpr;
 	public UILabel energyLabel;
+	System.Action<UIViewType> _onViewAdded;
+	System.Action _onRDataUpdated;
 
 	void Awake () {
-		// These anonymous handlers cannot be unsubscribed, so they stay on the events after this
-		// object is destroyed.
-		MenuController.OnViewAdded += delegate (UIViewType type) { 
+		// These anonymous handlers are kept so OnDestroy can unsubscribe them.
+		MenuController.OnViewAdded += _onViewAdded = delegate (UIViewType type) { 
 			if (type == UIViewType.Energy) {
 				setElements();
 			}
 		};
 
-		AccountController.OnRDataUpdated += delegate() {
+		AccountController.OnRDataUpdated += _onRDataUpdated = delegate() {
 			if (!gameObject.activeInHierarchy) {
 				return;
 			}
 			setElements();
 		};
+	}
+
+	void OnDestroy () {
+		MenuController.OnViewAdded -= _onViewAdded;
+		AccountController.OnRDataUpdated -= _onRDataUpdated;
 	}
 	/// <summary>
 	/// Lights one sprite per heart, up to five.

@@ -131,6 +131,7 @@ public class CollectionTests : SceneTest
 		Data.gold = 10000;
 		Data.c[1] = 7;
 		Click(MenuBtnType.to_components);
+		ComponentsViewController list = Find<ComponentsViewController>();
 		Assert.Equal("1/22", Find<ComponentsViewController>().countLabel.text);
 		Click(MenuBtnType.to_comp_info, 1);
 		ComponentInfoViewController info = Find<ComponentInfoViewController>();
@@ -152,6 +153,16 @@ public class CollectionTests : SceneTest
 		Assert.Equal(UIViewType.Collection_info, Top);
 		CollectionInfoController collection = Find<CollectionInfoController>();
 		Assert.Equal(new[] { "Increases Coins Score", "ui_rarity_Icon_B" }, new[] { collection.descLabel.text, collection.rankSpr.spriteName });
+
+		// Once the views are gone (as on a scene reload), a level up or the components view no longer reaches them.
+		string count = list.countLabel.text;
+		Object.DestroyImmediate(info.gameObject);
+		Object.DestroyImmediate(list.gameObject);
+		Assert.True(ComponentsController.OnCompLvlUp == null || System.Array.TrueForAll(ComponentsController.OnCompLvlUp.GetInvocationList(), d => d.Target != (object)info));
+		MenuController.GetInstance().PopAllViews();
+		Data.c[2] = 1;
+		Click(MenuBtnType.to_components);
+		Assert.Equal(count, list.countLabel.text);
 	}
 
 	[Fact]
@@ -172,6 +183,7 @@ public class CollectionTests : SceneTest
 
 		MenuController.GetInstance().PopAllViews();
 		Click(MenuBtnType.to_draw_comp);
+		DrawComponentsViewController drawComp = Find<DrawComponentsViewController>();
 		PressAndSettle(Find<DrawComponentsViewController>().nrmBtn);
 		Assert.Equal(9, Data.gems);
 		Assert.True(AccountController.GetInstance().getAllOwnedComps().Count == 1 || Data.gold == 18800 + 500);
@@ -184,6 +196,15 @@ public class CollectionTests : SceneTest
 		string drawn = AccountController.GetInstance().getAllOwnedEqus()[0];
 		Assert.Equal(UIViewType.Draw_equ_result, Top);
 		Assert.Equal("You have unlocked " + Strings.EquName(drawn) + "!", Find<DrawEquipmentsResultViewController>().message.text);
+
+		// Once the component draw view is gone (as on a scene reload), the view events no longer reach its
+		// destroyed buttons, and go on to the listeners after it.
+		Object.DestroyImmediate(drawComp.gameObject);
+		List<UIViewType> added = new List<UIViewType>();
+		MenuController.OnViewAdded += added.Add;
+		MenuController.GetInstance().PopAllViews();
+		Click(MenuBtnType.to_draw_comp);
+		Assert.Equal(new[] { UIViewType.Draw_comp }, added);
 	}
 
 	[Fact]

@@ -47,6 +47,15 @@ public class ShopTests : SceneTest
 		Assert.Equal(5, Data.hearts);
 		Assert.True(energy.energySpr[4].enabled);
 		Assert.Equal("0", Find<MainViewController>().energyLabel.text);
+
+		// Once the view is gone (as on a scene reload), opening the energy view no longer reaches it.
+		UnityEngine.Object.DestroyImmediate(energy.gameObject);
+		AccountController.GetInstance().useHeart(1);
+		Seconds(1);
+		Click(MenuBtnType.pop_view);
+		Click(MenuBtnType.to_energy);
+		Assert.Equal(4, Data.hearts);
+		Assert.True(energy.energySpr[4].enabled);
 	}
 
 	[Fact]
