@@ -118,6 +118,7 @@ public class DrawBoosterViewController : MonoBehaviour {
 		if (rbs.Count > 0) {
 			rbDescLabel.text = Strings.RandomBoosterDesc(rbs[0]);
 			rbSpr1.spriteName = Strings.SpriteNames.Booster(rbs[0]);
+			rbSpr1.enabled = true;
 		} else {
 			rbDescLabel.text = string.Empty;
 			rbSpr1.enabled = false;

@@ -77,7 +77,7 @@ public class SkillItemViewController : MonoBehaviour
             lvDescLabel.text = "Lv." + lvl.ToString();
         }
 
-        iconSpr.spriteName = Strings.SpriteNames.Equ(num);
-        gradeSpr.spriteName = Strings.SpriteNames.EquGrade(Values.EquGradeFromNum(num));
+        iconSpr.spriteName = Strings.SpriteNames.Skill(num);
+        gradeSpr.spriteName = Strings.SpriteNames.SkillGrade(Values.SkillGradeFromNum(num));
     }
 }

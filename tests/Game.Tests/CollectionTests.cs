@@ -114,6 +114,7 @@ public class CollectionTests : SceneTest
 		SkillItemViewController row = Find<SkillsViewController>().grid.transform.GetChild(7).GetComponent<SkillItemViewController>();
 		Assert.Equal(201, row.num);
 		Assert.Equal("Lv.1", row.lvDescLabel.text);
+		Assert.Equal(new[] { Strings.SpriteNames.Skill(201), "ui_rarity_Icon_C" }, new[] { row.iconSpr.spriteName, row.gradeSpr.spriteName });
 
 		Click(MenuBtnType.to_skill_info, 201);
 		SkillInfoViewController info = Find<SkillInfoViewController>();
@@ -180,6 +181,9 @@ public class CollectionTests : SceneTest
 		Assert.Equal(SpinObjectsAnimation.State.Stopped, spinner.state);
 		Assert.Equal(UIViewType.Draw_booster_result, Top);
 		Assert.Equal(18800, Data.gold);
+		DrawBoosterViewController boosterView = Find<DrawBoosterViewController>();
+		Assert.True(boosterView.rbSpr1.enabled);
+		Assert.Equal(Strings.SpriteNames.Booster(booster), boosterView.rbSpr1.spriteName);
 
 		MenuController.GetInstance().PopAllViews();
 		Click(MenuBtnType.to_draw_comp);
