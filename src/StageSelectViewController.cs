@@ -47,9 +47,10 @@ public class StageSelectViewController : MonoBehaviour {
 				}
 			}
 
-			// Assumes every stage key returned has a button; an unknown key leaves num empty and
-			// FindChild returns null here.
+			// A key without a generated button leaves num empty and FindChild returns null; it is
+			// skipped, as _OnEnable skips it.
 			Transform item = BtnParent.FindChild(string.Format("{0}. Btn_{1}", num, id));
+			if (item == null) continue;
 			if (isSub) {
 				// Sub-stage buttons are indented to x 55, main stages sit at -16; the grid's own
 				// reposition would otherwise overwrite this.

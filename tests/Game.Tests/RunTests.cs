@@ -70,6 +70,17 @@ public class RunTests : RunScene
 		Click(MenuBtnType.pop_view);
 		Click(MenuBtnType.stage_confirm, "1");
 		Assert.Equal(UIViewType.Item_select, Menu.GetTopView());
+
+		// A table that starts with a stage the select has no button for still indents the sub-stages.
+		Dictionary<string, StageInfo> infos = StageInfoController.GetInstance().getAllStageInfos();
+		List<StageInfo> shipped = new List<StageInfo>(infos.Values);
+		infos.Clear();
+		infos.Add("0", new StageInfo("0", 1f, 1, 1));
+		foreach (StageInfo info in shipped) infos.Add(info.ID, info);
+		MenuController.GetInstance().PopAllViews();
+		Click(MenuBtnType.to_stage_select);
+		EngineLoop.Step(2);
+		Assert.Equal(new[] { -16f, 55f }, new[] { StageButton("36. Btn_4").localPosition.x, StageButton("35. Btn_4_1").localPosition.x });
 	}
 
 	[Fact]
