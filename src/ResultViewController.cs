@@ -120,8 +120,9 @@ public class ResultViewController : MonoBehaviour
 		
 		
 		// Bonus percent is (final/raw - 1) * 100, cut to an int; for example 150 from 120 shows
-		// +25%. A raw value of 0 shows +0% and avoids dividing by zero.
-		expGoldWithBonusLabel.text = ((int)collectedExpGame).ToString("N0") + " (+" + (collectedExpGameRaw == 0  ? "0" : ((int)((collectedExpGame/collectedExpGameRaw - 1f) * 100)).ToString("N0")) + "%)" +
+		// +25%. The raw exp is the in-run exp plus the stage exp, as the final one is. A raw value
+		// of 0 shows +0% and avoids dividing by zero.
+		expGoldWithBonusLabel.text = ((int)collectedExpGame).ToString("N0") + " (+" + (collectedExpGameRaw + collectedExpRaw == 0  ? "0" : ((int)((collectedExpGame/(collectedExpGameRaw + collectedExpRaw) - 1f) * 100)).ToString("N0")) + "%)" +
 									"\n" + ((int)collectedGold).ToString("N0") + " (+" + (collectedGoldRaw == 0 ? "0" : ((int)((collectedGold/collectedGoldRaw - 1f) * 100)).ToString("N0")) + "%)";
 		
 		// In Story mode, restart is disabled whenever the player can level up.
