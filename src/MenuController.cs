@@ -297,6 +297,8 @@ public class MenuController : MonoBehaviour
 	void removeListeners()
 	{
 		GameController.OnGameStateChanged -= HandleGameControllerOnGameStateChanged;
+		MenuBtn.OnMenuBtn -= onMenuBtn;
+		OnBeforeSceneLoad.Activate -= OnBeforeLevelWasLoaded;
 	}
 
 	/// <summary>
@@ -324,6 +326,7 @@ public class MenuController : MonoBehaviour
 		if(!_dict_properties.ContainsKey(property))
 		{
 			addProperty(property, obj);
+			return;
 		}
 		
 		_dict_properties[property] = obj;

@@ -59,8 +59,8 @@ public class StageInfoViewController : MonoBehaviour {
 					RequestsController.Instance.getThumbnailRequest(item.Value.profileImageUrl, playerTex);
 					nameLabel.text = string.IsNullOrEmpty(item.Value.friendNickName) ? item.Value.nickname : item.Value.friendNickName;
 					scoreLabel.text = item.Value.seasonScore.ToString();
-					// Without public data the character and equipment sprites keep whatever the
-					// previous rank-1 friend left in them.
+					// Without public data the character and equipment sprites are hidden, so they
+					// show nothing of the previous rank-1 friend.
 					if (item.Value.publicData != null && item.Value.publicData.Length > 0) {
 						int charNum = RADP.getCharNum(item.Value.publicData);
 						charSpr.spriteName = Strings.SpriteNames.CharSmall(charNum);
@@ -74,6 +74,9 @@ public class StageInfoViewController : MonoBehaviour {
 						} else {
 							equSpr.enabled = false;
 						}
+					} else {
+						charSpr.enabled = false;
+						equSpr.enabled = false;
 					}
 					// Only the first rank-1 entry is shown; ties are ignored.
 					break;

@@ -310,7 +310,7 @@ public class UIViewComponent : MonoBehaviour {
 
             offPlayTween.onFinished.Add(closeDelegate);
             offPlayTween.Play(true);
-        } else if(isOffPlayTweenReverse){
+        } else if(isOffPlayTweenReverse && onPlayTween != null){
             if (closeReverseDelegate == null) {
                 closeReverseDelegate = new EventDelegate(() => {
                     foreach (UIViewType viewType in belongsView)
