@@ -74,6 +74,38 @@ public class MenusTests : SceneTest
 		toGems.SendMessage("OnClick");
 		EngineLoop.Step(2);
 		Assert.Equal(UIViewType.Gem, Menu.GetTopView());
+
+		// A panel with no open tweens gives its drag camera back when it opens.
+		GameObject list = new GameObject("ListPanel");
+		list.SetActive(false);
+		UIViewComponent listPanel = list.AddComponent<UIViewComponent>();
+		listPanel.belongsView = new System.Collections.Generic.List<UIViewType> { UIViewType.Mail };
+		listPanel.onTweens = listPanel.offTweens = new TweenPlayer[0];
+		listPanel.onObjects = listPanel.offObjects = new GameObject[0];
+		UIDraggableCamera drag = new GameObject("drag").AddComponent<UIDraggableCamera>();
+		drag.transform.parent = list.transform;
+		list.SetActive(true);
+		Assert.False(drag.enabled);
+		Click(MenuBtnType.to_mail);
+		Assert.True(list.activeSelf);
+		Assert.True(drag.enabled);
+		Assert.Equal(35f, drag.momentumAmount);
+
+		// A float parameter set in the inspector reads the same on a device whose decimal mark is a comma.
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			GameObject floatBtn = new GameObject("floatBtn");
+			floatBtn.SetActive(false);
+			MenuBtn speed = floatBtn.AddComponent<MenuBtn>();
+			speed.hasParameterFromInspector = true;
+			speed.parameterFromInspectorType = MenuBtnPrmType._float;
+			speed.parameterFromInspector = "1.5";
+			floatBtn.SetActive(true);
+			Assert.Equal(1.5f, speed.parameter);
+		}
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]
@@ -105,6 +137,22 @@ public class MenusTests : SceneTest
 		PicturePopupViewController picture = Find<PicturePopupViewController>();
 		Assert.Equal(new[] { "unlocked", "NEW", "icon_gem" }, new[] { picture.textLabel.text, picture.titleLabel.text, picture.pictureSpr.spriteName });
 		Assert.Equal(UIViewType.Picture_popup, Menu.GetTopView());
+
+		// Two popups asked for while the account reloads are shown once each, in turn.
+		Click(MenuBtnType.pop_view);
+		AccountController account = AccountController.GetInstance();
+		account.StartCoroutine(account.reloadData());
+		Assert.False(account.DataLoaded);
+		Menu.ShowPopUp("third", "THREE");
+		Menu.ShowPopUp("fourth", "FOUR");
+		for (int i = 0; i < 30 && !account.DataLoaded; i++) EngineLoop.Step(1);
+		EngineLoop.Step(2);
+		Assert.Single(Menu.ownedViews, v => v == UIViewType.Popup);
+		Assert.Equal("third", popup.textLabel.text);
+		Click(MenuBtnType.pop_view);
+		Assert.Equal("fourth", popup.textLabel.text);
+		Click(MenuBtnType.pop_view);
+		Assert.False(Menu.ContainsView(UIViewType.Popup));
 	}
 
 	[Fact]
@@ -173,6 +221,14 @@ public class MenusTests : SceneTest
 	[Fact]
 	public void ConsoleIgnoresUnknownNamesAndWidgetsFollowTheirKindOfProperty()
 	{
+		// Widgets that start before their properties are set follow them once set.
+		GameObject early = new GameObject("early");
+		early.AddComponent<UISprite>();
+		early.AddComponent<UIPropertySprite>().property = UIPropertyType.charSprite;
+		UIPropertySilder earlySlider = early.AddComponent<UIPropertySilder>();
+		earlySlider.valueProperty = UIPropertyType.exp;
+		earlySlider.divisorProperty = UIPropertyType.expNeeded;
+		EngineLoop.Step(1);
 		Menu.c_prop("level");
 		Menu.c_val(3);
 		Assert.Null(Menu.GetProperty(UIPropertyType.lvl));
@@ -215,5 +271,7 @@ public class MenusTests : SceneTest
 		Assert.False(enable.gameObject.activeSelf);
 		Assert.Equal(0.5f, widgets.GetComponent<UISlider>().value);
 		Assert.Equal("char_02", widgets.GetComponent<UISprite>().spriteName);
+		Assert.Equal(0.5f, early.GetComponent<UISlider>().value);
+		Assert.Equal("char_02", early.GetComponent<UISprite>().spriteName);
 	}
 }
