@@ -32,6 +32,7 @@ OnCharCompLvlUp=null;
 OnCharLvlUp=null;
 OnCharUnlocked=null;
 OnCharCompUnlocked=null;
+OnCharSelected=null;
 // Unsubscribing with a new delegate works because delegate equality compares target and method.
 MenuBtn.OnMenuBtn-=new Action<MenuBtnType,object>(onMenuBtn);
 GameController.OnLvlUp-=new Action<int,int,int,int>(checkUnlockCharByLvl);
