@@ -134,7 +134,7 @@ public class CollectionTests : SceneTest
 		Data.c[1] = 7;
 		Click(MenuBtnType.to_components);
 		ComponentsViewController list = Find<ComponentsViewController>();
-		Assert.Equal("1/22", Find<ComponentsViewController>().countLabel.text);
+		Assert.Equal("1/22", list.countLabel.text);
 		Click(MenuBtnType.to_comp_info, 1);
 		ComponentInfoViewController info = Find<ComponentInfoViewController>();
 		Assert.Equal(new[] { "7", "2100" }, new[] { info.lvLabel.text, info.priceLabel.text });
@@ -189,7 +189,7 @@ public class CollectionTests : SceneTest
 		MenuController.GetInstance().PopAllViews();
 		Click(MenuBtnType.to_draw_comp);
 		DrawComponentsViewController drawComp = Find<DrawComponentsViewController>();
-		PressAndSettle(Find<DrawComponentsViewController>().nrmBtn);
+		PressAndSettle(drawComp.nrmBtn);
 		Assert.Equal(9, Data.gems);
 		Assert.True(AccountController.GetInstance().getAllOwnedComps().Count == 1 || Data.gold == 18800 + 500);
 
