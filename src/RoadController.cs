@@ -111,7 +111,7 @@ public class RoadController : MonoBehaviour
 	public GameObject floor;
 
 	//the current cell created
-	private int _createdCellLength = 0;
+	private int _createdCellCount = 0;
 	//this float is used to space out our cell generation
 	private float d_lastGen = 0;
 
@@ -343,7 +343,7 @@ public class RoadController : MonoBehaviour
 		{
 			generateNewCell(CellQueueType.Main);
 		}
-		_createdCellLength++;
+		_createdCellCount++;
 	}
 
 	private void generateNewCell(CellQueueType type)
@@ -406,7 +406,7 @@ public class RoadController : MonoBehaviour
 
 		// The first four created cells are kept at unit length. The counter starts at -1 after
 		// init, so this covers the opening tile and the first straights.
-		if (_createdCellLength < 4)
+		if (_createdCellCount < 4)
 		{
 			zScale = 1;
 		}
@@ -675,7 +675,7 @@ public class RoadController : MonoBehaviour
 			}
 		}
 
-		emptyCell.initialise(_createdCellLength, poolItem.prefabInstance, pos, cellDir, cellType, queue._currentSubset,
+		emptyCell.initialise(_createdCellCount, poolItem.prefabInstance, pos, cellDir, cellType, queue._currentSubset,
 			queue._lastCreatedCell, queueType, zScale);
 
 		// The meter advances by the cell's real length, for example zScale 1 * roadDistancePerCell
@@ -684,7 +684,7 @@ public class RoadController : MonoBehaviour
 
 		if (OnCellCreated != null)
 		{
-			OnCellCreated.Invoke(emptyCell, _createdCellLength, queue, queueType);
+			OnCellCreated.Invoke(emptyCell, _createdCellCount, queue, queueType);
 		}
 
 		//meter used for creating new cells
@@ -720,40 +720,40 @@ public class RoadController : MonoBehaviour
 
 	/// <summary>
 	/// Picks the turn side for an L tile. After two turns to the same side, the next turn is forced
-	/// to the other side, and the tutorial's first phase always takes the flag-true side.
+	/// to the other side, and the tutorial's first phase always turns left.
 	/// </summary>
 	private RoadCell.cellDirection getDirectionForL(RoadCell.cellDirection lastResultDirection, CellQueue queue)
 	{
 		float randomNumber = UnityEngine.Random.Range(0f, 1f);
 
 		RoadCell.cellDirection result = RoadCell.cellDirection.north;
-		bool forceTrue = false;
-		bool flag = false;
+		bool forced = false;
+		bool turnLeft = false;
 
 		if (GameController.GetInstance().mode == GameMode.Tutorial && TutorialController.Instance.phaseProgress == 0)
 		{
-			forceTrue = true;
-			flag = true;
+			forced = true;
+			turnLeft = true;
 		}
 		else if (queue.isLeftLastL == false && queue.sameLCount >= 2)
 		{
-			forceTrue = true;
-			flag = true;
+			forced = true;
+			turnLeft = true;
 		}
 		else if (queue.isLeftLastL == true && queue.sameLCount >= 2)
 		{
-			forceTrue = true;
-			flag = false;
+			forced = true;
+			turnLeft = false;
 		}
 
-		if (!forceTrue)
+		if (!forced)
 		{
-			flag = randomNumber < 0.5f;
+			turnLeft = randomNumber < 0.5f;
 		}
 
-		// A true flag maps each heading to the same-named turn listed first, for example north to
+		// Turning left maps each heading to the same-named turn listed first, for example north to
 		// north_west and west to west_south.
-		if (flag)
+		if (turnLeft)
 		{
 			if (lastResultDirection == RoadCell.cellDirection.north)
 			{
@@ -794,7 +794,7 @@ public class RoadController : MonoBehaviour
 
 		// sameLCount counts consecutive turns to the same side. It resets to 0 when the side
 		// changes, so a change followed by two more same-side turns forces the next one.
-		if (flag)
+		if (turnLeft)
 		{
 			if (queue.isLeftLastL)
 			{
@@ -817,7 +817,7 @@ public class RoadController : MonoBehaviour
 			}
 		}
 
-		queue.isLeftLastL = flag;
+		queue.isLeftLastL = turnLeft;
 		return result;
 	}
 
@@ -1041,7 +1041,7 @@ public class RoadController : MonoBehaviour
 	/// </summary>
 	public IEnumerator init_async(string name)
 	{
-		_createdCellLength = -1;
+		_createdCellCount = -1;
 		_randIndex = 0;
 		_randSet = 0;
 		_currentThemeName = name;
@@ -1107,7 +1107,7 @@ public class RoadController : MonoBehaviour
 	/// </summary>
 	public void init(string name)
 	{
-		_createdCellLength = -1;
+		_createdCellCount = -1;
 		_randIndex = 0;
 		_randSet = 0;
 		_startThemeName = _currentThemeName = name;
@@ -1930,14 +1930,14 @@ public class RoadController : MonoBehaviour
 	/// <summary>
 	/// Fetches every instance so that each one gets cut once, then returns them all to the pool.
 	/// </summary>
-	private void initCutMesh(StaticModel_Pool _tilesA_I, int index)
+	private void initCutMesh(StaticModel_Pool pool, int index)
 	{
 		for (int i = 0; i < _config.poolInstanceCount_I; i++)
 		{
-			GameObject go = _tilesA_I.fetch().prefabInstance;
+			GameObject go = pool.fetch().prefabInstance;
 			RoadCell.cutMesh(go, randZf[index]);
 		}
-		_tilesA_I.releaseAll();
+		pool.releaseAll();
 	}
 
 	#region Testing
@@ -2022,17 +2022,15 @@ public class RoadController : MonoBehaviour
 	/// </summary>
 	private float getRandZScale()
 	{
-		float r = 0;
-
-		int sum = _config.randZRolls;
+		int rolls = _config.randZRolls;
 		float totalRand = 0;
 
-		for (int i = 0; i < sum; i++)
+		for (int i = 0; i < rolls; i++)
 		{
 			totalRand += UnityEngine.Random.Range(0f, randZf.Length);
 		}
 
-		totalRand = totalRand/sum;
+		totalRand = totalRand/rolls;
 
 		totalRand += randZf.Length/2f;
 
@@ -2044,9 +2042,7 @@ public class RoadController : MonoBehaviour
 		// Counts how many times each table index is picked, to check the spread of scales.
 		times[(int) totalRand]++;
 
-		r = randZf[(int) totalRand];
-
-		return r;
+		return randZf[(int) totalRand];
 
 	}
 
