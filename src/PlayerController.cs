@@ -906,7 +906,7 @@ public class PlayerController : MonoBehaviour
 								
 								if (UnityEngine.Random.Range(0f, 1f) < shieldChance)
 								{
-									GameObject thruO = createEffect(effect_thruObstacleAtBoost); // Run one time effect
+									createEffect(effect_thruObstacleAtBoost); // Run one time effect
 									audio.PlayOneShot(audioShield); // Run one time SE
 									_nextBoostVincibleTime = Time.time + upgradeInvincibleInterval; // Wait some time. (prevent to use shield continuously)
 								}
@@ -920,7 +920,7 @@ public class PlayerController : MonoBehaviour
 							}
 							else if (!_isBoosting || !GlobalSettings.GetInstance().flightMode){
 								// The next change has to be applied with boost or flight mode any time.
-								GameObject thruO = createEffect(effect_thruObstacleAtBoost); // Run one time effect
+								createEffect(effect_thruObstacleAtBoost); // Run one time effect
 								audio.PlayOneShot(audioShield); // Run one time SE
 								_nextBoostVincibleTime = Time.time + upgradeInvincibleInterval; // Wait some time. (prevent to use shield continuously)
 							}
@@ -1306,7 +1306,7 @@ public class PlayerController : MonoBehaviour
 	void updateInvisibility(){
 		if (_isInvisible)
 		{
-			float startPlusDist = (float)_invisDistanceStart + (float)_invisDist;
+			float startPlusDist = _invisDistanceStart + _invisDist;
 			
 			if (distanceTravelled > startPlusDist)
 			{
@@ -1611,26 +1611,20 @@ public class PlayerController : MonoBehaviour
 
 		foreach (AnimationClip clip in clipsJump)
 		{
-			float jts = 1.25f;
-			WrapMode wm = WrapMode.Once;
-			animation[clip.name].wrapMode = wm;
-			animation[clip.name].speed = jts;
+			animation[clip.name].wrapMode = WrapMode.Once;
+			animation[clip.name].speed = 1.25f;
 		}
 		
 		foreach (AnimationClip clip in clipsDuck)
 		{
-			float jts = .75f;
-			WrapMode wm = WrapMode.Once;
-			animation[clip.name].wrapMode = wm;
-			animation[clip.name].speed = jts;
+			animation[clip.name].wrapMode = WrapMode.Once;
+			animation[clip.name].speed = .75f;
 		}
 		
 		foreach (AnimationClip clip in clipsStumble)
 		{
-			float jts = 1.00f;
-			WrapMode wm = WrapMode.Once;
-			animation[clip.name].wrapMode = wm;
-			animation[clip.name].speed = jts;
+			animation[clip.name].wrapMode = WrapMode.Once;
+			animation[clip.name].speed = 1.00f;
 		}		
 	}
 
@@ -1665,7 +1659,7 @@ public class PlayerController : MonoBehaviour
 	public void playRandomAnimation(List<AnimationClip> anims, float time=-1, float extraSlowf=1)
 	{
 		AnimationClip clip = animation.GetClip( getRandomAnimation(anims) );
-		float spd = 1f;;
+		float spd = 1f;
 		if(time>0){
 			// Stretch the clip so it lasts exactly `time` seconds. A 1 s clip for a 0.5 s jump
 			// plays at double speed.

@@ -254,10 +254,9 @@ public class StageController : MonoBehaviour {
 		// Two-stage formula: ((base + s0) * (1 + s1/100) * s2 + s3) * (1 + s4/100) * s5. Example:
 		// base 10, s0 2, s1 50, s2 1, s3 0, s4 10, s5 2 gives ((12 * 1.5) + 0) * 1.1 * 2 = 39.6.
 		// Slots 1 and 4 are percentages, so 50 means +50%, not a factor of 50.
-		float result = 
+		return 
 			( (bas + _statMods[type][0]) * (1 + _statMods[type][1]/100f) * _statMods[type][2] + _statMods[type][3] )
 			* (1 + _statMods[type][4]/100f) * _statMods[type][5];
-		return result;
 	}
 	
 	public float[] QueryMod (StageStatType type) {

@@ -119,9 +119,9 @@ public class StageRewardController : MonoBehaviour {
 		// The run multiplier goes into slot 2, which sums for these types, so it adds to the
 		// character and equipment multiples.
 		StageRewardModifier stageMul_coin = new StageRewardModifier("stageMul_coin", StageRewardType.CoinScore, 2, 
-			(float)GameController.GetInstance().MultiplierThisRun); 
+			GameController.GetInstance().MultiplierThisRun); 
 		StageRewardModifier stageMul_dist = new StageRewardModifier("stageMul_dist", StageRewardType.DistScore, 2, 
-			(float)GameController.GetInstance().MultiplierThisRun); 
+			GameController.GetInstance().MultiplierThisRun); 
 		
 		_activatedRewards.Add(stageMul_coin);
 		_activatedRewards.Add(stageMul_dist);
