@@ -59,15 +59,15 @@ public class InGameViewController : MonoBehaviour
 		enableElements();
 	}
 
-	void ev_stageClear(string obj)
+	void ev_stageClear(string missionId)
 	{
 		stageClearLabel.SetActive(true);
 		startMissionEff();
 	}
 
-	void ev_consumbleActive(string s, bool b)
+	void ev_consumableActive(string consumable, bool active)
 	{
-		if(s == "wing" && !b)
+		if(consumable == "wing" && !active)
 		{
 			if(GameController.GetInstance().util_wing_ingame > 0)
 			{
@@ -80,9 +80,9 @@ public class InGameViewController : MonoBehaviour
 		}
 	}
 
-	void ev_transFinished_on(UIViewType obj)
+	void ev_transFinished_on(UIViewType viewType)
 	{
-		if(obj == UIViewType.In_game)
+		if(viewType == UIViewType.In_game)
 		{
 			_OnEnable();
 		}
@@ -101,7 +101,7 @@ public class InGameViewController : MonoBehaviour
 		StageInfoController.OnStageClear += ev_stageClear;
 
 		StageController.OnConsumableUsable += onCUsable;
-		StageController.OnConsumableActive += ev_consumbleActive;
+		StageController.OnConsumableActive += ev_consumableActive;
 		GameController.OnPrepareRun += prepareRun;
 
 		UIViewComponent.OnTransitionFinished_on += ev_transFinished_on;
@@ -115,7 +115,7 @@ public class InGameViewController : MonoBehaviour
 	{
 		StageInfoController.OnStageClear -= ev_stageClear;
 		StageController.OnConsumableUsable -= onCUsable;
-		StageController.OnConsumableActive -= ev_consumbleActive;
+		StageController.OnConsumableActive -= ev_consumableActive;
 		GameController.OnPrepareRun -= prepareRun;
 
 		UIViewComponent.OnTransitionFinished_on -= ev_transFinished_on;
@@ -226,18 +226,18 @@ public class InGameViewController : MonoBehaviour
 
 		float dist = StageController.GetInstance().QueryAndUpdateStat(StageStatType.Dist);
 		bool showEff = false;
-		int x = 0;
+		int mark = 0;
 		// Below 1000 m a distance banner fires at each 250 m mark, and from 1000 m on at each 500
 		// m mark; crossing 750 to 1010 shows "1000m".
-		int d200 = (int)(dist/250);
-		int d200_lastDist = (int)(lastDist/250);
+		int d250 = (int)(dist/250);
+		int d250_lastDist = (int)(lastDist/250);
 		int d500 = (int)(dist/500);
 		int d500_lastDist = (int)(lastDist/500);
 		if(dist < 1000)
 		{
-			if(d200 > d200_lastDist)
+			if(d250 > d250_lastDist)
 			{
-				x = d200*250;
+				mark = d250*250;
 				showEff = true;
 			}
 		}
@@ -245,13 +245,13 @@ public class InGameViewController : MonoBehaviour
 		{
 			if(d500 > d500_lastDist)
 			{
-				x = d500*500;
+				mark = d500*500;
 				showEff = true;
 			}
 		}
 		if(showEff)
 		{
-			distLbl.text = x.ToString() + "m";
+			distLbl.text = mark.ToString() + "m";
 			distEff.Play(true);
 		}
 
