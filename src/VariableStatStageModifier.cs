@@ -32,10 +32,10 @@ public class VariableStatStageModifier : StageModifier {
 	/// change built objects.
 	/// </summary>
 	public override GameObject Contruct() {
-		GameObject tmp = new GameObject(ID + " - " + name);
-		tmp.transform.parent = StageController.GetInstance().transform;
+		GameObject mono = new GameObject(ID + " - " + name);
+		mono.transform.parent = StageController.GetInstance().transform;
 		
-		tmp.AddComponent<VariableStatStageModifierMono>().init(
+		mono.AddComponent<VariableStatStageModifierMono>().init(
 			ID,
 			_types,
 			_slots, 
@@ -43,6 +43,6 @@ public class VariableStatStageModifier : StageModifier {
 			_chance
 		);
 		
-		return tmp;
+		return mono;
 	}
 }
