@@ -26,9 +26,9 @@ public class DistChanceRecurringCondition : StageEventCondition {
 	/// rolls once and carries the overshoot, so 520 leaves 20.
 	/// </summary>
 	public override void Update() {
-		float cd = GameController.GetInstance().getCurrentPlayer().distanceTravelled;
-		_currDist += cd - _lastDist;
-		_lastDist = cd;
+		float dist = GameController.GetInstance().getCurrentPlayer().distanceTravelled;
+		_currDist += dist - _lastDist;
+		_lastDist = dist;
 
 		// Only one roll happens per frame even if more than one interval passed in a single frame.
 		if (_currDist >= _totalDist) {
