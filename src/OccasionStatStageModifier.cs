@@ -33,7 +33,7 @@ public class OccasionStatStageModifier : StageModifier
 		_maxDuration = maxDuration;
 	}
 
-	public override GameObject Contruct ()
+	public override GameObject Construct ()
 	{
 		GameObject mono = new GameObject(ID + " - " + name);
 		mono.transform.parent = StageController.GetInstance().transform;

@@ -29,7 +29,7 @@ public class PureStatStageModifier : StageModifier
 		_chance = chance;
 	}
 
-	public override GameObject Contruct ()
+	public override GameObject Construct ()
 	{
 		GameObject mono = new GameObject(ID + " - " + name);
 		mono.transform.parent = StageController.GetInstance().transform;

@@ -277,9 +277,9 @@ public class StageController : MonoBehaviour {
 			if (_stageMods.ContainsKey(items[i])) {
 				for (int j = 0; j < _stageMods[items[i]].Count; j++) {
 					// The same modifier objects are reused every run, so the ID is set again and
-					// Contruct is called again on each preparation.
+					// Construct is called again on each preparation.
 					_stageMods[items[i]][j].ID = items[i];
-					_stageMods[items[i]][j].Contruct();
+					_stageMods[items[i]][j].Construct();
 				}
 			}
 		}

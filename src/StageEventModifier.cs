@@ -14,7 +14,7 @@ public class StageEventModifier : StageModifier {
 	/// Builds a GameObject named from the ID and the static name, parented to the stage controller,
 	/// so the event lives until that stage is reset.
 	/// </summary>
-	public override GameObject Contruct() {
+	public override GameObject Construct() {
 		GameObject go = new GameObject(ID + " - " + name);
 		go.transform.parent = StageController.GetInstance().transform;
 		go.AddComponent<StageEventModifierMono>().init(ID, _eventName, _condition);

@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Data-side description of a stage modifier. Contruct creates the runtime object that applies it.
+/// Data-side description of a stage modifier. Construct creates the runtime object that applies it.
 /// </summary>
 public abstract class StageModifier {
 	public string ID = string.Empty;
-	public abstract GameObject Contruct();
+	public abstract GameObject Construct();
 }

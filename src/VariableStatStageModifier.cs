@@ -31,7 +31,7 @@ public class VariableStatStageModifier : StageModifier {
 	/// The lists are passed to the component, which copies them, so later AddModifier calls do not
 	/// change built objects.
 	/// </summary>
-	public override GameObject Contruct() {
+	public override GameObject Construct() {
 		GameObject mono = new GameObject(ID + " - " + name);
 		mono.transform.parent = StageController.GetInstance().transform;
 		

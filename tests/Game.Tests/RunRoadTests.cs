@@ -120,7 +120,7 @@ public class RunRoadTests : RunScene
 	{
 		StageModifier modifier = StageController.StageModifierFactory(name, prms);
 		modifier.ID = "test";
-		modifier.Contruct();
+		modifier.Construct();
 	}
 
 	[Fact]
