@@ -13,14 +13,14 @@ public class EnergyRequestViewController : MonoBehaviour {
 	/// Only sets a flag; the rebuild runs in OnEnable, because a coroutine cannot start on an
 	/// inactive object.
 	/// </summary>
-	void ev_viewAdded(UIViewType obj) {
-		if (obj == UIViewType.Energy_request) {
+	void ev_viewAdded(UIViewType type) {
+		if (type == UIViewType.Energy_request) {
 			pendUpdateElements = true;
 		}
 	}
 	
-	void ev_viewRemoved(UIViewType obj) {
-		if (obj == UIViewType.Energy_request) {
+	void ev_viewRemoved(UIViewType type) {
+		if (type == UIViewType.Energy_request) {
 			// Stops a rebuild still in progress when the view closes.
 			StopCoroutine("setElements");
 		}

@@ -11,9 +11,9 @@ public class InviteViewController : MonoBehaviour
 	private bool pendUpdateElements;
 	private List<int> indice = new List<int>();
 
-	void ev_viewAdded(UIViewType obj)
+	void ev_viewAdded(UIViewType type)
 	{
-		if(obj == UIViewType.Invite)
+		if(type == UIViewType.Invite)
 		{
 			// Only sets a flag; the list is built in OnEnable, because coroutines cannot start on
 			// an inactive object.
@@ -21,9 +21,9 @@ public class InviteViewController : MonoBehaviour
 		}
 	}
 
-	void ev_viewRemoved(UIViewType obj)
+	void ev_viewRemoved(UIViewType type)
 	{
-		if(obj == UIViewType.Invite)
+		if(type == UIViewType.Invite)
 		{
 			// Stopping by name only affects coroutines started by name; the one in OnEnable is
 			// started through the enumerator.

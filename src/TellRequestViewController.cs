@@ -14,14 +14,14 @@ public class TellRequestViewController : MonoBehaviour {
 	/// Elements are only flagged here; they are built in OnEnable, since coroutines cannot start on
 	/// an inactive object.
 	/// </summary>
-	void ev_viewAdded(UIViewType obj) {
-		if (obj == UIViewType.Tell) {
+	void ev_viewAdded(UIViewType type) {
+		if (type == UIViewType.Tell) {
 			pendUpdateElements = true;
 		}
 	}
 
-	void ev_viewRemoved(UIViewType obj) {
-		if (obj == UIViewType.Tell) {
+	void ev_viewRemoved(UIViewType type) {
+		if (type == UIViewType.Tell) {
 			// Stops a rebuild still running when the view is closed; this works only if it was
 			// started by name.
 			StopCoroutine("setElements");
