@@ -80,14 +80,14 @@ public class InviteViewController : MonoBehaviour
 				continue;
 			}
 
-			GameObject obj = (GameObject)GameObject.Instantiate(btnPrefab);
-			obj.GetComponentInChildren<InviteRequestBtn>().Init(datas[i].id, datas[i].name);
+			GameObject go = (GameObject)GameObject.Instantiate(btnPrefab);
+			go.GetComponentInChildren<InviteRequestBtn>().Init(datas[i].id, datas[i].name);
 			
-			obj.GetComponent<UIDragScrollView>().scrollView =  uiScrollView;
-			obj.transform.parent = uiGrid.transform;
-			obj.transform.localPosition = new Vector3(0, 0, 0);
-			obj.transform.localScale = new Vector3(1, 1, 1);
-			obj.transform.localRotation = Quaternion.identity;
+			go.GetComponent<UIDragScrollView>().scrollView =  uiScrollView;
+			go.transform.parent = uiGrid.transform;
+			go.transform.localPosition = new Vector3(0, 0, 0);
+			go.transform.localScale = new Vector3(1, 1, 1);
+			go.transform.localRotation = Quaternion.identity;
 			drawTimes ++;
 		}
 
@@ -128,17 +128,17 @@ public class InviteViewController : MonoBehaviour
 		
 		for(int i = 0; i < 20; i++)
 		{
-			GameObject obj = (GameObject)GameObject.Instantiate(btnPrefab);
+			GameObject go = (GameObject)GameObject.Instantiate(btnPrefab);
 
-			obj.GetComponent<UISprite>().leftAnchor.target = uiScrollView.transform;
-			obj.GetComponent<UISprite>().rightAnchor.target = uiScrollView.transform;
-			obj.GetComponent<UIDragScrollView>().scrollView =  uiScrollView;
+			go.GetComponent<UISprite>().leftAnchor.target = uiScrollView.transform;
+			go.GetComponent<UISprite>().rightAnchor.target = uiScrollView.transform;
+			go.GetComponent<UIDragScrollView>().scrollView =  uiScrollView;
 			
-			obj.GetComponent<UIDragScrollView>().scrollView =  uiScrollView;
-			obj.transform.parent = uiGrid.transform;
-			obj.transform.localPosition = new Vector3(0, 0, 0);
-			obj.transform.localScale = new Vector3(1, 1, 1);
-			obj.transform.localRotation = Quaternion.identity;
+			go.GetComponent<UIDragScrollView>().scrollView =  uiScrollView;
+			go.transform.parent = uiGrid.transform;
+			go.transform.localPosition = new Vector3(0, 0, 0);
+			go.transform.localScale = new Vector3(1, 1, 1);
+			go.transform.localRotation = Quaternion.identity;
 		}
 
 		uiGrid.repositionNow = true;

@@ -64,17 +64,17 @@ public class TellRequestViewController : MonoBehaviour {
 
 			// Only friends in the tell list get a button.
 			if (RequestsController.Instance.TellFdIds.Contains(kvp.Key)) {
-				GameObject obj = (GameObject)Instantiate (btnPrefab);
-				obj.GetComponentInChildren<TellRequestBtn> ().Init (kvp.Key, GameController.GetInstance().getTotalScore(), RequestsController.Instance.TellRank);
-				obj.GetComponent<UISprite> ().leftAnchor.target = uiScrollView.transform;
-				obj.GetComponent<UISprite> ().rightAnchor.target = uiScrollView.transform;
-				obj.GetComponent<UIDragScrollView> ().scrollView = uiScrollView;
+				GameObject go = (GameObject)Instantiate (btnPrefab);
+				go.GetComponentInChildren<TellRequestBtn> ().Init (kvp.Key, GameController.GetInstance().getTotalScore(), RequestsController.Instance.TellRank);
+				go.GetComponent<UISprite> ().leftAnchor.target = uiScrollView.transform;
+				go.GetComponent<UISprite> ().rightAnchor.target = uiScrollView.transform;
+				go.GetComponent<UIDragScrollView> ().scrollView = uiScrollView;
 				// Anchors and scroll view are set before parenting so the row stretches with the
 				// scroll view.
-				obj.transform.parent = uiGrid.transform;
-				obj.transform.localPosition = new Vector3 (0f, 0f, 0f);
-				obj.transform.localScale = new Vector3 (1f, 1f, 1f);
-				obj.transform.localRotation = Quaternion.identity;
+				go.transform.parent = uiGrid.transform;
+				go.transform.localPosition = new Vector3 (0f, 0f, 0f);
+				go.transform.localScale = new Vector3 (1f, 1f, 1f);
+				go.transform.localRotation = Quaternion.identity;
 			}
 		}
 		uiGrid.repositionNow = true;
