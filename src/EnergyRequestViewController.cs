@@ -58,8 +58,7 @@ public class EnergyRequestViewController : MonoBehaviour {
         }
 		
 		foreach (KeyValuePair<string, KakaoGameFriends.LeaderboardFriend> kv in KakaoGameInviteKit.instance.energyRequestFriends){
-			GameObject go = null;
-			go = (GameObject)Instantiate (btnPrefab);
+			GameObject go = (GameObject)Instantiate (btnPrefab);
 			
 			go.GetComponent<UISprite>().leftAnchor.target = uiScrollView.transform;		
 			go.GetComponent<UISprite>().rightAnchor.target = uiScrollView.transform;

@@ -432,9 +432,8 @@ public class FacebookController : MonoBehaviour, IMunerisCallback, IFacebookApiC
 	/// <summary>
 	/// A failed download also stores null. The event fires either way so listeners stop waiting.
 	/// </summary>
-	IEnumerator updateInvitableFriendPic(string id, string url)
+	IEnumerator updateInvitableFriendPic(string fbID, string url)
 	{
-		string fbID = id;
 		Texture2D result = null;
 		WWW www_img = new WWW(url);
 		yield return www_img;
@@ -891,8 +890,7 @@ public class FacebookController : MonoBehaviour, IMunerisCallback, IFacebookApiC
 	/// </summary>
 	public static string lineBreak(string str)
 	{
-		string result = str;
-		return result.Replace(",", ",\n");
+		return str.Replace(",", ",\n");
 	}
     
     public void d_ExecuteApi() {
