@@ -9,7 +9,7 @@ public class InviteViewController : MonoBehaviour
 	public UIScrollView uiScrollView;
 
 	private bool pendUpdateElements;
-	private List<int> indice = new List<int>();
+	private List<int> indices = new List<int>();
 
 	void ev_viewAdded(UIViewType type)
 	{
@@ -59,29 +59,29 @@ public class InviteViewController : MonoBehaviour
 
 		// From the cached invitable friends, at most 20 are chosen at random without repeats, and
 		// the player's own id is skipped.
-		List<FacebookUserData> datas = FacebookController.Instance.GetInvitableFriendsFromCache();
+		List<FacebookUserData> friends = FacebookController.Instance.GetInvitableFriendsFromCache();
 
-		indice.Clear();
+		indices.Clear();
 
-		for(int i = 0; i < datas.Count; i++)
-			indice.Add(i);
+		for(int i = 0; i < friends.Count; i++)
+			indices.Add(i);
 
 		int drawTimes = 0;
-		while(drawTimes < 20 && indice.Count > 0)
+		while(drawTimes < 20 && indices.Count > 0)
 		{
-			int index = Random.Range(0, indice.Count);
-			int i = indice[index];
-			indice.RemoveAt(index);
+			int index = Random.Range(0, indices.Count);
+			int i = indices[index];
+			indices.RemoveAt(index);
 
 			// A skipped entry does not count toward the 20, so the list still fills up from the
 			// rest.
-			if(datas[i].id == FacebookController.Instance.UserID)
+			if(friends[i].id == FacebookController.Instance.UserID)
 			{
 				continue;
 			}
 
 			GameObject go = (GameObject)GameObject.Instantiate(btnPrefab);
-			go.GetComponentInChildren<InviteRequestBtn>().Init(datas[i].id, datas[i].name);
+			go.GetComponentInChildren<InviteRequestBtn>().Init(friends[i].id, friends[i].name);
 			
 			go.GetComponent<UIDragScrollView>().scrollView =  uiScrollView;
 			go.transform.parent = uiGrid.transform;
