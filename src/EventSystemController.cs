@@ -274,9 +274,9 @@ public class EventSystemController : MonoBehaviour {
 				continue;
 			foreach(EventSave eSave in eventSaves){
 				if(eSave.event_id==eventData.event_id){
-					int repeatt;
-					if(int.TryParse(eventData.repeats,out repeatt)){ 
-						if(eSave.shownCount>=repeatt){
+					int repeatCount;
+					if(int.TryParse(eventData.repeats,out repeatCount)){ 
+						if(eSave.shownCount>=repeatCount){
 							break;
 						}
 					}

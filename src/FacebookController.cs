@@ -721,7 +721,7 @@ public class FacebookController : MonoBehaviour, IMunerisCallback, IFacebookApiC
 		param.Add("object_id",Values.FacebookHeartObjID());
 		Hashtable cargo = new Hashtable();
 		cargo.Add("SendHeart",toFbID);
-		reqestDialog("apprequests", param, cargo);
+		requestDialog("apprequests", param, cargo);
 	}
 	
 	public void GetAppRequests()
@@ -796,7 +796,7 @@ public class FacebookController : MonoBehaviour, IMunerisCallback, IFacebookApiC
 		Hashtable cargo = new Hashtable();
 		cargo.Add("SendInvite", id);
 		cargo.Add("SendInviteName", name);
-		reqestDialog("apprequests", param, cargo);
+		requestDialog("apprequests", param, cargo);
 	}
 	
 	/// <summary>
@@ -856,7 +856,7 @@ public class FacebookController : MonoBehaviour, IMunerisCallback, IFacebookApiC
     public Hashtable d_dialog_param = new Hashtable();
     public Hashtable d_dialog_cargo = new Hashtable();
 	
-    public void reqestDialog(string action, Hashtable param, Hashtable cargo) {
+    public void requestDialog(string action, Hashtable param, Hashtable cargo) {
         Facebook.ShowDialog(action, param, cargo);
     }
 	

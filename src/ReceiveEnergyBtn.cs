@@ -60,7 +60,7 @@ public class ReceiveEnergyBtn : MonoBehaviour {
         // together in Init.
         if (string.IsNullOrEmpty(_fdId))
             return;
-        StartCoroutine(RequestsController.Instance.receieveEnergy(_mId));
+        StartCoroutine(RequestsController.Instance.receiveEnergy(_mId));
     }
 
     public void updateBtnWording(string s) {

@@ -287,7 +287,7 @@ public class RequestsController : MonoBehaviour {
         sendingRequest = false;
     }
 
-    public IEnumerator receieveEnergy(string id)
+    public IEnumerator receiveEnergy(string id)
     {
         if (!KakaoGameMessages.Instance.gameMessages.ContainsKey(id))
             yield break;
