@@ -805,16 +805,16 @@ public class FacebookController : MonoBehaviour, IMunerisCallback, IFacebookApiC
 	/// </summary>
 	public void RefreshSentEntries()
 	{
-		bool totalClear = false;
+		bool anyRemoved = false;
 		for(int i = AccountController.GetInstance().LocalData.sends.Count-1; i >= 0; i--)
 		{
 			if(TimeController.Instance.getCurrentTimeFromCache() - AccountController.GetInstance().LocalData.sends[i].t >= sendEnergyExpireSeconds)
 			{
 				AccountController.GetInstance().LocalData.sends.RemoveAt(i);
-				totalClear = true;
+				anyRemoved = true;
 			}
 		}
-		if(totalClear)
+		if(anyRemoved)
 			AccountController.GetInstance().saveLocalData();
 	}
 	

@@ -432,10 +432,10 @@ public class RequestsController : MonoBehaviour {
             sendingRequest = false;
             // Listeners are told about every message collected above, including those already
             // answered.
-            for (int kvp = 0; kvp < pendingMessages.Count; kvp ++)
+            for (int i = 0; i < pendingMessages.Count; i ++)
             {
                 if (OnMessageHandled != null)
-                    OnMessageHandled(pendingMessages[kvp]);
+                    OnMessageHandled(pendingMessages[i]);
             }
         }, (stat, err) =>
         {
