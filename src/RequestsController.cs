@@ -74,7 +74,7 @@ public class RequestsController : MonoBehaviour {
         
         // The first data byte marks the message kind; receiveAll treats a first byte of 0 as an
         // energy request and answers it before accepting.
-        fdMsgData[0] = 0;
+        fdMsgData[0] = (byte)RequestMessageType.RequestEnergy;
 
         string d_url = "fdid=" + KakaoGameUserInfo.Instance.user_id;
         KakaoNativeExtension.Instance.sendGameMessage(fdId, "heart request_talk", "heart request_game",
@@ -418,7 +418,7 @@ public class RequestsController : MonoBehaviour {
             pendingMessages.Add(kvp.Value);
             // data[0] of 0 marks an energy request; such messages are answered one at a time
             // before all messages are accepted in one call.
-            if (kvp.Value.data != null && kvp.Value.data[0] == 0)     //Is energy request.
+            if (kvp.Value.data != null && kvp.Value.data[0] == (byte)RequestMessageType.RequestEnergy)     //Is energy request.
             {
                 //Respond to the request first; respondEnergy returns at once while the flag is set.
                 sendingRequest = false;
@@ -462,7 +462,7 @@ public class RequestsController : MonoBehaviour {
         currentAction = RequestMessageType.ReceiveInvite;
         pendingFriendId = fdId;
 
-        fdMsgData[0] = 6;
+        fdMsgData[0] = (byte)RequestMessageType.ReceiveInvite;
 
         KakaoNativeExtension.Instance.sendGameMessage(fdId, "send invite receive_talk", "send invite receive_game", 0,
                                 null, fdMsgData, onRequestComplete, null);
