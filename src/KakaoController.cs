@@ -71,8 +71,7 @@ public class KakaoController : MonoBehaviour {
 	/// <summary>
 	/// Loads the user info (server time) from the server, then makes sure the account data is there. The
 	/// data in memory is the newest copy (AccountController writes it to its files right after this), so it
-	/// is kept; the files are read only when nothing is loaded yet. The second argument's meaning is not
-	/// known from its only caller, which passes true; it changes nothing here.
+	/// is kept; the files are read only when nothing is loaded yet. The second argument is not used.
 	/// </summary>
 	public IEnumerator ReloadUserData(delegateFailedCallback onFail, bool option, double timeout, Action onTimeout) {
 		bool failed = false;
