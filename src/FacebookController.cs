@@ -432,9 +432,8 @@ public class FacebookController : MonoBehaviour, IMunerisCallback, IFacebookApiC
 	/// <summary>
 	/// A failed download also stores null. The event fires either way so listeners stop waiting.
 	/// </summary>
-	IEnumerator updateInvitableFriendPic(string id, string url)
+	IEnumerator updateInvitableFriendPic(string fbID, string url)
 	{
-		string fbID = id;
 		Texture2D result = null;
 		WWW www_img = new WWW(url);
 		yield return www_img;
@@ -722,7 +721,7 @@ public class FacebookController : MonoBehaviour, IMunerisCallback, IFacebookApiC
 		param.Add("object_id",Values.FacebookHeartObjID());
 		Hashtable cargo = new Hashtable();
 		cargo.Add("SendHeart",toFbID);
-		reqestDialog("apprequests", param, cargo);
+		requestDialog("apprequests", param, cargo);
 	}
 	
 	public void GetAppRequests()
@@ -797,7 +796,7 @@ public class FacebookController : MonoBehaviour, IMunerisCallback, IFacebookApiC
 		Hashtable cargo = new Hashtable();
 		cargo.Add("SendInvite", id);
 		cargo.Add("SendInviteName", name);
-		reqestDialog("apprequests", param, cargo);
+		requestDialog("apprequests", param, cargo);
 	}
 	
 	/// <summary>
@@ -806,16 +805,16 @@ public class FacebookController : MonoBehaviour, IMunerisCallback, IFacebookApiC
 	/// </summary>
 	public void RefreshSentEntries()
 	{
-		bool totalClear = false;
+		bool anyRemoved = false;
 		for(int i = AccountController.GetInstance().LocalData.sends.Count-1; i >= 0; i--)
 		{
 			if(TimeController.Instance.getCurrentTimeFromCache() - AccountController.GetInstance().LocalData.sends[i].t >= sendEnergyExpireSeconds)
 			{
 				AccountController.GetInstance().LocalData.sends.RemoveAt(i);
-				totalClear = true;
+				anyRemoved = true;
 			}
 		}
-		if(totalClear)
+		if(anyRemoved)
 			AccountController.GetInstance().saveLocalData();
 	}
 	
@@ -857,7 +856,7 @@ public class FacebookController : MonoBehaviour, IMunerisCallback, IFacebookApiC
     public Hashtable d_dialog_param = new Hashtable();
     public Hashtable d_dialog_cargo = new Hashtable();
 	
-    public void reqestDialog(string action, Hashtable param, Hashtable cargo) {
+    public void requestDialog(string action, Hashtable param, Hashtable cargo) {
         Facebook.ShowDialog(action, param, cargo);
     }
 	
@@ -891,8 +890,7 @@ public class FacebookController : MonoBehaviour, IMunerisCallback, IFacebookApiC
 	/// </summary>
 	public static string lineBreak(string str)
 	{
-		string result = str;
-		return result.Replace(",", ",\n");
+		return str.Replace(",", ",\n");
 	}
     
     public void d_ExecuteApi() {

@@ -9,11 +9,11 @@ public class InviteViewController : MonoBehaviour
 	public UIScrollView uiScrollView;
 
 	private bool pendUpdateElements;
-	private List<int> indice = new List<int>();
+	private List<int> indices = new List<int>();
 
-	void ev_viewAdded(UIViewType obj)
+	void ev_viewAdded(UIViewType type)
 	{
-		if(obj == UIViewType.Invite)
+		if(type == UIViewType.Invite)
 		{
 			// Only sets a flag; the list is built in OnEnable, because coroutines cannot start on
 			// an inactive object.
@@ -21,9 +21,9 @@ public class InviteViewController : MonoBehaviour
 		}
 	}
 
-	void ev_viewRemoved(UIViewType obj)
+	void ev_viewRemoved(UIViewType type)
 	{
-		if(obj == UIViewType.Invite)
+		if(type == UIViewType.Invite)
 		{
 			// Stopping by name only affects coroutines started by name; the one in OnEnable is
 			// started through the enumerator.
@@ -59,35 +59,35 @@ public class InviteViewController : MonoBehaviour
 
 		// From the cached invitable friends, at most 20 are chosen at random without repeats, and
 		// the player's own id is skipped.
-		List<FacebookUserData> datas = FacebookController.Instance.GetInvitableFriendsFromCache();
+		List<FacebookUserData> friends = FacebookController.Instance.GetInvitableFriendsFromCache();
 
-		indice.Clear();
+		indices.Clear();
 
-		for(int i = 0; i < datas.Count; i++)
-			indice.Add(i);
+		for(int i = 0; i < friends.Count; i++)
+			indices.Add(i);
 
 		int drawTimes = 0;
-		while(drawTimes < 20 && indice.Count > 0)
+		while(drawTimes < 20 && indices.Count > 0)
 		{
-			int index = Random.Range(0, indice.Count);
-			int i = indice[index];
-			indice.RemoveAt(index);
+			int index = Random.Range(0, indices.Count);
+			int i = indices[index];
+			indices.RemoveAt(index);
 
 			// A skipped entry does not count toward the 20, so the list still fills up from the
 			// rest.
-			if(datas[i].id == FacebookController.Instance.UserID)
+			if(friends[i].id == FacebookController.Instance.UserID)
 			{
 				continue;
 			}
 
-			GameObject obj = (GameObject)GameObject.Instantiate(btnPrefab);
-			obj.GetComponentInChildren<InviteRequestBtn>().Init(datas[i].id, datas[i].name);
+			GameObject go = (GameObject)GameObject.Instantiate(btnPrefab);
+			go.GetComponentInChildren<InviteRequestBtn>().Init(friends[i].id, friends[i].name);
 			
-			obj.GetComponent<UIDragScrollView>().scrollView =  uiScrollView;
-			obj.transform.parent = uiGrid.transform;
-			obj.transform.localPosition = new Vector3(0, 0, 0);
-			obj.transform.localScale = new Vector3(1, 1, 1);
-			obj.transform.localRotation = Quaternion.identity;
+			go.GetComponent<UIDragScrollView>().scrollView =  uiScrollView;
+			go.transform.parent = uiGrid.transform;
+			go.transform.localPosition = new Vector3(0, 0, 0);
+			go.transform.localScale = new Vector3(1, 1, 1);
+			go.transform.localRotation = Quaternion.identity;
 			drawTimes ++;
 		}
 
@@ -128,17 +128,17 @@ public class InviteViewController : MonoBehaviour
 		
 		for(int i = 0; i < 20; i++)
 		{
-			GameObject obj = (GameObject)GameObject.Instantiate(btnPrefab);
+			GameObject go = (GameObject)GameObject.Instantiate(btnPrefab);
 
-			obj.GetComponent<UISprite>().leftAnchor.target = uiScrollView.transform;
-			obj.GetComponent<UISprite>().rightAnchor.target = uiScrollView.transform;
-			obj.GetComponent<UIDragScrollView>().scrollView =  uiScrollView;
+			go.GetComponent<UISprite>().leftAnchor.target = uiScrollView.transform;
+			go.GetComponent<UISprite>().rightAnchor.target = uiScrollView.transform;
+			go.GetComponent<UIDragScrollView>().scrollView =  uiScrollView;
 			
-			obj.GetComponent<UIDragScrollView>().scrollView =  uiScrollView;
-			obj.transform.parent = uiGrid.transform;
-			obj.transform.localPosition = new Vector3(0, 0, 0);
-			obj.transform.localScale = new Vector3(1, 1, 1);
-			obj.transform.localRotation = Quaternion.identity;
+			go.GetComponent<UIDragScrollView>().scrollView =  uiScrollView;
+			go.transform.parent = uiGrid.transform;
+			go.transform.localPosition = new Vector3(0, 0, 0);
+			go.transform.localScale = new Vector3(1, 1, 1);
+			go.transform.localRotation = Quaternion.identity;
 		}
 
 		uiGrid.repositionNow = true;
