@@ -126,15 +126,15 @@ public class AudioController : MonoBehaviour {
 		PlayerData.OnSoundVolumeChanged -= OnSoundVolumeChanged;
 	}
 
-	private void OnMusicVolumeChanged(float obj)
+	private void OnMusicVolumeChanged(float volume)
 	{
-		bgmAudio.volume = obj;
+		bgmAudio.volume = volume;
 	}
 
-	private void OnSoundVolumeChanged(float obj)
+	private void OnSoundVolumeChanged(float volume)
 	{
-		seAudio.volume = obj;
-		coinAudio.volume = obj;
+		seAudio.volume = volume;
+		coinAudio.volume = volume;
 	}
 
 	void Start()
