@@ -52,13 +52,13 @@ public class EquipmentInfoViewController : MonoBehaviour
 
 		// Stays true only when the account owns some level of this equipment; otherwise the
 		// level-1 id is shown as a preview.
-		bool lockedCheck = true;
+		bool owned = true;
 
 		string id = AccountController.GetInstance().getOwnedEquFromNum(num);
 
 		if(id == null)
 		{
-			lockedCheck = false;
+			owned = false;
 			id = Values.EquID(num, 1);
 		}
 
@@ -68,7 +68,7 @@ public class EquipmentInfoViewController : MonoBehaviour
 		lvLabel.text = lvl.ToString();
 		// A locked item shows an empty bar; an owned one fills by a tenth per level, so level 4
 		// gives 0.4.
-		barSpr.fillAmount = lockedCheck ? lvl/10f : 0;
+		barSpr.fillAmount = owned ? lvl/10f : 0;
 
 		curLabel.text = EquipmentsController.GetInstance().getEquDesc(id, true, "FF0000");
 
@@ -84,7 +84,7 @@ public class EquipmentInfoViewController : MonoBehaviour
 			nextLabel.text = "N/A";
 		}
 
-		if(!lockedCheck)
+		if(!owned)
 		{
 			unavailLabel.enabled = true;
 			unavailLabel.text = Localization.instance.Get("Locked").ToUpper();

@@ -72,13 +72,13 @@ public class EquipmentItemViewController : MonoBehaviour
 	/// </summary>
 	public void init()
 	{
-		bool lockedCheck = true;
+		bool owned = true;
 
 		string id = AccountController.GetInstance().getOwnedEquFromNum(num);
 
 		if(id == null)
 		{
-			lockedCheck = false;
+			owned = false;
 			id = Values.EquID(num, 1);
 		}
 
@@ -88,7 +88,7 @@ public class EquipmentItemViewController : MonoBehaviour
 
 		int lvl = Values.EquLvl(id);
 
-		if(!lockedCheck)
+		if(!owned)
 		{
 			selectSpr.enabled = false;
 			isSelected = false;
