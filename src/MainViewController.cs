@@ -242,10 +242,10 @@ public class MainViewController : MonoBehaviour {
 		SetPropellerUIObject();
 
 		// Lights one sprite per heart, capped at five; energySpr must hold at least five entries.
-		int freeDraw = AccountController.GetInstance().Data.hearts;
+		int hearts = AccountController.GetInstance().Data.hearts;
         for( int i=0; i<5; i++ )
         {
-            energySpr[i].enabled = (i+1 <= freeDraw);
+            energySpr[i].enabled = (i+1 <= hearts);
         }
 	}
 
@@ -341,11 +341,11 @@ public class MainViewController : MonoBehaviour {
 	
 	public void refreshMessages()
 	{
-		int i = AccountController.GetInstance().Data.mailDataList.Count;
-		if( i > 0 )
+		int mailCount = AccountController.GetInstance().Data.mailDataList.Count;
+		if( mailCount > 0 )
 		{
 			messageObj.SetActive(true);
-			messageLabel.text = i.ToString();
+			messageLabel.text = mailCount.ToString();
 		}
 		else
 		{
