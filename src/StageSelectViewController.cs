@@ -36,20 +36,20 @@ public class StageSelectViewController : MonoBehaviour {
 				id = stage.Key;
 			}
 
-			string num = string.Empty;
+			string btnIndex = string.Empty;
 			// The button index is the key's position counted from the end, matching the names
-			// gen() gives. For "19", the last key, num is 0.
+			// gen() gives. For "19", the last key, btnIndex is 0.
 			for (int i=0; i<stages.Length; i++) {
 				string key = stages[stages.Length - 1 - i];
 				if (key == stage.Key) {
-					num = i.ToString();
+					btnIndex = i.ToString();
 					break;
 				}
 			}
 
-			// A key without a generated button leaves num empty and FindChild returns null; it is
-			// skipped, as _OnEnable skips it.
-			Transform item = BtnParent.FindChild(string.Format("{0}. Btn_{1}", num, id));
+			// A key without a generated button leaves btnIndex empty and FindChild returns null; it
+			// is skipped, as _OnEnable skips it.
+			Transform item = BtnParent.FindChild(string.Format("{0}. Btn_{1}", btnIndex, id));
 			if (item == null) continue;
 			if (isSub) {
 				// Sub-stage buttons are indented to x 55, main stages sit at -16; the grid's own
@@ -72,17 +72,17 @@ public class StageSelectViewController : MonoBehaviour {
 	}
 
 	void _OnEnable() {
-		string num = string.Empty;
+		string ex1Index = string.Empty;
 		for (int i=0; i<stages.Length; i++) {
 			string key = stages[stages.Length - 1 - i];
 			if (key == "EX1") {
-				num = i.ToString();
+				ex1Index = i.ToString();
 				break;
 			}
 		}
 		// EX1 is shown only once unlocked, before the grid repositions so hidden buttons leave no
 		// gap.
-		Transform ex1 = BtnParent.FindChild(string.Format("{0}. Btn_EX1", num));
+		Transform ex1 = BtnParent.FindChild(string.Format("{0}. Btn_EX1", ex1Index));
 		ex1.gameObject.SetActive(StageInfoController.GetInstance().getStageStatus("EX1").unlocked);
 
 		grid.repositionNow = true;
@@ -97,16 +97,16 @@ public class StageSelectViewController : MonoBehaviour {
 				id = stage.Key;
 			}
 
-			string num2 = string.Empty;
+			string btnIndex = string.Empty;
 			for (int i=0; i<stages.Length; i++) {
 				string key = stages[stages.Length - 1 - i];
 				if (key == stage.Key) {
-					num2 = i.ToString();
+					btnIndex = i.ToString();
 					break;
 				}
 			}
 
-			Transform item = BtnParent.FindChild(string.Format("{0}. Btn_{1}", num2, id));
+			Transform item = BtnParent.FindChild(string.Format("{0}. Btn_{1}", btnIndex, id));
 			// Stage keys without a generated button are skipped.
 			if (item != null) {
 				StageStatus status = StageInfoController.GetInstance().getStageStatus(stage.Value.ID);
@@ -155,16 +155,16 @@ public class StageSelectViewController : MonoBehaviour {
 				id = key;
 			}
 
-			GameObject prefab = Instantiate(isSub ? subStageBtnPrefab : stageBtnPrefab) as GameObject;
-			prefab.name = string.Format("{0}. Btn_{1}", i, id);
+			GameObject btn = Instantiate(isSub ? subStageBtnPrefab : stageBtnPrefab) as GameObject;
+			btn.name = string.Format("{0}. Btn_{1}", i, id);
 
-			prefab.GetComponent<MenuBtn>().parameterFromInspector = key;
-			prefab.GetComponentInChildren<UILabel>().text = Strings.StageName(key);
-			prefab.transform.parent = grid.transform;
-			prefab.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+			btn.GetComponent<MenuBtn>().parameterFromInspector = key;
+			btn.GetComponentInChildren<UILabel>().text = Strings.StageName(key);
+			btn.transform.parent = grid.transform;
+			btn.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 
 			int num = Values.StageNum(key);
-			StageBtn stageBtn = prefab.GetComponent<StageBtn>();
+			StageBtn stageBtn = btn.GetComponent<StageBtn>();
 
 			if (num == 0) {
 				stageBtn.flag.spriteName = "ui_flag_Brazil";
@@ -196,16 +196,16 @@ public class StageSelectViewController : MonoBehaviour {
 				id = stages[i];
 			}
 
-			string num = string.Empty;
+			string btnIndex = string.Empty;
 			for (int j=0; j<stages.Length; j++) {
 				string key = stages[stages.Length - 1 - j];
 				if (key == stages[i]) {
-					num = j.ToString();
+					btnIndex = j.ToString();
 					break;
 				}
 			}
 
-			Transform item = BtnParent.FindChild(string.Format("{0}. Btn_{1}", num, id));
+			Transform item = BtnParent.FindChild(string.Format("{0}. Btn_{1}", btnIndex, id));
 
 			if (isSub) {
 				item.localPosition = new Vector3(55f, item.localPosition.y);
