@@ -11,7 +11,7 @@ public class ActiveComponentFinder : MonoBehaviour
     void fu()
     {
         objects.Clear();
-        UILabel[] m_objects = (UILabel[])FindObjectsOfType<UILabel>();
+        UILabel[] m_objects = FindObjectsOfType<UILabel>();
         foreach (UILabel go in m_objects)
         {
             if((go.bitmapFont != null) && isSpriteFont)

@@ -28,8 +28,7 @@ public class DailyMissionViewController : MonoBehaviour {
 		List<KeyValuePair<string, bool>> dailyMissionProgress = DailyMissionController.getInstance().getDailyMissionProgress();
 		
 		for (int i = 0; i < dailyMissionProgress.Count; i++) {
-			GameObject go = null;
-			go = (GameObject)Instantiate (dailyMissionGrid);
+			GameObject go = (GameObject)Instantiate (dailyMissionGrid);
 			go.GetComponentInChildren<DailyMissionGrid>().updateInfo(dailyMissionProgress[i]);
 			go.GetComponent<UIDragScrollView>().scrollView = uiScrollView;
 			

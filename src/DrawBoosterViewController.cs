@@ -38,9 +38,6 @@ public class DrawBoosterViewController : MonoBehaviour {
 	}
 	
 	void ev_finishedDrawing (int i) {
-		
-		List<string> rbs = DrawBoosterController.GetIntance().getCurrentBoosters();
-		
 		StartCoroutine(startAndEndSpin());
 	}
 	

@@ -109,9 +109,7 @@ public class MessageViewController : MonoBehaviour
 		
 		for(int i=0;i<mailList.Count;++i)
 		{
-			GameObject result = null;
-
-			result = (GameObject)Instantiate(mailPrefab);
+			GameObject result = (GameObject)Instantiate(mailPrefab);
 			result.GetComponentInChildren<MailGrid>().updateInfo(mailList[i]);
 			result.GetComponent<UIDragScrollView>().scrollView = uiScrollView;
 			result.transform.position = uiGrid.transform.position;

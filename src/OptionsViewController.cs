@@ -57,9 +57,7 @@ public class OptionsViewController : MonoBehaviour
 		FacebookController.OnFacebookLoggedOut += ev_fb;
 
 		
-		string ver = _Native_Version();
-		
-		version = ver;
+		version = _Native_Version();
 	}
 
 	private void OnDestroy()
