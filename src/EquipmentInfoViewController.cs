@@ -68,7 +68,7 @@ public class EquipmentInfoViewController : MonoBehaviour
 		lvLabel.text = lvl.ToString();
 		// A locked item shows an empty bar; an owned one fills by a tenth per level, so level 4
 		// gives 0.4.
-		barSpr.fillAmount = owned ? lvl/10f : 0;
+		barSpr.fillAmount = owned ? lvl/(float)Values.EquMaxLvl() : 0;
 
 		curLabel.text = EquipmentsController.GetInstance().getEquDesc(id, true, "FF0000");
 

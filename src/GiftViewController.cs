@@ -42,10 +42,10 @@ public class GiftViewController : MonoBehaviour
 		// Every 200 gift points is one draw; for example, 530 points gives 2 draws and shows 130 /
 		// 200 on the bar.
 		int totalGP = AccountController.GetInstance().Data.gf_pt;
-		if(totalGP/200 > 0)
+		if(totalGP/Values.GiftPointsPerDraw() > 0)
 		{
 			giftObj.SetActive(true);
-			giftLabel.text = (totalGP/200).ToString();
+			giftLabel.text = (totalGP/Values.GiftPointsPerDraw()).ToString();
 
 			giftBtn.GetComponent<Collider>().enabled = true;
 			giftBtn.UpdateColor(true, true);
@@ -60,8 +60,8 @@ public class GiftViewController : MonoBehaviour
 
 		// The bar shows progress toward the next draw, so exact multiples of 200 show an empty
 		// bar.
-		giftBar.value = totalGP % 200 / (float)200;
-		gpBarLabel.text = (totalGP % 200 ).ToString() + " / 200";
+		giftBar.value = totalGP % Values.GiftPointsPerDraw() / (float)Values.GiftPointsPerDraw();
+		gpBarLabel.text = (totalGP % Values.GiftPointsPerDraw()).ToString() + " / 200";
 		gpToday.text = AccountController.GetInstance().Data.gf_pt_today.ToString();
 	}
 }
