@@ -11,13 +11,13 @@ public class CollectionInfoController : MonoBehaviour
     public UISprite compSpr;
     public UISprite rankSpr;
 
-    void ev_menuBtn(MenuBtnType arg1, object arg2)
+    void ev_menuBtn(MenuBtnType type, object parameter)
     {
-        if (arg1 == MenuBtnType.to_collection_info)
+        if (type == MenuBtnType.to_collection_info)
         {
             // The payload is unboxed straight to int, so this event type must always carry a boxed
             // int item number, or the cast throws.
-            setElements((int)arg2);
+            setElements((int)parameter);
         }
     }
 

@@ -22,9 +22,9 @@ public class GiftDrawViewController : MonoBehaviour
 		}
 	}
 
-	void ev_drawnGift(global::Values.GiftType arg1, int arg2)
+	void ev_drawnGift(global::Values.GiftType prize, int index)
 	{
-		StartCoroutine(Play(arg1, arg2));
+		StartCoroutine(Play(prize, index));
 	}
 
 	void Awake()
