@@ -260,11 +260,11 @@ public class MenuController : MonoBehaviour
 	{
 		// Views are compared after mapping states to views. Both playing and pause map to Playing,
 		// so a playing-to-pause change raises no OnViewChanged and adds no view.
-		UIViewType top = currentView;
+		UIViewType previousView = currentView;
 		
 		currentView = getViewTypeFromState(currentState);
 		
-		if(currentView != top)
+		if(currentView != previousView)
 		{
 			if(OnViewChanged != null)
 			{
@@ -1034,16 +1034,16 @@ public class MenuController : MonoBehaviour
 		d_v2StageSel = GUILayout.BeginScrollView(d_v2StageSel);
 		for(int i = 0; i < stages.Length; i++)
 		{
-			string coolVer = stages[i];
+			string label = stages[i];
 			
 			StageStatus status = StageInfoController.GetInstance().getStageStatus(stages[i]);
 			// Locked stages are still listed, but their buttons do nothing.
 			if(status.cleared)
-				coolVer += " (Cleared)";
+				label += " (Cleared)";
 			else if(!status.unlocked)
-				coolVer += " (Locked)";
+				label += " (Locked)";
 			
-			if(GUILayout.Button(coolVer))
+			if(GUILayout.Button(label))
 			{
 				if(status.unlocked)
 				{

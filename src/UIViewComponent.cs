@@ -443,8 +443,8 @@ public class UIViewComponent : MonoBehaviour {
             obj.SetActive(false);
         gameObject.SetActive(false);
 
-        foreach (UIViewType vc in belongsView)
+        foreach (UIViewType viewType in belongsView)
             if (OnTransitionFinished_off != null)
-                OnTransitionFinished_off(vc);
+                OnTransitionFinished_off(viewType);
     }
 }
