@@ -213,20 +213,20 @@ public class SpriteTweaker : MonoBehaviour {
             Vector3[] wc2 = anchor.rect.worldCorners;
             Vector3 anchorPoint0 = parent.InverseTransformPoint(Vector3.Lerp(wc2[0], wc2[1], 0.5f));
             Vector3 anchorPoint1 = parent.InverseTransformPoint(Vector3.Lerp(wc2[2], wc2[3], 0.5f));
-            float thisCenter = (worldPoint.x - anchorPoint0.x);
-            float otherCenter = (worldPoint.x - anchorPoint1.x);
-            float otherCenter2 = (worldPoint.x - Vector3.Lerp(anchorPoint0, anchorPoint1, 0.5f).x);
-            anchor.SetToNearest(thisCenter, otherCenter2, otherCenter);
+            float fromLeft = (worldPoint.x - anchorPoint0.x);
+            float fromRight = (worldPoint.x - anchorPoint1.x);
+            float fromCenter = (worldPoint.x - Vector3.Lerp(anchorPoint0, anchorPoint1, 0.5f).x);
+            anchor.SetToNearest(fromLeft, fromCenter, fromRight);
         }
         else if (anchor.target.camera != null)
         {
             Vector3[] wc2 = NGUITools.GetSides(anchor.target.camera, parent);
-            Vector3 left = wc2[0];
-            Vector3 right2 = wc2[2];
-            float thisCenter = (worldPoint.x - left.x);
-            float otherCenter = (worldPoint.x - right2.x);
-            float otherCenter2 = (worldPoint.x - Vector3.Lerp(left, right2, 0.5f).x);
-            anchor.SetToNearest(thisCenter, otherCenter2, otherCenter);
+            Vector3 leftSide = wc2[0];
+            Vector3 rightSide = wc2[2];
+            float fromLeft = (worldPoint.x - leftSide.x);
+            float fromRight = (worldPoint.x - rightSide.x);
+            float fromCenter = (worldPoint.x - Vector3.Lerp(leftSide, rightSide, 0.5f).x);
+            anchor.SetToNearest(fromLeft, fromCenter, fromRight);
         }
         else
         {
@@ -268,10 +268,10 @@ public class SpriteTweaker : MonoBehaviour {
             return;
         }
 
-        // Here right means the top anchor, so top gets relative 1 and bottom relative 0.
-        bool right = anchor == r.topAnchor;
-        int i0 = right ? 1 : 0;
-        int i1 = right ? 2 : 3;
+        // The top anchor gets relative 1 and the bottom anchor relative 0.
+        bool top = anchor == r.topAnchor;
+        int i0 = top ? 1 : 0;
+        int i1 = top ? 2 : 3;
         Vector3[] wc = r.worldCorners;
         Vector3 worldPoint = parent.InverseTransformPoint(Vector3.Lerp(wc[i0], wc[i1], 0.5f));
 
@@ -280,20 +280,20 @@ public class SpriteTweaker : MonoBehaviour {
             Vector3[] wc2 = anchor.rect.worldCorners;
             Vector3 anchorPoint0 = parent.InverseTransformPoint(Vector3.Lerp(wc2[0], wc2[3], 0.5f));
             Vector3 anchorPoint1 = parent.InverseTransformPoint(Vector3.Lerp(wc2[1], wc2[2], 0.5f));
-            float thisCenter = (worldPoint.y - anchorPoint0.y);
-            float otherCenter = (worldPoint.y - anchorPoint1.y);
-            float otherCenter2 = (worldPoint.y - Vector3.Lerp(anchorPoint0, anchorPoint1, 0.5f).y);
-            anchor.SetToNearest(thisCenter, otherCenter2, otherCenter);
+            float fromBottom = (worldPoint.y - anchorPoint0.y);
+            float fromTop = (worldPoint.y - anchorPoint1.y);
+            float fromCenter = (worldPoint.y - Vector3.Lerp(anchorPoint0, anchorPoint1, 0.5f).y);
+            anchor.SetToNearest(fromBottom, fromCenter, fromTop);
         }
         else if (anchor.target.camera != null)
         {
             Vector3[] wc2 = NGUITools.GetSides(anchor.target.camera, parent);
-            Vector3 left = wc2[3];
-            Vector3 right2 = wc2[1];
-            float thisCenter = (worldPoint.y - left.y);
-            float otherCenter = (worldPoint.y - right2.y);
-            float otherCenter2 = (worldPoint.y - Vector3.Lerp(left, right2, 0.5f).y);
-            anchor.SetToNearest(thisCenter, otherCenter2, otherCenter);
+            Vector3 bottomSide = wc2[3];
+            Vector3 topSide = wc2[1];
+            float fromBottom = (worldPoint.y - bottomSide.y);
+            float fromTop = (worldPoint.y - topSide.y);
+            float fromCenter = (worldPoint.y - Vector3.Lerp(bottomSide, topSide, 0.5f).y);
+            anchor.SetToNearest(fromBottom, fromCenter, fromTop);
         }
         else
         {
@@ -309,7 +309,7 @@ public class SpriteTweaker : MonoBehaviour {
             ap = parent.InverseTransformPoint(ap);
 
             anchor.absolute = Mathf.FloorToInt(worldPoint.y - ap.y + 0.5f);
-            anchor.relative = right ? 1f : 0f;
+            anchor.relative = top ? 1f : 0f;
         }
     }
 }
