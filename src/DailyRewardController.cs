@@ -18,8 +18,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ESM;
-using ESM.Data;
 using UnityEngine.UI;
 
 public class DailyRewardController : MonoBehaviour
