@@ -44,11 +44,11 @@ public class DailyRewardController : MonoBehaviour
     /// Item IDs are passed through as they are. Only "cbst", "exp2", "rb" and "wing" consume
     /// anything; any other ID does nothing.
     /// </summary>
-    void ev_onItemPurchased(string obj)
+    void ev_onItemPurchased(string itemId)
     {
-        StartCoroutine(tryConsumeDailyReward(obj));
+        StartCoroutine(tryConsumeDailyReward(itemId));
     }
-    void ev_onFinishedDrawing(int draws)
+    void ev_onStartedDrawing(int draws)
     {
         // Only a single draw uses a stored draw coupon ("rb"). Any other draw count consumes
         // nothing.
@@ -64,7 +64,7 @@ public class DailyRewardController : MonoBehaviour
         // The handlers are added in Awake and removed in OnDestroy. Removing them keeps the static
         // events from calling into a destroyed controller.
         GameController.OnItemPurchased += ev_onItemPurchased;
-        DrawBoosterController.OnStartedDrawing += ev_onFinishedDrawing;
+        DrawBoosterController.OnStartedDrawing += ev_onStartedDrawing;
 
         // The reward table must be loaded here, before Start starts the first check.
         // getDailyReward looks up every owned skill in it.
@@ -73,7 +73,7 @@ public class DailyRewardController : MonoBehaviour
     void OnDestroy()
     {
         GameController.OnItemPurchased -= ev_onItemPurchased;
-        DrawBoosterController.OnStartedDrawing -= ev_onFinishedDrawing;
+        DrawBoosterController.OnStartedDrawing -= ev_onStartedDrawing;
     }
     void Start()
     {
