@@ -55,13 +55,13 @@ public class GiftController : MonoBehaviour
 
 	void Start()
 	{
-		double aaa = AccountController.GetInstance().Data.gf_rstTime;
+		double giftResetTime = AccountController.GetInstance().Data.gf_rstTime;
 		DateTime lastLogin;
-		if(aaa != 0)
+		if(giftResetTime != 0)
 		{
 			try
 			{
-				lastLogin = TimeController.UnixTimeStampToDateTime(aaa);
+				lastLogin = TimeController.UnixTimeStampToDateTime(giftResetTime);
 			}
 			catch(Exception)
 			{
