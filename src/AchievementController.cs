@@ -10,7 +10,7 @@ public class AchievementController
 {
 	public static Action<AchievementProfile> OnAchievementRewarded;
 	private List<AchievementProfile> _achievementProfiles = new List<AchievementProfile>();
-	private const string PATH_ACHIVEMENT_PROFILES = "settings.unity3d/achievement_profile_info";
+	private const string PATH_ACHIEVEMENT_PROFILES = "settings.unity3d/achievement_profile_info";
 	private HashSet<string> _rewardedAchievementIds = new HashSet<string>();
 	/// <summary>
 	/// Remembers the last cleared stage so that a later post-clear event for the same stage is not
@@ -150,7 +150,7 @@ public class AchievementController
 
 	private void loadProfiles()
 	{
-		_achievementProfiles = ESXMLSerializer.Deserialize2<List<AchievementProfile>>(((TextAsset)Resources.Load(PATH_ACHIVEMENT_PROFILES, typeof(TextAsset))).text);
+		_achievementProfiles = ESXMLSerializer.Deserialize2<List<AchievementProfile>>(((TextAsset)Resources.Load(PATH_ACHIEVEMENT_PROFILES, typeof(TextAsset))).text);
 
 		// Each goal is capped at the number of things that exist, so every achievement can still
 		// be reached.
@@ -178,7 +178,7 @@ public class AchievementController
 		_lastClearedStageId = stageId;
 		_numClearedMissions++;
 		// needSave is false here, so nothing is saved immediately on a stage clear.
-		validateAchivements(AchievementDataType.ClearStageMission, false);
+		validateAchievements(AchievementDataType.ClearStageMission, false);
 	}
 
 	private void onPostStageClear(string stageId)
@@ -194,18 +194,18 @@ public class AchievementController
 	{
 		// The running total is kept in the account data, so it is saved along with it.
 		AccountController.GetInstance().Data.goldSpent += amount;
-		validateAchivements(AchievementDataType.TotalSpend);
+		validateAchievements(AchievementDataType.TotalSpend);
 	}
 
 	private void onPlayerLevelUp(int lvl, int newLvl, int gold, int gems)
 	{
-		validateAchivements(AchievementDataType.PlayerLevel);
+		validateAchievements(AchievementDataType.PlayerLevel);
 	}
 
 	private void onCharUnlocked(int charNum)
 	{
 		_numPurchasedChar++;
-		validateAchivements(AchievementDataType.CharacterPurchase);
+		validateAchievements(AchievementDataType.CharacterPurchase);
 	}
 
 	private void onCharLvlUp(int charNum, int lvl)
@@ -213,7 +213,7 @@ public class AchievementController
 		if(CharactersController.GetInstance().isCharMaxLvl(Values.CharID(charNum, lvl)))
 		{
 			_numMaxLvlChar++;
-			validateAchivements(AchievementDataType.CharacterMaxLevel);
+			validateAchievements(AchievementDataType.CharacterMaxLevel);
 		}
 	}
 
@@ -222,7 +222,7 @@ public class AchievementController
 		if(EquipmentsController.GetInstance().isEquMaxLvl(Values.EquID(equipNum, lvl)))
 		{
 			_numMaxLvlEq++;
-			validateAchivements(AchievementDataType.EquipmentMaxLevel);
+			validateAchievements(AchievementDataType.EquipmentMaxLevel);
 		}
 	}
 
@@ -231,7 +231,7 @@ public class AchievementController
 		return _rewardedAchievementIds.Contains(id);
 	}
 
-	public void validateAchivements(AchievementDataType updatedDataType, bool needSave = true)
+	public void validateAchievements(AchievementDataType updatedDataType, bool needSave = true)
 	{
 		bool hasRewarded = false;
 
