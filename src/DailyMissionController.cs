@@ -43,12 +43,12 @@ public class DailyMissionController : MonoBehaviour {
 	}
 	
 	void addListener () {
-		GameSessionDataController.OnGameSessionDataFlushedToPermanentSave += onGameSessionFlusded;
+		GameSessionDataController.OnGameSessionDataFlushedToPermanentSave += onGameSessionFlushed;
 		FacebookController.OnFacebookEnergySent += increaseHeartSentTime ;
 	}
 	
 	void removeListener () {
-		GameSessionDataController.OnGameSessionDataFlushedToPermanentSave -= onGameSessionFlusded;
+		GameSessionDataController.OnGameSessionDataFlushedToPermanentSave -= onGameSessionFlushed;
 		FacebookController.OnFacebookEnergySent -= increaseHeartSentTime ;
 		
 	}
@@ -57,7 +57,7 @@ public class DailyMissionController : MonoBehaviour {
 	/// Runs after each session flush, when the totals that decide completion have just changed, so
 	/// rewards are checked here and not per frame.
 	/// </summary>
-	void onGameSessionFlusded () {
+	void onGameSessionFlushed () {
 		bool isGameSessionChanged = false;
 		List<KeyValuePair<string, bool>> missionProgresses = getDailyMissionProgress();
 		for (int i = 0; i < missionProgresses.Count; i++){
@@ -81,7 +81,7 @@ public class DailyMissionController : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Called per Facebook energy send; flushing right away lets onGameSessionFlusded check
+	/// Called per Facebook energy send; flushing right away lets onGameSessionFlushed check
 	/// heart-sent missions at once.
 	/// </summary>
 	public void increaseHeartSentTime (string name) {
