@@ -490,12 +490,10 @@ public class AccountController : MonoBehaviour {
 		string previousId = string.Empty;
 		string newId = string.Empty;
 
-		int own = num;
-
-		if(Data.p[own] != 0)
-			previousId = Values.CharID(own, Data.p[own]);
-		Data.p[own] = (byte) lvl;
-		newId = Values.CharID(own, lvl);
+		if(Data.p[num] != 0)
+			previousId = Values.CharID(num, Data.p[num]);
+		Data.p[num] = (byte) lvl;
+		newId = Values.CharID(num, lvl);
 
 		if(Values.CharNum(Data.charID) == num)
 			Data.charID = Values.CharID (num, lvl);
@@ -524,8 +522,7 @@ public class AccountController : MonoBehaviour {
 	public string getOwnedCharFromCharNum(int i) {
 		// Zero-padded to match the two-digit numbers in getOwnedIds.
 		string n = i < 10 ? "0" + i.ToString() : i.ToString();
-		string oid = getOwnedIds().Find(s => s.StartsWith("p_" + n));
-		return oid;
+		return getOwnedIds().Find(s => s.StartsWith("p_" + n));
 	}
 	
 	//데이터에 확인후 최대렙이면 트루
@@ -549,8 +546,7 @@ public class AccountController : MonoBehaviour {
 	//컴패니언 보유 리스트에서 해당 컴패니언의 아이디를 넘버로 찾음
 	public string getOwnedCompFromNum(int i) {
 		string n = i < 10 ? "0" + i.ToString() : i.ToString();
-		string oid = getOwnedIds ().Find(s => s.StartsWith("c_" + n));
-		return oid;
+		return getOwnedIds ().Find(s => s.StartsWith("c_" + n));
 	}
 
 	public bool setCompLvl(int num, int lvl) {
@@ -592,8 +588,7 @@ public class AccountController : MonoBehaviour {
 	//해당 장비를 보유했으면 아이디를 리턴
 	public string getOwnedEquFromNum(int i) {
 		string n = i < 10 ? "0" + i.ToString() : i.ToString();
-		string oid = getOwnedIds ().Find(s => s.StartsWith("e_" + n));
-		return oid;
+		return getOwnedIds ().Find(s => s.StartsWith("e_" + n));
 	}
 
 	public bool setEquLvl(int num, int lvl) {
@@ -623,8 +618,7 @@ public class AccountController : MonoBehaviour {
 	public string getOwnedSkillFromNum(int i) {
 		// Three digits including the 100/200 offset, e.g. 104 matches "s_104_..".
 		string n = i.ToString("000");
-		string oid = getOwnedIds ().Find(s => s.StartsWith("s_" + n));
-		return oid;
+		return getOwnedIds ().Find(s => s.StartsWith("s_" + n));
 	}
 
 	public bool setSkillLvl(int num, int lvl) {

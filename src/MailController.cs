@@ -16,7 +16,7 @@ public class MailController : MonoBehaviour {
 	public string energy_reward_icon_name = "ui_icon_energy";
 
 	public static MailController GetInstance(){
-		return _instance as MailController;
+		return _instance;
 	}
 	
 	void Awake(){

@@ -51,6 +51,6 @@ public class RADP {
 		catch(System.Exception) {
 			return 0;
 		}
-		return (Util.ByteArrayToObject(b) as RADP).getEquNum();
+		return temp.getEquNum();
 	}
 }
