@@ -125,7 +125,7 @@ public class DrawEquipmentsController : MonoBehaviour
 		yield return StartCoroutine (PriceController.Instance.Buy (price));
 
 		// Determine if the draw was success.
-		Values.DrawEquipmentType drawType = (Values.DrawEquipmentType)(type == "nrm_draw" ? 0 : 1);
+		Values.DrawEquipmentType drawType = type == "nrm_draw" ? Values.DrawEquipmentType.Normal : Values.DrawEquipmentType.Premium;
 		int index = 0;
 
 		// Roll in [0, 100) and walk the cumulative chances; e.g. chances {60, 30, 10} with a roll
