@@ -42,7 +42,7 @@ public class FlurryController : MonoBehaviour, IMunerisCallback, IProductMessage
         Muneris.Muneris.RemoveCallback(this, new string[0]);
     }
 
-    private void ev_charLvlup(int type, int lvl)
+    private void ev_charLvlup(int charNum, int lvl)
     {
 		// Names are looked up in English so that reports stay the same whatever language the
 		// player uses. The previous language is put back at the end.
@@ -52,12 +52,12 @@ public class FlurryController : MonoBehaviour, IMunerisCallback, IProductMessage
 		// A level of 1 or less is reported as an unlock, and anything higher as a level up.
 		if(lvl>1)
 		{
-			eventData["name"] = Strings.CharName(type);
+			eventData["name"] = Strings.CharName(charNum);
 			eventData["LevelReached"] = lvl;
 			Muneris.AppEvent.AppEvents.Report("Character level up", eventData);
 		}else
 		{
-			eventData["name"] = Strings.CharName(type);
+			eventData["name"] = Strings.CharName(charNum);
 			Muneris.AppEvent.AppEvents.Report("Character Unlocked", eventData);
 		}
 		Localization.instance.currentLanguage = currentLang;
@@ -82,19 +82,19 @@ public class FlurryController : MonoBehaviour, IMunerisCallback, IProductMessage
         }
     }
 
-    private void ev_equLvlUp(int type, int lvl)
+    private void ev_equLvlUp(int equNum, int lvl)
     {
 		string currentLang = Localization.instance.currentLanguage;
 		Localization.instance.currentLanguage = "English";
         System.Collections.Hashtable eventData = new System.Collections.Hashtable();
         if(lvl>1)
 		{
-        	eventData["name"] = Strings.EquNameFromNum(type);
+        	eventData["name"] = Strings.EquNameFromNum(equNum);
 			eventData["LevelReached"] = lvl;
         	Muneris.AppEvent.AppEvents.Report("Equipment level up", eventData);	
 		}else
 		{
-			eventData["name"] = Strings.EquNameFromNum(type);
+			eventData["name"] = Strings.EquNameFromNum(equNum);
         	Muneris.AppEvent.AppEvents.Report("Equipment Unlocked", eventData);
 		}
 		Localization.instance.currentLanguage = currentLang;
@@ -144,8 +144,8 @@ public class FlurryController : MonoBehaviour, IMunerisCallback, IProductMessage
 		{
 	        System.Collections.Hashtable eventData = new System.Collections.Hashtable();	
         	// Distance is put into buckets 1000 wide, for example 2345 becomes "2000 - 3000M".
-        	int milage = (int)Mathf.Floor( (int)( StageController.GetInstance().QueryAndUpdateStat(StageStatType.Dist) ) / 1000f ) * 1000;
-			eventData["range"] = milage.ToString() + " - " + (milage+1000).ToString()+"M";
+        	int mileage = (int)Mathf.Floor( (int)( StageController.GetInstance().QueryAndUpdateStat(StageStatType.Dist) ) / 1000f ) * 1000;
+			eventData["range"] = mileage.ToString() + " - " + (mileage+1000).ToString()+"M";
         	Muneris.AppEvent.AppEvents.Report("Stage Completed Distance", eventData);
 		}
 
