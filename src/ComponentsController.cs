@@ -27,13 +27,13 @@ public class ComponentsController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// arg2 must be a boxed int for both button types. Any other type makes the unboxing cast
+	/// param must be a boxed int for both button types. Any other type makes the unboxing cast
 	/// throw.
 	/// </summary>
-	void ev_onMenuBtn(MenuBtnType arg1,object arg2)
+	void ev_onMenuBtn(MenuBtnType type,object param)
 	{
-		if(arg1==MenuBtnType.lv_comp) StartCoroutine(tryPurchaseLvlUpComp((int)arg2));
-		else if(arg1==MenuBtnType.select_comp) StartCoroutine(setCurrentComp(AccountController.GetInstance().getOwnedCompFromNum((int)arg2)));
+		if(type==MenuBtnType.lv_comp) StartCoroutine(tryPurchaseLvlUpComp((int)param));
+		else if(type==MenuBtnType.select_comp) StartCoroutine(setCurrentComp(AccountController.GetInstance().getOwnedCompFromNum((int)param)));
 	}
 
 	// Use this for initialization

@@ -22,13 +22,13 @@ public class DrawComponentsController : MonoBehaviour {
         return _instance;
     }
 
-    private void ev_onMenuBtn(MenuBtnType arg1, object arg2) {
-        if (arg1 == MenuBtnType.start_draw_comp) {
-            if ((string)arg2 == "normal") {
+    private void ev_onMenuBtn(MenuBtnType type, object param) {
+        if (type == MenuBtnType.start_draw_comp) {
+            if ((string)param == "normal") {
                 normalDraw();
-            } else if ((string)arg2 == "advanced") {
+            } else if ((string)param == "advanced") {
                 advancedDraw();
-            } else if ((string)arg2 == "premium") {
+            } else if ((string)param == "premium") {
                 premiumDraw();
             }
         }

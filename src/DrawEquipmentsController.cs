@@ -27,18 +27,18 @@ public class DrawEquipmentsController : MonoBehaviour
 	/// The "advanced" and "premium_gold" buttons both start the gold premium draw, and "premium"
 	/// and "premium_gem" both start the gem one.
 	/// </summary>
-	void ev_onMenuBtn (MenuBtnType arg1, object arg2)
+	void ev_onMenuBtn (MenuBtnType type, object param)
 	{
-		if (arg1 == MenuBtnType.start_draw_equ) {
-			if ((string)arg2 == "normal") {
+		if (type == MenuBtnType.start_draw_equ) {
+			if ((string)param == "normal") {
 				normalDraw ();
-			} else if ((string)arg2 == "advanced") {
+			} else if ((string)param == "advanced") {
 				premiumDraw_gold ();
-			} else if ((string)arg2 == "premium") {
+			} else if ((string)param == "premium") {
 				premiumDraw_gem ();
-			} else if ((string)arg2 == "premium_gold") {
+			} else if ((string)param == "premium_gold") {
 				premiumDraw_gold ();
-			} else if ((string)arg2 == "premium_gem") {
+			} else if ((string)param == "premium_gem") {
 				premiumDraw_gem ();
 			}
 		}

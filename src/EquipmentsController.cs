@@ -46,13 +46,13 @@ public class EquipmentsController : MonoBehaviour
 		return _instance;
 	}
 
-	void ev_onMenuBtn(MenuBtnType arg1, object arg2)
+	void ev_onMenuBtn(MenuBtnType type, object param)
 	{
-		if (arg1 == MenuBtnType.lv_equ) {
-			StartCoroutine (tryPurchaseLvlUpEqu ((int)arg2));
-		} else if (arg1 == MenuBtnType.select_equ) {
-			StartCoroutine (setCurrentEqu (AccountController.GetInstance ().getOwnedEquFromNum ((int)arg2)));
-		} else if (arg1 == MenuBtnType.unselect_equ) {
+		if (type == MenuBtnType.lv_equ) {
+			StartCoroutine (tryPurchaseLvlUpEqu ((int)param));
+		} else if (type == MenuBtnType.select_equ) {
+			StartCoroutine (setCurrentEqu (AccountController.GetInstance ().getOwnedEquFromNum ((int)param)));
+		} else if (type == MenuBtnType.unselect_equ) {
 			StartCoroutine (unsetEqu ());
 		}
 	}

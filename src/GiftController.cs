@@ -24,13 +24,13 @@ public class GiftController : MonoBehaviour
 		return AccountController.GetInstance().Data.gf_pt / Values.GiftPointsPerDraw();
 	}
 
-	void ev_menuBtn(MenuBtnType arg1, object arg2)
+	void ev_menuBtn(MenuBtnType type, object param)
 	{
-		if(arg1 == MenuBtnType.gift_draw)
+		if(type == MenuBtnType.gift_draw)
 		{
 			StartCoroutine(DrawImmediate());
 		}
-		else if(arg1 == MenuBtnType.to_gift_draw)
+		else if(type == MenuBtnType.to_gift_draw)
 		{
 			onDrawPage();
 		}

@@ -27,11 +27,11 @@ public class SkillsController : MonoBehaviour
 
 	#region Event Response
 
-	private void ev_menuBtn(MenuBtnType arg1, object arg2)
+	private void ev_menuBtn(MenuBtnType type, object param)
 	{
-		if(arg1 == MenuBtnType.lv_skill)
+		if(type == MenuBtnType.lv_skill)
 		{
-			StartCoroutine(tryPurchaseLvlUpSkill((int)arg2));
+			StartCoroutine(tryPurchaseLvlUpSkill((int)param));
 		}
 	}
 
