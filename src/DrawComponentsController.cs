@@ -157,20 +157,20 @@ public class DrawComponentsController : MonoBehaviour {
 
         totalChance = 0;
 
-        List<int> allC = getDrawableCompNumOfGrade(grade1);
-        List<int> allB = getDrawableCompNumOfGrade(grade2);
+        List<int> grade1Nums = getDrawableCompNumOfGrade(grade1);
+        List<int> grade2Nums = getDrawableCompNumOfGrade(grade2);
 
         // Each grade splits its share evenly among its parts. Example: normal draw, 3 C parts and
         // 2 B parts gives 0.7/3 ≈ 0.233 each and 0.1/2 = 0.05 each, plus 0.2 coins, total 1.0. If
         // the other grade is empty, this grade takes both shares, so 0.8/3 each.
-        for (int i = 0; i < allC.Count; i++) {
-            _chances.Add((allB.Count == 0 ? chance1 + chance2 : chance1) / allC.Count);
-            _num.Add(allC[i]);
+        for (int i = 0; i < grade1Nums.Count; i++) {
+            _chances.Add((grade2Nums.Count == 0 ? chance1 + chance2 : chance1) / grade1Nums.Count);
+            _num.Add(grade1Nums[i]);
         }
 
-        for (int i = 0; i < allB.Count; i++) {
-            _chances.Add((allC.Count == 0 ? chance1 + chance2 : chance2) / allB.Count);
-            _num.Add(allB[i]);
+        for (int i = 0; i < grade2Nums.Count; i++) {
+            _chances.Add((grade1Nums.Count == 0 ? chance1 + chance2 : chance2) / grade2Nums.Count);
+            _num.Add(grade2Nums[i]);
         }
 
         // -1 marks the coin prize; part numbers are all positive.

@@ -211,18 +211,18 @@ public class DrawEquipmentsController : MonoBehaviour
 		_chances.Clear ();
 		_num.Clear ();
 		totalChance = 0;
-		List<int> allC = getDrawableEquNumOfGrade (grade1);
-		List<int> allB = getDrawableEquNumOfGrade (grade2);
-		for (int i = 0; i < allC.Count; ++i) {
+		List<int> grade1Nums = getDrawableEquNumOfGrade (grade1);
+		List<int> grade2Nums = getDrawableEquNumOfGrade (grade2);
+		for (int i = 0; i < grade1Nums.Count; ++i) {
 			// If grade2 has nothing drawable, grade1 gets the whole chance1 + chance2 split
 			// evenly; e.g. 0.9 + 0.1 over 4 items gives 0.25 each.
-			_chances.Add ((allB.Count == 0 ? (chance1 + chance2) : chance1) / allC.Count);
-			_num.Add (allC [i]);
+			_chances.Add ((grade2Nums.Count == 0 ? (chance1 + chance2) : chance1) / grade1Nums.Count);
+			_num.Add (grade1Nums [i]);
 		}
-		for (int i = 0; i < allB.Count; ++i) {
+		for (int i = 0; i < grade2Nums.Count; ++i) {
 			// The same rule in reverse: with no grade1 items, grade2 gets the whole weight.
-			_chances.Add ((allC.Count == 0 ? (chance1 + chance2) : chance2) / allB.Count);
-			_num.Add (allB [i]);
+			_chances.Add ((grade1Nums.Count == 0 ? (chance1 + chance2) : chance2) / grade2Nums.Count);
+			_num.Add (grade2Nums [i]);
 		}
 		// The coin slot uses drawn number -1, which marks a coin result below; with chanceCoins 0
 		// it adds no weight.
