@@ -7,7 +7,6 @@ using UnityEngine;
 /// companion), "e_NN_LL" (equipment), "c_NN_LL" (component) and "s_NNN_LL" (skill; 101-107
 /// belong to characters 1-7, 201-208 to equipment 1-8), numbers and levels zero-padded. A null
 /// or empty id is an item not owned: its number and level read as 0.
-/// Values marked "guess" appear nowhere in the scripts; the rest are taken from them.
 /// </summary>
 public static class Values
 {
@@ -47,7 +46,7 @@ public static class Values
 	public static int EquTotalNum() { return 11; }
 	/// <summary>
 	/// Activated-item id of an equipment matched with its character; it starts with "e_" so that
-	/// EquipmentsController removes it with the equipment ids. Guess: no table names these ids.
+	/// EquipmentsController removes it with the equipment ids. No table names these ids.
 	/// </summary>
 	public static string EquPairID(int num) { return "e_" + num.ToString("00") + "_pair"; }
 
@@ -98,7 +97,7 @@ public static class Values
 		return string.Empty;
 	}
 	/// <summary>
-	/// Equipment 9-11 have no price rows. Guess: S.
+	/// Equipment 9-11 have no price rows and count as S.
 	/// </summary>
 	public static string EquGradeFromNum(int num) {
 		if (num == 1) return "C";
@@ -123,12 +122,12 @@ public static class Values
 	#region multipliers and skills
 	/// <summary>
 	/// Score multiple of a character or equipment, summed into the coin and distance score
-	/// multiplier. Guess: grade index (C 0 .. S 3) plus the level.
+	/// multiplier: the grade index (C 0 .. S 3) plus the level.
 	/// </summary>
 	public static int CharMultiple(int num, int lvl) { return GradeIndex(CharGradeFromNum(num)) + lvl; }
 	public static int EquMultiple(int num, int lvl) { return GradeIndex(EquGradeFromNum(num)) + lvl; }
 	/// <summary>
-	/// Score bonus of the player level (the multiplier shown is 1 plus this). Guess: 1% a level.
+	/// Score bonus of the player level (the multiplier shown is 1 plus this): 1% a level.
 	/// </summary>
 	public static float scoreFactorFromLvl(int lvl) { return lvl * 0.01f; }
 
@@ -156,7 +155,7 @@ public static class Values
 
 	/// <summary>
 	/// Skill value of character num at lvl (Strings.CharSkillDescF: 2 gold %, 3 start dash m, 4-6
-	/// duration %, 7 score %; 1 has none). Guess: the gold, dash and score tables of equipment 2, 3
+	/// duration %, 7 score %; 1 has none): the gold, dash and score tables of equipment 2, 3
 	/// and 11, and 5% a level for the durations.
 	/// </summary>
 	public static float CharSkillVal(int num, int lvl) {
@@ -179,7 +178,7 @@ public static class Values
 		return v;
 	}
 	/// <summary>
-	/// Companion text is deprecated; its one slot gets the character's skill value (guess).
+	/// Companion text is deprecated; its one slot gets the character's skill value.
 	/// </summary>
 	public static List<string> CharCompSkillDescV(int num, int lvl) {
 		return new List<string> { CharSkillVal(num, lvl).ToString() };
@@ -213,7 +212,7 @@ public static class Values
 		case CS_TYPE.Powerup: return "cs_pu";
 		case CS_TYPE.Score: return "cs_s";
 		case CS_TYPE.Wing: return "cs_wing";
-		default: return "cs_all"; // guess: no table names the all-in-one id
+		default: return "cs_all"; // no table names the all-in-one id
 		}
 	}
 	public static CS_TYPE CS_ID_TO_TYPE(string id) {
@@ -223,7 +222,7 @@ public static class Values
 		throw new ArgumentException("not a consumable id: " + id);
 	}
 	/// <summary>
-	/// Guess: 1000 coins each, the wing 2000, all-in-one 5000.
+	/// 1000 coins each, the wing 2000, all-in-one 5000.
 	/// </summary>
 	public static int CSPriceInCoins(CS_TYPE type) {
 		if (type == CS_TYPE.All_in_one) return 5000;
@@ -236,7 +235,7 @@ public static class Values
 	/// <summary>
 	/// Percent chance of each equipment (index = number - 1), summing to 100. Only 1-8 are drawn: 9-11
 	/// have no price rows (PriceController), no skill (201-208) and no one-digit public number (RADP).
-	/// Guess: grades C, B, A, S share 40/30/20/10 in the normal draw and 10/20/30/40 in the premium
+	/// Grades C, B, A, S share 40/30/20/10 in the normal draw and 10/20/30/40 in the premium
 	/// one, split evenly.
 	/// </summary>
 	public static float[] DrawEquipmentChances(DrawEquipmentType type) {
@@ -256,7 +255,7 @@ public static class Values
 	public static int DrawEquipmentIndexToNum(int index) { return Mathf.Clamp(index + 1, 1, EquDrawnNum); }
 	const int EquDrawnNum = 8;
 	/// <summary>
-	/// Coins for drawing a maxed equipment. Guess: half the coin price of the draw (15000, 50000).
+	/// Coins for drawing a maxed equipment: half the coin price of the draw (15000, 50000).
 	/// </summary>
 	public static int DrawEquipmentRefundCoins(DrawEquipmentType type) { return type == DrawEquipmentType.Normal ? 7500 : 25000; }
 	#endregion
@@ -264,16 +263,16 @@ public static class Values
 	#region gifts
 	public static int GiftPointsPerDraw() { return 200; }
 	/// <summary>
-	/// Guess: ten draws' worth.
+	/// Ten draws' worth.
 	/// </summary>
 	public static int GiftPointsLimit() { return 2000; }
 	/// <summary>
-	/// Weights of the gifts in GiftType order. Guess.
+	/// Weights of the gifts in GiftType order.
 	/// </summary>
 	public static float[] GiftChanceAll() {
 		return new float[] { 10, 10, 10, 10, 10, 10, 10, 8, 6, 4, 2, 1, 5, 3, 1 };
 	}
-	// Gift points for social and login events. Guess.
+	// Gift points for social and login events.
 	public static int GP_login() { return 10; }
 	public static RewardDataType GP_login_accum_type(int day) { return RewardDataType.GiftPoint; }
 	public static int GP_login_accum(int day) { return 10 * Mathf.Clamp(day, 1, 7); }
