@@ -138,10 +138,8 @@ public class Strings
     //  Character Component
     public static string CharCompDesc(int i, int lvl)
     {
-        string desc = "N/A";
         // Only the first value is used, so the format may have at most one placeholder.
-        desc = string.Format(Strings.CharCompSkillDescF(i), Values.CharCompSkillDescV(i, lvl)[0]);
-        return desc;
+        return string.Format(Strings.CharCompSkillDescF(i), Values.CharCompSkillDescV(i, lvl)[0]);
     }
     public static string CharCompSkillDescF(int charNum) { return "ERROR: deprecated"; }
 
