@@ -27,18 +27,18 @@ public class DrawEquipmentsController : MonoBehaviour
 	/// The "advanced" and "premium_gold" buttons both start the gold premium draw, and "premium"
 	/// and "premium_gem" both start the gem one.
 	/// </summary>
-	void ev_onMenuBtn (MenuBtnType arg1, object arg2)
+	void ev_onMenuBtn (MenuBtnType type, object param)
 	{
-		if (arg1 == MenuBtnType.start_draw_equ) {
-			if ((string)arg2 == "normal") {
+		if (type == MenuBtnType.start_draw_equ) {
+			if ((string)param == "normal") {
 				normalDraw ();
-			} else if ((string)arg2 == "advanced") {
+			} else if ((string)param == "advanced") {
 				premiumDraw_gold ();
-			} else if ((string)arg2 == "premium") {
+			} else if ((string)param == "premium") {
 				premiumDraw_gem ();
-			} else if ((string)arg2 == "premium_gold") {
+			} else if ((string)param == "premium_gold") {
 				premiumDraw_gold ();
-			} else if ((string)arg2 == "premium_gem") {
+			} else if ((string)param == "premium_gem") {
 				premiumDraw_gem ();
 			}
 		}
@@ -125,7 +125,7 @@ public class DrawEquipmentsController : MonoBehaviour
 		yield return StartCoroutine (PriceController.Instance.Buy (price));
 
 		// Determine if the draw was success.
-		Values.DrawEquipmentType drawType = (Values.DrawEquipmentType)(type == "nrm_draw" ? 0 : 1);
+		Values.DrawEquipmentType drawType = type == "nrm_draw" ? Values.DrawEquipmentType.Normal : Values.DrawEquipmentType.Premium;
 		int index = 0;
 
 		// Roll in [0, 100) and walk the cumulative chances; e.g. chances {60, 30, 10} with a roll
@@ -211,18 +211,18 @@ public class DrawEquipmentsController : MonoBehaviour
 		_chances.Clear ();
 		_num.Clear ();
 		totalChance = 0;
-		List<int> allC = getDrawableEquNumOfGrade (grade1);
-		List<int> allB = getDrawableEquNumOfGrade (grade2);
-		for (int i = 0; i < allC.Count; ++i) {
+		List<int> grade1Nums = getDrawableEquNumOfGrade (grade1);
+		List<int> grade2Nums = getDrawableEquNumOfGrade (grade2);
+		for (int i = 0; i < grade1Nums.Count; ++i) {
 			// If grade2 has nothing drawable, grade1 gets the whole chance1 + chance2 split
 			// evenly; e.g. 0.9 + 0.1 over 4 items gives 0.25 each.
-			_chances.Add ((allB.Count == 0 ? (chance1 + chance2) : chance1) / allC.Count);
-			_num.Add (allC [i]);
+			_chances.Add ((grade2Nums.Count == 0 ? (chance1 + chance2) : chance1) / grade1Nums.Count);
+			_num.Add (grade1Nums [i]);
 		}
-		for (int i = 0; i < allB.Count; ++i) {
+		for (int i = 0; i < grade2Nums.Count; ++i) {
 			// The same rule in reverse: with no grade1 items, grade2 gets the whole weight.
-			_chances.Add ((allC.Count == 0 ? (chance1 + chance2) : chance2) / allB.Count);
-			_num.Add (allB [i]);
+			_chances.Add ((grade1Nums.Count == 0 ? (chance1 + chance2) : chance2) / grade2Nums.Count);
+			_num.Add (grade2Nums [i]);
 		}
 		// The coin slot uses drawn number -1, which marks a coin result below; with chanceCoins 0
 		// it adds no weight.
