@@ -15,7 +15,7 @@ public class DrawBoosterController : MonoBehaviour
 	
 	public int CurrentHeartCost { get; private set; }
 
-	public static DrawBoosterController GetIntance()
+	public static DrawBoosterController GetInstance()
 	{
 		return _instance;
 	}

@@ -30,8 +30,8 @@ public class DrawBoosterResultViewController : MonoBehaviour {
 	/// Up to two boosters are shown; a slot with no booster has its text cleared and sprite hidden.
 	/// </summary>
 	void ev_finishedDrawing (int i) {
-		priceLabel.text = DrawBoosterController.GetIntance().getCurrentDrawPrice(false).gold.ToString();
-		List<string> rbs = DrawBoosterController.GetIntance().getCurrentBoosters();
+		priceLabel.text = DrawBoosterController.GetInstance().getCurrentDrawPrice(false).gold.ToString();
+		List<string> rbs = DrawBoosterController.GetInstance().getCurrentBoosters();
 		if (rbs.Count > 0) {
 			rbDescLabel.text = Strings.RandomBoosterDesc(rbs[0]);
 			rbSpr1.spriteName = Strings.SpriteNames.Booster(rbs[0]);

@@ -61,7 +61,7 @@ public class DrawBoosterViewController : MonoBehaviour {
 		
 		yield return new WaitForSeconds(1);
 		
-		List<string> rbs = DrawBoosterController.GetIntance().getCurrentBoosters();
+		List<string> rbs = DrawBoosterController.GetInstance().getCurrentBoosters();
 		spinAnimation.stopSpin(Values.SpinIndex(rbs[0]));
 	}
 	
@@ -98,7 +98,7 @@ public class DrawBoosterViewController : MonoBehaviour {
 	/// 8; the state check keeps an idle spin from restarting.
 	/// </summary>
 	void setSpin () { 
-		List<string> rbs = DrawBoosterController.GetIntance().getCurrentBoosters();
+		List<string> rbs = DrawBoosterController.GetInstance().getCurrentBoosters();
 		if (rbs.Count > 0) {
 			spinAnimation.setIndex(Values.SpinIndex(rbs[0]));
 		} else if (spinAnimation.state != SpinObjectsAnimation.State.SlowSpinning) {
@@ -108,10 +108,10 @@ public class DrawBoosterViewController : MonoBehaviour {
 	}
 
 	void setElements () {
-		priceLabel.text = DrawBoosterController.GetIntance().getCurrentDrawPrice(false).gold.ToString();
-		redrawPriceLabel.text = DrawBoosterController.GetIntance().getCurrentDrawPrice(false).gold.ToString();
+		priceLabel.text = DrawBoosterController.GetInstance().getCurrentDrawPrice(false).gold.ToString();
+		redrawPriceLabel.text = DrawBoosterController.GetInstance().getCurrentDrawPrice(false).gold.ToString();
 		
-		List<string> rbs = DrawBoosterController.GetIntance().getCurrentBoosters();
+		List<string> rbs = DrawBoosterController.GetInstance().getCurrentBoosters();
 		if (rbs.Count > 0) {
 			rbDescLabel.text = Strings.RandomBoosterDesc(rbs[0]);
 			rbSpr1.spriteName = Strings.SpriteNames.Booster(rbs[0]);

@@ -352,7 +352,7 @@ public class GameController : MonoBehaviour
 			else if (type == Values.CS_TYPE.Boost)
 				util_bst_ingame++;
 		}
-		_runItems.AddRange(DrawBoosterController.GetIntance().getCurrentBoosters());
+		_runItems.AddRange(DrawBoosterController.GetInstance().getCurrentBoosters());
 		_activatedItems.AddRange(_runItems);
 		util_wing = util_bst = util_exp2 = 0;
 		if (OnResetUtils != null)
@@ -689,7 +689,7 @@ public class GameController : MonoBehaviour
 
 	void ev_startDrawBooster(int type)
 	{
-		DrawBoosterController draw = DrawBoosterController.GetIntance();
+		DrawBoosterController draw = DrawBoosterController.GetInstance();
 		draw.StartCoroutine(draw.StartDraw(type));
 	}
 

@@ -194,9 +194,9 @@ public class ItemSelectViewController : MonoBehaviour {
 		
 		// The draw button shows only while no boosters are drawn; each random booster slot accepts
 		// taps only if a booster exists at its index.
-		drawBtn.gameObject.SetActive(DrawBoosterController.GetIntance().getCurrentBoosters().Count == 0);
+		drawBtn.gameObject.SetActive(DrawBoosterController.GetInstance().getCurrentBoosters().Count == 0);
 		for(int x=0; x < rndBstBtns.Length; x++)
-			rndBstBtns[x].GetComponent<Collider>().enabled = DrawBoosterController.GetIntance().getCurrentBoosters().Count > x;
+			rndBstBtns[x].GetComponent<Collider>().enabled = DrawBoosterController.GetInstance().getCurrentBoosters().Count > x;
 		
 		
 		if(GameController.GetInstance().mode == GameMode.Propellor)
@@ -311,8 +311,8 @@ public class ItemSelectViewController : MonoBehaviour {
 			}
 		}
 		else if(item == "rnd1"){
-			if(DrawBoosterController.GetIntance().getCurrentBoosters().Count >= 1){
-				string s = DrawBoosterController.GetIntance().getCurrentBoosters()[0];
+			if(DrawBoosterController.GetInstance().getCurrentBoosters().Count >= 1){
+				string s = DrawBoosterController.GetInstance().getCurrentBoosters()[0];
 				itemNameLabel.text = Strings.RandomBoosterName(s);
 				itemDescLabel.text = Strings.RandomBoosterDesc(s);
 			}
@@ -326,8 +326,8 @@ public class ItemSelectViewController : MonoBehaviour {
 			enablePurchaseBtn(false);
 		}
 		else if(item == "rnd2"){
-			if(DrawBoosterController.GetIntance().getCurrentBoosters().Count >= 2){
-				string s = DrawBoosterController.GetIntance().getCurrentBoosters()[1];
+			if(DrawBoosterController.GetInstance().getCurrentBoosters().Count >= 2){
+				string s = DrawBoosterController.GetInstance().getCurrentBoosters()[1];
 				itemNameLabel.text = Strings.RandomBoosterName(s);
 				itemDescLabel.text = Strings.RandomBoosterDesc(s);
 			}
@@ -375,11 +375,11 @@ public class ItemSelectViewController : MonoBehaviour {
 		
 		
 		//draw boosters
-		drawBtn.gameObject.SetActive(DrawBoosterController.GetIntance().getCurrentBoosters().Count == 0);
+		drawBtn.gameObject.SetActive(DrawBoosterController.GetInstance().getCurrentBoosters().Count == 0);
 		// Slot 0 is filled when at least one booster is drawn, slot 1 when at least two.
-		if(DrawBoosterController.GetIntance().getCurrentBoosters().Count > 0){
+		if(DrawBoosterController.GetInstance().getCurrentBoosters().Count > 0){
 			rndBstBtns[0].GetComponent<Collider>().enabled = true;
-			rbSpr[0].spriteName = Strings.SpriteNames.Booster(DrawBoosterController.GetIntance().getCurrentBoosters()[0]);
+			rbSpr[0].spriteName = Strings.SpriteNames.Booster(DrawBoosterController.GetInstance().getCurrentBoosters()[0]);
 			rbSpr[0].enabled = true;
 		}
 		else{
@@ -388,9 +388,9 @@ public class ItemSelectViewController : MonoBehaviour {
 		}
 			
 		
-		if(DrawBoosterController.GetIntance().getCurrentBoosters().Count > 1){
+		if(DrawBoosterController.GetInstance().getCurrentBoosters().Count > 1){
 			rndBstBtns[1].GetComponent<Collider>().enabled = true;
-			rbSpr[1].spriteName = Strings.SpriteNames.Booster(DrawBoosterController.GetIntance().getCurrentBoosters()[1]);
+			rbSpr[1].spriteName = Strings.SpriteNames.Booster(DrawBoosterController.GetInstance().getCurrentBoosters()[1]);
 			rbSpr[1].enabled = true;
 		}
 		else{
@@ -414,10 +414,10 @@ public class ItemSelectViewController : MonoBehaviour {
 		else if(item == "rnd1"){
 			// Indexes the drawn list without a count check; the slot's collider is disabled while
 			// it is empty, so this runs after a draw.
-			selectedIcon.spriteName = Strings.SpriteNames.Booster(DrawBoosterController.GetIntance().getCurrentBoosters()[0]);
+			selectedIcon.spriteName = Strings.SpriteNames.Booster(DrawBoosterController.GetInstance().getCurrentBoosters()[0]);
 		}
 		else if(item == "rnd2"){
-			selectedIcon.spriteName = Strings.SpriteNames.Booster(DrawBoosterController.GetIntance().getCurrentBoosters()[1]);
+			selectedIcon.spriteName = Strings.SpriteNames.Booster(DrawBoosterController.GetInstance().getCurrentBoosters()[1]);
 		}
 		
 		

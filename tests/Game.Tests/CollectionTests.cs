@@ -177,7 +177,7 @@ public class CollectionTests : SceneTest
 		SpinObjectsAnimation spinner = Find<DrawBoosterViewController>().spinAnimation;
 		Assert.Equal(SpinObjectsAnimation.State.Spinning, spinner.state);
 		EngineLoop.Step(60);
-		string booster = DrawBoosterController.GetIntance().getCurrentBoosters()[0];
+		string booster = DrawBoosterController.GetInstance().getCurrentBoosters()[0];
 		Assert.True(spinner.objects[Values.SpinIndex(booster)].activeSelf);
 		Assert.Equal(SpinObjectsAnimation.State.Stopped, spinner.state);
 		Assert.Equal(UIViewType.Draw_booster_result, Top);

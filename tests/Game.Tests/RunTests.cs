@@ -137,10 +137,10 @@ public class RunTests : RunScene
 		Click(MenuBtnType.start_draw_booster, 0);
 		EngineLoop.Step(3);
 		Assert.Equal(2000 - PriceController.CDraw(0).gold, Account.Data.gold);
-		Assert.Single(DrawBoosterController.GetIntance().getCurrentBoosters());
+		Assert.Single(DrawBoosterController.GetInstance().getCurrentBoosters());
 		// Stopping the spinner draws the second one.
 		Click(MenuBtnType.stop_draw_booster_spinner);
-		Assert.Equal(2, DrawBoosterController.GetIntance().getCurrentBoosters().Count);
+		Assert.Equal(2, DrawBoosterController.GetInstance().getCurrentBoosters().Count);
 		Click(MenuBtnType.pop_view);
 		Assert.True(items.rndBstBtns[1].GetComponent<Collider>().enabled);
 		Press(items.rndBstBtns[1]);
