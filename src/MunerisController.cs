@@ -53,8 +53,7 @@ public class MunerisController : MonoBehaviour, IMunerisCallback, IProductMessag
 
 	/// <summary>
 	/// Asks the store to buy the package and waits for its answer (OnProductPackagePurchase), at most
-	/// timeoutSeconds, after which the timeout popup shows. The second argument's meaning is not known from
-	/// the callers (PriceController passes !retry); it changes nothing here.
+	/// timeoutSeconds, after which the timeout popup shows. The second argument is not used.
 	/// </summary>
 	public IEnumerator RequestPurchase(string packageID, bool option, int timeoutSeconds) {
 		purchasing = true;
